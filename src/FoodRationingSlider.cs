@@ -1,0 +1,9 @@
+using UnityEngine;
+using Jalmeria.Audio;
+
+/// <summary>
+/// Has no members.
+/// </summary>
+public class FoodRationingSlider : MonoBehaviour
+{
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Jalmeria.Item.Material
+{
+	/// <summary>
+	/// Marker component for a material attribute.
+	/// </summary>
+	public class MaterialAttribute : MonoBehaviour
+	{
+	}
+}

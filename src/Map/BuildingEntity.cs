@@ -1,0 +1,9 @@
+namespace Jalmeria.Map {
+
+/// <summary>
+/// An empty type with no members.
+/// </summary>
+internal class BuildingEntity
+{
+}
+}

@@ -1,0 +1,28 @@
+using Jalmeria.Map.Animation;
+using Jalmeria.Map.Service;
+using UnityEngine;
+
+namespace Jalmeria.Map.Renderer
+{
+    public class BuildingSiteUIOnMapRenderer : UIOnMapRenderer
+    {
+
+        public Graphics.BuildingSiteUIOnMapGraphics graphicsPrefab;
+
+        protected override void AddSprites(LevelMap levelMap)
+        {
+            // The result is not used; only the sprite being added matters.
+            GameObject go = AddSpriteFromGameObject(levelMap, graphicsPrefab.gameObject, 0, 0);
+            Graphics.BuildingSiteUIOnMapGraphics bsuomg = go.GetComponent<Graphics.BuildingSiteUIOnMapGraphics>();
+        }
+
+        public override Sprite GetPreviewSprite()
+        {
+            if (graphicsPrefab == null)
+            {
+                return null;
+            }
+            return graphicsPrefab.GetComponent<SpriteRenderer>().sprite;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Jalmeria.Save
+{
+    [Serializable]
+    public class IdentifierList : SerializableDictionary<int, string>{
+    }
+}

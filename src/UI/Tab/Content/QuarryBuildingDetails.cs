@@ -1,0 +1,6 @@
+namespace Jalmeria.UI.Tab.Content
+{
+    public class QuarryBuildingDetails : FarmingBuildingDetails
+    {
+    }
+}
