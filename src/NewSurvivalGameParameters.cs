@@ -1,4 +1,4 @@
-using Jalmeria.Climate;
+using static Jalmeria.Climate;
 using Jalmeria.ProcGen;
 using Jalmeria.Save;
 using Jalmeria.Village;

@@ -1,8 +1,7 @@
 using UnityEngine;
 using FMOD.Studio;
 using Jalmeria.Village;
-using Jalmeria.Events;
-using Climate = Jalmeria.Village.Climate;
+using Climate = Jalmeria.Climate;
 
 namespace Jalmeria.Audio
 {

@@ -1,16 +1,17 @@
 using System;
 using UnityEngine;
 
+/// <summary>
+/// Marks properties that are meant to be exposed.
+/// </summary>
+[AttributeUsage(AttributeTargets.Property)]
+public class ExposePropertyAttribute : System.Attribute
+{
+
+}
+
 namespace ExposeProperty
 {
-    /// <summary>
-    /// Marks properties that are meant to be exposed.
-    /// </summary>
-    [AttributeUsage(AttributeTargets.Property)]
-    public class ExposePropertyAttribute : System.Attribute
-    {
-
-    }
     /// <summary>
     /// Empty base class for behaviours with exposed properties.
     /// </summary>

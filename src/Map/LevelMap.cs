@@ -149,11 +149,11 @@ namespace Jalmeria.Map
             return transform.Find("Entities");
         }
 
-        public void AddEntity(MapEntity entity, Vector2I position, bool addEntityToParent) {
+        public void AddEntity(MapEntity entity, Vector2I position, bool addEntityToParent = true) {
             AddEntity(entity, position.x, position.y, addEntityToParent);
         }
 
-        public void AddEntity(MapEntity entity, int i, int j, bool addEntityToParent) {
+        public void AddEntity(MapEntity entity, int i, int j, bool addEntityToParent = true) {
             entity.positionOnMap.x = i;
             entity.positionOnMap.y = j;
             AddEntity(entity, addEntityToParent);
@@ -162,7 +162,7 @@ namespace Jalmeria.Map
         /// <summary>
         /// Pass updateEntitiesByPos false when the entity is already in the index.
         /// </summary>
-        public void AddEntity(MapEntity entity, bool addEntityToParent, bool updateEntitiesByPos = true) {
+        public void AddEntity(MapEntity entity, bool addEntityToParent = true, bool updateEntitiesByPos = true) {
             if (addEntityToParent) {
                 entity.transform.SetParent(GetEntitiesParent(), false);
             }
@@ -244,7 +244,7 @@ namespace Jalmeria.Map
             UpdateEntitiesByPos(mapEntity, true);
         }
 
-        public void RemoveEntity(MapEntity entity, bool destroyEntity) {
+        public void RemoveEntity(MapEntity entity, bool destroyEntity = true) {
             RemoveEntityFromMap(entity);
             UpdateEntitiesByPos(entity, false);
 
@@ -298,7 +298,7 @@ namespace Jalmeria.Map
         /// <summary>
         /// directions must not be empty. With no entries maxAltDiff stays null and the cast throws.
         /// </summary>
-        public int GetMaxAltDiff(Vector2I basePosition, Direction[] directions) {
+        public int GetMaxAltDiff(Vector2I basePosition, params Direction[] directions) {
             int? maxAltDiff = null;
 
             foreach (Direction direction in directions) {

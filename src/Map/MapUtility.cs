@@ -601,7 +601,7 @@ namespace Jalmeria.Map
             {
                 // Any waterfall that is not NorthWest is taken as NorthEast. The last one found in
                 // each direction wins.
-                if (entity.orientation == Direction4.NorthWest)
+                if (entity.orientation == WaterfallRenderer.WaterfallOrientation.NW)
                 {
                     nwWaterfallRenderer = entity;
                 }
@@ -667,7 +667,7 @@ namespace Jalmeria.Map
             return (null);
         }
 
-        public static bool CanAddSnow(LevelMap levelMap, Vector2I position, bool ignoreFirstFloorGround, List<MapEntity> ignoreEntities = null)
+        public static bool CanAddSnow(LevelMap levelMap, Vector2I position, bool ignoreFirstFloorGround = false, List<MapEntity> ignoreEntities = null)
         {
             var entities = levelMap.EntitiesByPos[position.x][position.y];
 

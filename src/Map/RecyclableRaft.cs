@@ -1,6 +1,3 @@
-using Jalmeria.Building.Resources;
-using Jalmeria.Inventory;
-using Jalmeria.Map.Service;
 using UnityEngine;
 
 namespace Jalmeria.Map

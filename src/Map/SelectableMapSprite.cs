@@ -1,4 +1,3 @@
-using Jalmeria.UI.MapHUD;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

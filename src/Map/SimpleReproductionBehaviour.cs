@@ -132,7 +132,7 @@ public class SimpleReproductionBehaviour : MonoBehaviour
 
 
 		//Check for other entities that are already in that position
-		return MapUtility.GetCollidingEntities(levelMap, mapEntity, position.x, position.y, checkSelfCollisions: false).Count == 0;
+		return MapUtility.GetCollidingEntities(levelMap, mapEntity, position.x, position.y, entityToIgnore: mapEntity).Count == 0;
 	}
 
 	private void Reproduce(LevelMap levelMap, Vector2I position)

@@ -24,6 +24,14 @@ namespace Jalmeria.Map
         [FieldToSave]
         public int layerIndex;
 
+        /// <summary>
+        /// Named layer indices: index 0 is the top layer, the grass.
+        /// </summary>
+        public static class LayerEnum
+        {
+            public const int Grass = 0;
+        }
+
         public static void OnLayerRemoved(Vector2I pos, LevelMap levelMap, bool changeAltitude = true)
         {
             AddRemoveLayerCommon(pos, levelMap, -1, changeAltitude);

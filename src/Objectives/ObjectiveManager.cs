@@ -17,7 +17,7 @@ namespace Jalmeria.Objectives {
         /// A null list leaves all three lists null, so UpdateUI and GetCompletedObjectiveIds
         /// quietly do nothing.
         /// </summary>
-        public void Init(ObjectiveList objectiveList, string[] completedObjectiveIds)
+        public void Init(ObjectiveList objectiveList, string[] completedObjectiveIds = null)
         {
             if(objectiveList != null)
             {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Jalmeria.Craft;
 using Jalmeria.Item;
 using Jalmeria.Item.Material;
 using Jalmeria.Item.Tool;
@@ -8,7 +7,6 @@ using Jalmeria.Map;
 using Jalmeria.UI;
 using Jalmeria.UI.Craft;
 using Jalmeria.UI.Material;
-using Jalmeria.UI.Tool;
 using Jalmeria.Village;
 using UnityEngine;
 using Material = Jalmeria.Item.Material.Material;

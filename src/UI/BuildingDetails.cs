@@ -1,7 +1,6 @@
 using FMODUnity;
 using Jalmeria.Audio;
 using Jalmeria.Building;
-using Jalmeria.Inventory;
 using Jalmeria.UI.Build;
 using Jalmeria.UI.Craft;
 using Jalmeria.UI.Tab.Content;

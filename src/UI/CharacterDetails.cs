@@ -1,5 +1,4 @@
 using Jalmeria.Audio;
-using Jalmeria.Interaction;
 using Jalmeria.Village;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Jalmeria.Audio;
 using Jalmeria.Building;
-using Jalmeria.Resource;
 using Jalmeria.UI.Tab.Content;
 using Jalmeria.Village;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using FMODUnity;
 using Jalmeria.Audio;
 using Jalmeria.Building;
-using Jalmeria.Resource;
 using Jalmeria.UI.Tab.Content;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -16,7 +16,7 @@ namespace Jalmeria.UI
 		{
 			// Moves 10% of the way toward each new frame time, using unscaled time so pause or
 			// slow motion do not change it.
-			deltaTime += (Time.unscaledDeltaTime - deltaTime) * 0.1f;
+			deltaTime += (UnityEngine.Time.unscaledDeltaTime - deltaTime) * 0.1f;
 			text.text = Mathf.RoundToInt(1.0f / deltaTime).ToString();
 		}
 	}

@@ -115,7 +115,7 @@ namespace Jalmeria.UI
 				}
 				actionTypeImage.sprite = actionTypeSprite;
 				harvestButtonText.Key = buttonKey;
-				Plant plant = selectedGameObject.GetComponent<Plant>();
+				Map.Plant.Plant plant = selectedGameObject.GetComponent<Map.Plant.Plant>();
 				if (plant != null)
 				{
 					plantDetails.SetData(plant);

@@ -22,7 +22,7 @@ namespace Jalmeria.UI
         public Transform evolutionColumn;
         public Transform spawnColumn;
 
-        public void SetData(Plant.Plant plant)
+        public void SetData(Map.Plant.Plant plant)
         {
             // The first child of each column is kept, since the number 1 is passed to
             // RemoveChildren, and only the older lines are removed.

@@ -36,7 +36,7 @@ namespace Jalmeria.UI
 		/// <summary>
 		/// A null material keeps required icons from being grayed out at level 0.
 		/// </summary>
-		protected override Material GetIconMaterial(float progress)
+		protected override UnityEngine.Material GetIconMaterial(float progress)
 		{
 			return null;
 		}

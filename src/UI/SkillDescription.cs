@@ -83,7 +83,7 @@ namespace Jalmeria.UI
 			}
 		}
 
-		protected virtual Material GetIconMaterial(float progress)
+		protected virtual UnityEngine.Material GetIconMaterial(float progress)
 		{
 			// Level exactly 0 means the skill is unlearned, so the icon is drawn grayed.
 			return progress == 0 ? GameConstants.Instance.grayedSpriteMaterial : null;

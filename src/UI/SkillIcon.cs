@@ -144,7 +144,7 @@ namespace Jalmeria.UI
 			}
 		}
 
-		protected virtual Material GetIconMaterial(float progress)
+		protected virtual UnityEngine.Material GetIconMaterial(float progress)
 		{
 			return progress == 0 ? GameConstants.Instance.grayedSpriteMaterial : null;
 		}

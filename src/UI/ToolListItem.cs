@@ -1,5 +1,4 @@
 using UnityEngine;
-using Jalmeria.Story;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Jalmeria.Localization;
@@ -75,7 +74,7 @@ namespace Jalmeria.UI
                 // A loose tool is taken off the map first; the selected villager's old tool then
                 // goes back into the storage slot or the map spot it came from.
                 Map.MapEntity mapEntity = itemInstance.GetComponent<Map.MapEntity>();
-                Village.Village.Instance.levelMap.RemoveEntity(mapEntity);
+                Village.Village.Instance.levelMap.RemoveEntity(mapEntity, false);
 
                 Map.ItemOnMap itemOnMap = itemInstance as Map.ItemOnMap;
                 Village.Manager.StockManager.SlotInfo sri = Village.Village.Instance.stockManager.GetStorageSlotWithExactItemOnMap(itemOnMap);

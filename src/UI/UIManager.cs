@@ -33,7 +33,7 @@ namespace Jalmeria.UI
 		public TabItem craftTabItem;
 
 		public HarvestTooltip harvestTooltip;
-		public Material defaultSpriteMaterial;
+		public UnityEngine.Material defaultSpriteMaterial;
 
 		public float flickerMaxValue;
 

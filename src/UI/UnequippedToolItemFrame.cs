@@ -1,5 +1,4 @@
 using UnityEngine;
-using Jalmeria.Story;
 
 namespace Jalmeria.UI
 {
@@ -18,7 +17,7 @@ namespace Jalmeria.UI
             // The base call runs first; the code after it still reads ItemInstance to clear the
             // map and stock entries.
             base.ItemDropped(exchangedWithItemInstance);
-            Village.Village.Instance.levelMap.RemoveEntity(ItemInstance.GetComponent<Map.MapEntity>());
+            Village.Village.Instance.levelMap.RemoveEntity(ItemInstance.GetComponent<Map.MapEntity>(), false);
             Village.Village.Instance.stockManager.ToolEquipped(ItemInstance as Map.ItemOnMap);
             OnEndDrag(null);
             if (exchangedWithItemInstance != null)

@@ -1,6 +1,4 @@
 using Jalmeria.Localization;
-using Jalmeria.Sound;
-using Jalmeria.Tutorial;
 using Jalmeria.Village;
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,7 +28,7 @@ namespace Jalmeria.UI
 		{
 			LocalizationManager.Instance.onLanguageChanged += UpdateText;
 			// The reading time starts counting from when the panel is enabled.
-			lastOpeningTime = Time.time;
+			lastOpeningTime = UnityEngine.Time.time;
 		}
 
 		private void OnDisable()
@@ -66,7 +64,7 @@ namespace Jalmeria.UI
 		{
 			// Clicks that come before minReadingTime has passed are ignored, so the message can't
 			// be skipped by accident.
-			if (Time.time - lastOpeningTime >= minReadingTime)
+			if (UnityEngine.Time.time - lastOpeningTime >= minReadingTime)
 			{
 				GetComponent<FadingUI>().FadeOut();
 			}

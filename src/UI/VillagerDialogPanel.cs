@@ -85,7 +85,7 @@ namespace Jalmeria.UI
 		private void OnEnable()
 		{
 			LocalizationManager.Instance.onLanguageChanged += OnLanguageChanged;
-			lastOpeningTime = Time.time;
+			lastOpeningTime = UnityEngine.Time.time;
 		}
 
 		private void OnDisable()
@@ -116,7 +116,7 @@ namespace Jalmeria.UI
 		public void FadeOutIfNotTooEarly()
 		{
 			// Same minimum reading time guard as the death panel, measured from OnEnable.
-			if (Time.time - lastOpeningTime >= minReadingTime)
+			if (UnityEngine.Time.time - lastOpeningTime >= minReadingTime)
 			{
 				GetComponent<FadingUI>().FadeOut();
 			}

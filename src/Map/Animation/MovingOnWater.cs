@@ -272,13 +272,13 @@ public class MovingOnWater : MonoBehaviour
 		{
 			if (currentPositionValid)
 			{
-				LevelMap.RemoveEntity(mapEntity, updateMapEntitySpriteMap: false);
+				LevelMap.RemoveEntity(mapEntity, false);
 			}
 			mapEntity.positionOnMap = newPos;
 			currentPositionValid = newPositionValid;
 			if (currentPositionValid)
 			{
-				LevelMap.AddEntity(mapEntity, updateMapEntitySpriteMap: false);
+				LevelMap.AddEntity(mapEntity, false);
 			}
 			UpdateCellElements();
 		}

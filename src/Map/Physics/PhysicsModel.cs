@@ -1,7 +1,6 @@
 using mattmc3.dotmore.Collections.Generic;
 using Jalmeria.Attribute;
 using Jalmeria.Map.Animation;
-using Jalmeria.Map.Service;
 using UnityEngine;
 
 namespace Jalmeria.Map.Physics

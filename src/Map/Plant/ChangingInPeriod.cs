@@ -1,5 +1,4 @@
 using Jalmeria.Attribute;
-using Jalmeria.Map.Service;
 using UnityEngine;
 
 namespace Jalmeria.Map.Plant

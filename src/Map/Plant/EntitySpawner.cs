@@ -1,4 +1,3 @@
-using Jalmeria.Map.Service;
 using UnityEngine;
 
 namespace Jalmeria.Map.Plant

@@ -1,7 +1,4 @@
 using Jalmeria.Map.Animation;
-using Jalmeria.Map.Geom;
-using Jalmeria.Map.Service;
-using Jalmeria.Map.Service.Input;
 using UnityEngine;
 using UnityEngine.UI;
 

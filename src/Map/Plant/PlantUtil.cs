@@ -1,7 +1,5 @@
 using Jalmeria.Map.Animation;
-using Jalmeria.Map.Geom;
 using Jalmeria.Map.Renderer;
-using Jalmeria.Map.Service;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

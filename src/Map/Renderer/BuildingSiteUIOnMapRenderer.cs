@@ -1,5 +1,4 @@
 using Jalmeria.Map.Animation;
-using Jalmeria.Map.Service;
 using UnityEngine;
 
 namespace Jalmeria.Map.Renderer

@@ -1,7 +1,6 @@
 using Jalmeria.Attribute;
 using Jalmeria.Map.Animation;
 using Jalmeria.Map.Graphics;
-using Jalmeria.Map.Service;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

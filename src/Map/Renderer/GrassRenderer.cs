@@ -1,5 +1,4 @@
 using Jalmeria.Map.Graphics;
-using Jalmeria.Map.Service;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

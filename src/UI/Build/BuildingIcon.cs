@@ -1,6 +1,5 @@
 using FMODUnity;
 using Jalmeria.Audio;
-using Jalmeria.Interaction;
 using Jalmeria.Localization;
 using Jalmeria.UI;
 using Jalmeria.Village;

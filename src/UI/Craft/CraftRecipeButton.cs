@@ -16,7 +16,7 @@ namespace Jalmeria.UI.Craft
         public Image quantityBackground;
         public Sprite inStockBackground;
         public Sprite notInStockBackground;
-        public Material lockedMaterial;
+        public UnityEngine.Material lockedMaterial;
 
         private Tab.Content.CraftTabContent craftTabContent;
 

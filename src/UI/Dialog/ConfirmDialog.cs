@@ -14,7 +14,7 @@ namespace Jalmeria.UI.Dialog
 
         private bool listenForKeyboard;
 
-        public void Open(string messageKey, AnswerCallback confirmCallback, AnswerCallback cancelCallback)
+        public void Open(string messageKey, AnswerCallback confirmCallback, AnswerCallback cancelCallback = null)
         {
             messageText.Key = messageKey;
             this.confirmCallback = confirmCallback;

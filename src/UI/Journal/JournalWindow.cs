@@ -1,5 +1,4 @@
 using UnityEngine;
-using Jalmeria.Story;
 using UnityEngine.UI;
 using Jalmeria.Journal;
 using Jalmeria.Localization;

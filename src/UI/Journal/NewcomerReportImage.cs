@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Jalmeria.Story;
 using Jalmeria.Localization;
 
 namespace Jalmeria.UI.Journal

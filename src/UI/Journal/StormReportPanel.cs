@@ -1,5 +1,4 @@
 using UnityEngine;
-using Jalmeria.Story;
 using Jalmeria.Journal;
 using UnityEngine.UI;
 using Jalmeria.UI.Build;

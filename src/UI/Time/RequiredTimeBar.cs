@@ -21,7 +21,7 @@ namespace Jalmeria.UI.Time
 
     public TimeReqTooltip timeReqTooltip;
 
-    public void SetTime(int finalReqTime, int baseReqTime, Skill skill)
+    public void SetTime(int finalReqTime, int baseReqTime, Skill skill = null)
     {
       // Compares with the selected villager; a villager with exactly the required time counts as
       // enough.

@@ -1,4 +1,4 @@
-using Climate;
+using static Jalmeria.Climate;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using FMODUnity;

@@ -1,5 +1,4 @@
 using Jalmeria.UI.VillagerUI;
-using Jalmeria.UI.ActionQueueUi;
 using Jalmeria.Village;
 using Jalmeria.Localization;
 using Sirenix.OdinInspector;

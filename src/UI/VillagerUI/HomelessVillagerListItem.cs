@@ -1,6 +1,5 @@
 using FMODUnity;
 using Jalmeria.Building;
-using Jalmeria.Sound;
 using Jalmeria.UI.MapUI;
 using Jalmeria.UI.Tab.Content;
 using Jalmeria.Village;

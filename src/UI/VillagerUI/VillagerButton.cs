@@ -1,4 +1,3 @@
-using Jalmeria.Tutorial;
 using Jalmeria.UI.Window;
 using Jalmeria.Village;
 using Jalmeria.Village.Manager;

@@ -1,5 +1,4 @@
 using Jalmeria.Building;
-using Jalmeria.Inventory;
 using Jalmeria.Item;
 using Jalmeria.Localization;
 using Jalmeria.Recipe;

@@ -5,7 +5,6 @@ using Jalmeria.Map;
 using Jalmeria.Map.Renderer;
 using Jalmeria.Recipe;
 using Jalmeria.UI.MapUI;
-using Jalmeria.UI.Popup;
 using Jalmeria.UI.Tab;
 using Jalmeria.UI.Tab.Content;
 using System.Collections.Generic;

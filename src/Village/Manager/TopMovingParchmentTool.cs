@@ -1,6 +1,5 @@
 using Jalmeria.Map;
 using Jalmeria.UI.Tab.Content;
-using Jalmeria.Recipe.Parchment;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -24,7 +24,7 @@ namespace Jalmeria.Village.Manager
             unlockedBuildings = new List<Building>();
         }
 
-        public void UpdateLists(bool updateUnlockInfo, List<Recipe.CraftRecipe> newRecipes = null, List<Building> newBuildings = null)
+        public void UpdateLists(bool updateUnlockInfo = true, List<Recipe.CraftRecipe> newRecipes = null, List<Building> newBuildings = null)
         {
             int newUnlocks = 0;
             // Highest truncated skill progress per skill across all villagers; a skill nobody

@@ -44,7 +44,7 @@ namespace Jalmeria.UI.Tab.Content
         public void SetData(HandSownSeed entity)
         {
             this.entity = entity;
-            plantDetails.SetData(entity.GetComponent<Plant>());
+            plantDetails.SetData(entity.GetComponent<Map.Plant.Plant>());
             UpdateContent();
         }
 

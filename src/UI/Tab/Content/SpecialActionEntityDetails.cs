@@ -1,5 +1,4 @@
 using Jalmeria;
-using Jalmeria.Event;
 using Jalmeria.Localization;
 using Jalmeria.Map;
 using Jalmeria.Map.Renderer;

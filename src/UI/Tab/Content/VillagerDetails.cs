@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Jalmeria.Village;
 using Jalmeria.Map;
 using Jalmeria.Item;
-using Jalmeria.IO;
 using Jalmeria.UI.VillagerUI;
 using Jalmeria.Localization;
 using System;

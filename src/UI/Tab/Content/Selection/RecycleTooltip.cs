@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using FMODUnity;
 using Jalmeria.Audio;
 using Jalmeria.Building;
-using Jalmeria.IO;
 using Jalmeria.Map;
 using Jalmeria.Map.Renderer;
 using Jalmeria.Save;

@@ -33,7 +33,7 @@ namespace Jalmeria.UI.Tab.Content.Selection
             // This array is also read by SetBuildingSpecific, which relies on it being filled here
             // first.
             totalMatQties = new float[building.buildingProcess.materialRequirements.Length];
-            BuildingElementInstance[] bes = building.GetElementInstances(false);
+            List<BuildingElementInstance> bes = building.GetElementInstances(false);
             foreach (BuildingElementInstance be in bes)
             {
                 if (be.damaged)

@@ -1,0 +1,35 @@
+// Stand-in for Unity's Time (UnityEngine): the clock the frame player advances.
+namespace UnityEngine
+{
+    /// <summary>Game time, advanced by Engine.PlayFrame.</summary>
+    public static class Time
+    {
+        public static float time { get; private set; }
+
+        public static float deltaTime { get; private set; }
+
+        public static float unscaledTime { get; private set; }
+
+        public static float unscaledDeltaTime { get; private set; }
+
+        public static float timeScale { get; set; } = 1f;
+
+        public static int frameCount { get; private set; }
+
+        internal static void Advance(float dt)
+        {
+            frameCount++;
+            unscaledDeltaTime = dt;
+            unscaledTime += dt;
+            deltaTime = dt * timeScale;
+            time += deltaTime;
+        }
+
+        internal static void Reset()
+        {
+            time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
+            timeScale = 1f;
+            frameCount = 0;
+        }
+    }
+}
