@@ -233,6 +233,44 @@ namespace UnityEngine
             return false;
         }
 
+        /// <summary>
+        /// As Unity's serializer does for a new script: its null serialized strings, arrays, lists and
+        /// [Serializable] objects (UnityEvent among them) get empty values.
+        /// </summary>
+        internal static void InitSerialized(object target, Type type, int depth = 0)
+        {
+            foreach ((FieldInfo f, bool own) in Fields(type))
+            {
+                Type ft = f.FieldType;
+                if (own || depth > 6 || f.GetValue(target) != null)
+                {
+                    continue;
+                }
+                object value = null;
+                if (ft == typeof(string))
+                {
+                    value = "";
+                }
+                else if (ft.IsArray)
+                {
+                    value = Array.CreateInstance(ft.GetElementType(), 0);
+                }
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    value = Activator.CreateInstance(ft);
+                }
+                else if (IsCopied(ft) && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    value = Activator.CreateInstance(ft);
+                    InitSerialized(value, ft, depth + 1);
+                }
+                if (value != null)
+                {
+                    f.SetValue(target, value);
+                }
+            }
+        }
+
         /// <summary>[Serializable] types of the game or of the stand-ins (not the runtime's own).</summary>
         private static bool IsCopied(Type type)
         {

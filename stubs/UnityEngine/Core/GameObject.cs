@@ -97,6 +97,7 @@ namespace UnityEngine
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);
             component.gameObject = this;
+            Cloner.InitSerialized(component, componentType);
             components.Add(component);
             Engine.ActivateComponent(component);
             return component;

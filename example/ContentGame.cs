@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using Jalmeria.Building;
+using Jalmeria.Recipe;
+using Jalmeria.Village;
+
+namespace Jalmeria.Example
+{
+    /// <summary>
+    /// The village's content: health and time modifiers, buildings, craft recipes and the
+    /// campaign's scenarios.
+    /// </summary>
+    public static partial class Content
+    {
+        public static Dictionary<string, VillagerModifier> Modifiers;
+        public static BuildingList BuildingList;
+        public static CraftRecipeList[] CraftRecipeLists;
+        public static Scenario[] Scenarios;
+
+        /// <summary>The modifiers that GameConstants names: health and time for the next turn.</summary>
+        public static void BuildModifiers()
+        {
+            Modifiers = new Dictionary<string, VillagerModifier>();
+            (string name, int health, int time)[] table =
+            {
+                ("starvingModifier", -2, 0), ("fullStomachModifier", 1, 0), ("outdoorSleepingModifier", -1, -1),
+                ("wellClothedOutdoorSleepingModifier", 0, -1), ("coldSensitiveOutdoorSleepingModifier", -2, -1),
+                ("fragileHealthOutdoorSleepingModifier", -2, -1), ("fearfulOutdoorSleepingModifier", -1, -2),
+                ("goodSleepModifier", 1, 1), ("insomniacModifier", 0, -1), ("sleepingWithNoisyVillagerModifier", 0, -1),
+                ("asocialModifier", 0, -1), ("socialModifer", 0, 1), ("longSleeperModifier", 0, -1),
+                ("lowHealthModifier", 0, -2), ("highHealthModifier", 0, 1),
+            };
+            foreach ((string name, int health, int time) in table)
+            {
+                Modifiers[name] = Scenes.Prefab<VillagerModifier>(name.Replace("Modifier", "").Replace("Modifer", ""), m =>
+                {
+                    m.icon = Blank;
+                    m.healthModifier = health;
+                    m.timeModifier = time;
+                });
+            }
+        }
+
+        /// <summary>Buildings and recipes: filled by the content of each job.</summary>
+        public static void BuildVillageContent()
+        {
+            BuildingList = Scenes.Prefab<BuildingList>("Building List", l => l.groups = new BuildingGroup[0]);
+            CraftRecipeLists = new CraftRecipeList[0];
+            Scenarios = new Scenario[0];
+        }
+    }
+}

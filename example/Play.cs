@@ -1,0 +1,46 @@
+using System.Linq;
+using Jalmeria.UI;
+using Jalmeria.UI.TitleScreen;
+using UnityEngine;
+
+namespace Jalmeria.Example
+{
+    /// <summary>What a player's clicks and keys do, through the game's own handlers, with frames played between.</summary>
+    public static class Play
+    {
+        /// <summary>A new survival game from the title menu: custom settings (the menu's defaults), the seed, the first three villagers.</summary>
+        public static void NewSurvivalGame(string seed)
+        {
+            SurvivalMenu menu = Scenes.Find<SurvivalMenu>();
+            menu.OnDifficultySelected(DifficultyButton.DifficultyPreset.Custom);
+            menu.seedInput.text = seed;
+            TeamSelectionPanel team = Scenes.Find<TeamSelectionPanel>();
+            foreach (Village.Villager villager in Content.Villagers.Take(team.teamSlots.Length))
+            {
+                team.ToggleCharacterRecruited(villager);
+            }
+            menu.StartNewGame();
+            WaitForLevel();
+        }
+
+        /// <summary>Frames until the level's village runs.</summary>
+        public static void WaitForLevel()
+        {
+            if (!Engine.PlayUntil(() => Village.Village.Instance != null && Village.Village.Instance.run, 3000))
+            {
+                throw new System.InvalidOperationException("The level did not start.");
+            }
+        }
+
+        /// <summary>The end-turn button, then frames through the night until the new day.</summary>
+        public static void EndTurn()
+        {
+            int turn = Village.Village.Instance.levelMap.calendar.turn;
+            Scenes.Find<EndTurnButton>().TryEndTurn();
+            if (!Engine.PlayUntil(() => Village.Village.Instance.levelMap.calendar.turn > turn && InteractionManager.Instance.UIInteractionPermitted, 20000))
+            {
+                throw new System.InvalidOperationException("The turn did not end.");
+            }
+        }
+    }
+}

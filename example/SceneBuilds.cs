@@ -1,0 +1,123 @@
+using System;
+using Jalmeria.Audio;
+using Jalmeria.Journal;
+using Jalmeria.Localization;
+using Jalmeria.Map;
+using Jalmeria.Objectives;
+using Jalmeria.ProcGen;
+using Jalmeria.Save;
+using Jalmeria.Steam;
+using Jalmeria.Tips;
+using Jalmeria.UI;
+using Jalmeria.UI.Dialog;
+using Jalmeria.UI.MapUI;
+using Jalmeria.UI.Options;
+using Jalmeria.UI.SaveLoad;
+using Jalmeria.UI.Tab;
+using Jalmeria.UI.VillagerUI;
+using Jalmeria.UI.Window;
+using Jalmeria.Village.Manager;
+using UnityEngine;
+
+namespace Jalmeria.Example
+{
+    public static partial class Scenes
+    {
+        /// <summary>The title scene: the kept managers (on the first load only) and the title menus.</summary>
+        private static void BuildTitle()
+        {
+            if (GlobalControl.Instance == null)
+            {
+                Content.Build();
+                Content.BuildMap();
+                Content.BuildModifiers();
+                Content.BuildVillageContent();
+                Content.BuildLevels();
+                Add<GlobalControl>(g =>
+                {
+                    g.gameVersion = "1.0";
+                    g.prefabDictionary = PrefabDictionary();
+                });
+                Add<LoadingManager>();
+                Add<CampaignManager>(Content.Campaign);
+                Add<RebindableData>();
+                Add<AchievementManager>();
+            }
+            AddCommon();
+            Add<MainMenuController>();
+            Add<SurvivalMenu>(Content.SurvivalMenu);
+            Add<TeamSelectionPanel>(p => p.teamSlots = Parts<TeamSlot>(p, 3));
+            Add<CampaignNewGameMenu>();
+            Add<SaveListPanel>();
+            Add<CreditsPanel>();
+            Add<TutorialManual>();
+        }
+
+        /// <summary>The level scene: the village and its managers, the level's UI and panels.</summary>
+        private static void BuildLevel()
+        {
+            AddCommon();
+            Add<LevelController>(Content.Levels);
+            Add<MainCamera>();
+            Add<CameraLimits>();
+            Add<Calendar>();
+            foreach (Type type in new[]
+            {
+                typeof(MapInteractionManager), typeof(DefaultTool), typeof(SelectionTool), typeof(BuildTool), typeof(PlantTool),
+                typeof(CraftTool), typeof(HouseTool), typeof(StoreTool), typeof(WindManager), typeof(StockManager),
+                typeof(UnlocksManager), typeof(CrittersManager), typeof(StormManager), typeof(TipsManager), typeof(EventReportManager),
+                typeof(ObjectiveManager), typeof(JournalManager), typeof(UIManager), typeof(TurnComponent), typeof(TabSelector),
+                typeof(VillagerSelector), typeof(DragAndDropManager), typeof(ToolTipLayer), typeof(UIOnMapManager), typeof(EscMenu),
+                typeof(ObjectivesWindow), typeof(EndTurnButton), typeof(GameOver), typeof(ScenarioVictoryPanel), typeof(SurvivalVictoryPanel),
+            })
+            {
+                Add(type);
+            }
+            Add<ProcGenManager>(p =>
+            {
+                p.levelMapPrefab = Content.LevelMapPrefab;
+                p.emptyMapCellPrefab = Content.MapCellPrefab;
+            });
+            Add<Village.Village>(v =>
+            {
+                v.emptyLevelMapPrefab = Content.LevelMapPrefab;
+                v.skeletonEntity = Content.SkeletonEntity;
+            });
+        }
+
+        /// <summary>What both scenes hold: the scene's own managers and dialogs.</summary>
+        private static void AddCommon()
+        {
+            Add<GameConstants>(Content.Constants);
+            Add<LocalizationManager>();
+            Add<Database>(Content.Database);
+            Add<AudioManager>();
+            Add<ScreenManager>();
+            Add<InteractionManager>();
+            Add<DialogManager>();
+        }
+
+        private static Component Add(Type type)
+        {
+            GameObject go = new GameObject(type.Name);
+            go.SetActive(false);
+            Component component = go.AddComponent(type);
+            shared.Add(component);
+            pending.Add(go);
+            return component;
+        }
+
+        /// <summary>Several parts of one kind under the owner, as a scene's list of them would hold.</summary>
+        public static T[] Parts<T>(Component owner, int count) where T : Component
+        {
+            T[] parts = new T[count];
+            for (int i = 0; i < count; i++)
+            {
+                GameObject go = new GameObject(typeof(T).Name + " " + i);
+                go.transform.SetParent(owner.transform, false);
+                parts[i] = go.AddComponent<T>();
+            }
+            return parts;
+        }
+    }
+}
