@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Jalmeria.Building;
 using Jalmeria.Recipe;
+using Jalmeria.Tips;
 using Jalmeria.Village;
 
 namespace Jalmeria.Example
@@ -15,6 +16,8 @@ namespace Jalmeria.Example
         public static BuildingList BuildingList;
         public static CraftRecipeList[] CraftRecipeLists;
         public static Scenario[] Scenarios;
+        public static DefaultTip DefaultTip;
+        public static AbstractTip[] Tips;
 
         /// <summary>The modifiers that GameConstants names: health and time for the next turn.</summary>
         public static void BuildModifiers()
@@ -46,6 +49,16 @@ namespace Jalmeria.Example
             BuildingList = Scenes.Prefab<BuildingList>("Building List", l => l.groups = new BuildingGroup[0]);
             CraftRecipeLists = new CraftRecipeList[0];
             Scenarios = new Scenario[0];
+            DefaultTip = Scenes.Prefab<DefaultTip>("Default Tip", t => t.textKey = "TipDefault");
+            Tips = new AbstractTip[0];
+        }
+
+        public static void TipsManager(TipsManager tips)
+        {
+            tips.defaultTip = DefaultTip;
+            tips.conditionalTips = Tips;
+            tips.currentDisplayTimes = new int[Tips.Length];
+            tips.lastShownTipIndex = -1;
         }
     }
 }

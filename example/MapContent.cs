@@ -76,7 +76,7 @@ namespace Jalmeria.Example
                     onMap.item = item;
                     onMap.quantity = 1;
                     Simple(go);
-                    if (item.GetComponent<Item.Tool.Tool>() != null)
+                    if (item.GetComponent<Tool>() != null)
                     {
                         ToolInstance tool = go.AddComponent<ToolInstance>();
                         tool.maxUses = tool.remainingUses = 20;
@@ -174,7 +174,7 @@ namespace Jalmeria.Example
             };
             Dictionary<string, PlantSpecies> species = plants.Select(p => p.species).Distinct()
                 .ToDictionary(s => s, s => Scenes.Prefab<PlantSpecies>(s));
-            foreach ((string name, string kind, string skill, int time, string products, string next, int days) in plants)
+            foreach ((string name, string kind, string skill, int time, string products, _, _) in plants)
             {
                 Entity<MapEntity>(name, 1, Part.Center, go =>
                 {
@@ -197,6 +197,7 @@ namespace Jalmeria.Example
             {
                 GameObject go = MapEntities[tree + " Tree"].gameObject;
                 go.AddComponent<Fallable>();
+                go.AddComponent<Map.Wind.InteractingWithWind>().blockedFloors = new[] { new BoolArrayArray(1, 2, true) };
                 EntitySpawner spawner = go.AddComponent<EntitySpawner>();
                 spawner.spawn = MapEntities[tree + " Sapling"];
                 spawner.radius = 2;

@@ -1,5 +1,6 @@
 using System.Linq;
 using Jalmeria.UI;
+using Jalmeria.UI.Dialog;
 using Jalmeria.UI.TitleScreen;
 using UnityEngine;
 
@@ -26,9 +27,21 @@ namespace Jalmeria.Example
         /// <summary>Frames until the level's village runs.</summary>
         public static void WaitForLevel()
         {
-            if (!Engine.PlayUntil(() => Village.Village.Instance != null && Village.Village.Instance.run, 3000))
+            if (!Engine.PlayUntil(() => Village.Village.Instance != null && Village.Village.Instance.run && Village.Village.Instance.Villagers.Count > 0
+                && InteractionManager.Instance.MapInteractionPermitted, 20000))
             {
                 throw new System.InvalidOperationException("The level did not start.");
+            }
+        }
+
+        /// <summary>The confirm dialog's yes button, when the dialog is open.</summary>
+        public static void Confirm()
+        {
+            ConfirmDialog dialog = DialogManager.Instance.confirmDialog;
+            if (dialog.gameObject.activeSelf)
+            {
+                dialog.OnConfirm();
+                dialog.GetComponent<FadingUI>().FadeOut();
             }
         }
 
@@ -37,6 +50,7 @@ namespace Jalmeria.Example
         {
             int turn = Village.Village.Instance.levelMap.calendar.turn;
             Scenes.Find<EndTurnButton>().TryEndTurn();
+            Confirm();
             if (!Engine.PlayUntil(() => Village.Village.Instance.levelMap.calendar.turn > turn && InteractionManager.Instance.UIInteractionPermitted, 20000))
             {
                 throw new System.InvalidOperationException("The turn did not end.");

@@ -50,7 +50,11 @@ namespace Jalmeria.Example
             Add<CampaignNewGameMenu>();
             Add<SaveListPanel>();
             Add<CreditsPanel>();
-            Add<TutorialManual>();
+            Add<TutorialManual>(m =>
+            {
+                m.sprites = new[] { Content.Blank, Content.Blank, Content.Blank };
+                m.textKeys = new[] { "TutorialPage1", "TutorialPage2", "TutorialPage3" };
+            });
         }
 
         /// <summary>The level scene: the village and its managers, the level's UI and panels.</summary>
@@ -78,6 +82,11 @@ namespace Jalmeria.Example
                 p.levelMapPrefab = Content.LevelMapPrefab;
                 p.emptyMapCellPrefab = Content.MapCellPrefab;
             });
+            Content.TipsManager(Find<TipsManager>());
+            // The HUD shows once the team has landed.
+            UIManager ui = Find<UIManager>();
+            ui.uiObjects = new[] { Find<TabSelector>().gameObject, Find<EndTurnButton>().gameObject };
+            closed.UnionWith(ui.uiObjects);
             Add<Village.Village>(v =>
             {
                 v.emptyLevelMapPrefab = Content.LevelMapPrefab;
@@ -93,19 +102,11 @@ namespace Jalmeria.Example
             Add<Database>(Content.Database);
             Add<AudioManager>();
             Add<ScreenManager>();
+            Add<MapRaycaster>();
             Add<InteractionManager>();
             Add<DialogManager>();
         }
 
-        private static Component Add(Type type)
-        {
-            GameObject go = new GameObject(type.Name);
-            go.SetActive(false);
-            Component component = go.AddComponent(type);
-            shared.Add(component);
-            pending.Add(go);
-            return component;
-        }
 
         /// <summary>Several parts of one kind under the owner, as a scene's list of them would hold.</summary>
         public static T[] Parts<T>(Component owner, int count) where T : Component

@@ -1,9 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Jalmeria.Localization;
 using Jalmeria.Save;
+using Jalmeria.UI;
+using Jalmeria.UI.Dialog;
+using Jalmeria.UI.Options;
+using Jalmeria.UI.Journal;
+using Jalmeria.UI.SaveLoad;
+using Jalmeria.UI.Tab.Content;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Jalmeria.Example
@@ -18,6 +26,8 @@ namespace Jalmeria.Example
         private static readonly List<Component> shared = new List<Component>();
         private static readonly Dictionary<Type, Component> prefabs = new Dictionary<Type, Component>();
         private static readonly List<GameObject> pending = new List<GameObject>();
+        /// <summary>Main objects that the game opens itself later, such as the HUD before the team lands.</summary>
+        private static readonly HashSet<GameObject> closed = new HashSet<GameObject>();
         private static Transform prefabRoot;
         private static readonly Dictionary<string, GameObject> ids = new Dictionary<string, GameObject>();
 
@@ -31,7 +41,7 @@ namespace Jalmeria.Example
             prefabRoot = null;
             SceneManager.SceneBuilder = Build;
             SceneManager.LoadScene(0);
-            Engine.PlayFrame();
+            Engine.PlayFrames(2);
         }
 
         private static void Build(int index)
@@ -54,8 +64,9 @@ namespace Jalmeria.Example
             }
             foreach (GameObject go in pending.ToArray())
             {
-                go.SetActive(true);
+                go.SetActive(!closed.Contains(go) && go.GetComponent<FadingUI>() == null);
             }
+            closed.Clear();
             pending.Clear();
         }
 
@@ -75,12 +86,18 @@ namespace Jalmeria.Example
         /// <summary>A main object of the scene; it wakes once the whole scene is built.</summary>
         private static T Add<T>(Action<T> set = null) where T : Component
         {
-            GameObject go = new GameObject(typeof(T).Name);
+            T component = (T)Add(typeof(T));
+            set?.Invoke(component);
+            return component;
+        }
+
+        private static Component Add(Type type)
+        {
+            GameObject go = new GameObject(type.Name);
             go.SetActive(false);
-            T component = go.AddComponent<T>();
+            Component component = AddTo(go, type);
             shared.Add(component);
             pending.Add(go);
-            set?.Invoke(component);
             return component;
         }
 
@@ -116,7 +133,7 @@ namespace Jalmeria.Example
             }
             ids[id] = go;
             go.AddComponent<PrefabIdentifier>().id = id;
-            return go.AddComponent(type);
+            return AddTo(go, type);
         }
 
         /// <summary>Every prefab by its id, as the save needs them.</summary>
@@ -170,17 +187,31 @@ namespace Jalmeria.Example
         private static object ValueFor(FieldInfo f, Component owner, bool inPrefab)
         {
             Type type = f.FieldType;
-            if (!inPrefab && typeof(Component).IsAssignableFrom(type))
+            if (typeof(Component).IsAssignableFrom(type))
             {
                 foreach (Component c in shared)
                 {
                     if (c != null && type.IsInstanceOfType(c))
                     {
-                        return c;
+                        // A prefab cannot point at the scene: the game sets such a reference itself.
+                        return inPrefab ? null : c;
                     }
                 }
             }
-            bool ui = type == typeof(GameObject) || IsUi(type);
+            bool ui = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && IsUi(type);
+            if (ui && type != typeof(GameObject))
+            {
+                // A part that points back at a whole it belongs to, or at a neighbour on its own
+                // object, points at it.
+                for (Transform t = owner.transform; t != null; t = t.parent)
+                {
+                    Component whole = t.GetComponent(type);
+                    if (whole != null && whole != owner)
+                    {
+                        return whole;
+                    }
+                }
+            }
             if (!ui || type.IsAbstract)
             {
                 return null;
@@ -205,17 +236,64 @@ namespace Jalmeria.Example
             {
                 return child;
             }
-            Component part = child.AddComponent(type);
+            // The game's panels wait, closed, until the game opens them.
+            child.SetActive(!(type.Namespace ?? "").StartsWith("Jalmeria.UI"));
+            Component part = AddTo(child, type);
+            if (!inPrefab && IsSingle(type))
+            {
+                shared.Add(part);
+            }
             Fill(part, inPrefab);
             return part;
         }
+
+        /// <summary>
+        /// Adds the component with what stands beside it on the same object: a text under its
+        /// translation, a fader under a panel that fades in and out (such a panel starts closed).
+        /// </summary>
+        private static Component AddTo(GameObject go, Type type)
+        {
+            if (type == typeof(LocalizedUIText))
+            {
+                go.AddComponent<Text>();
+            }
+            if (Array.Exists(fading, f => f.IsAssignableFrom(type)))
+            {
+                go.SetActive(false);
+                go.AddComponent<FadingUI>();
+            }
+            return go.AddComponent(type);
+        }
+
+        /// <summary>A scene holds one panel, window or manager of a kind, which every reference shares.</summary>
+        private static bool IsSingle(Type type)
+        {
+            string[] kinds = { "Window", "Panel", "Content", "Details", "Manager", "Preview", "Selector", "List", "Tooltip", "Menu", "Layer", "Dialog" };
+            return type.Assembly == typeof(Village.Village).Assembly && Array.Exists(kinds, k => type.Name.EndsWith(k));
+        }
+
+        /// <summary>The panels that open and close by fading.</summary>
+        private static readonly Type[] fading =
+        {
+            typeof(VillagerDialogPanel), typeof(SaveListPanel), typeof(OptionsPanel), typeof(ErrorDialog), typeof(InfoDialog),
+            typeof(ConfirmDialog), typeof(VillagerDeathPanel), typeof(EscMenu), typeof(GameOver), typeof(SurvivalVictoryPanel),
+            typeof(JournalWindow), typeof(TabContent),
+        };
 
         /// <summary>The UI's own types: Unity's UI, and the game's UI and localization.</summary>
         private static bool IsUi(Type type)
         {
             string ns = type.Namespace ?? "";
             return ns.StartsWith("UnityEngine.UI") || ns.StartsWith("Jalmeria.UI") || ns.StartsWith("Jalmeria.Localization")
-                || type == typeof(RectTransform) || type == typeof(Transform);
+                || Array.IndexOf(uiTypes, type) >= 0;
         }
+
+        /// <summary>The UI's types that stand outside its namespaces.</summary>
+        private static readonly Type[] uiTypes =
+        {
+            typeof(RectTransform), typeof(Transform), typeof(LoadingScreen), typeof(FadingUI), typeof(FadingUIMaxAlpha),
+            typeof(FoodRationingSlider), typeof(ItemTypeFrame), typeof(JalmeriaScrollView), typeof(ProductItemFrame),
+            typeof(StorageRequirementIcon), typeof(ToolRequirementIcon), typeof(VersionNumber), typeof(GameOver), typeof(EndTurnButton),
+        };
     }
 }

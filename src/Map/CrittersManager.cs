@@ -89,6 +89,13 @@ public class CrittersManager : MonoBehaviour
 
 	private bool IsValidTerrain(PrefabIdentifier id, PrefabIdentifier[] validTerrains)
 	{
+		foreach (PrefabIdentifier validTerrain in validTerrains)
+		{
+			if (id != null && validTerrain.id == id.id)
+			{
+				return true;
+			}
+		}
 		return false;
 	}
 }

@@ -694,6 +694,11 @@ namespace Jalmeria.ProcGen
 
         private void GenerateTerrainAndBiome(Vector2I pos, Biome forcedBiome = null)
         {
+            GenerateTerrain(pos);
+            if (forcedBiome != null)
+            {
+                ApplyBiome(pos, forcedBiome);
+            }
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool keptOnLoad;
+        private static readonly HashSet<Type> adding = new HashSet<Type>();
         private bool active = true;
 
         public GameObject()
@@ -77,16 +78,19 @@ namespace UnityEngine
         /// <summary>Adds the component (after any [RequireComponent] ones); Awake and OnEnable run at once when active.</summary>
         public Component AddComponent(Type componentType)
         {
+            adding.Add(componentType);
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
                 {
-                    if (required != null && GetComponent(required) == null)
+                    // Two components may require each other: the one being added is not added again.
+                    if (required != null && !adding.Contains(required) && GetComponent(required) == null)
                     {
                         AddComponent(required);
                     }
                 }
             }
+            adding.Remove(componentType);
             if (typeof(Transform).IsAssignableFrom(componentType))
             {
                 if (componentType == typeof(RectTransform) && !(transform is RectTransform))
