@@ -43,7 +43,7 @@ namespace Jalmeria.Example
             }
         }
 
-        /// <summary>Buildings and recipes: filled by the content of each job.</summary>
+        /// <summary>Buildings, recipes, scenarios and tips: each part of the content fills its own.</summary>
         public static void BuildVillageContent()
         {
             BuildingList = Scenes.Prefab<BuildingList>("Building List", l => l.groups = new BuildingGroup[0]);
@@ -51,7 +51,18 @@ namespace Jalmeria.Example
             Scenarios = new Scenario[0];
             DefaultTip = Scenes.Prefab<DefaultTip>("Default Tip", t => t.textKey = "TipDefault");
             Tips = new AbstractTip[0];
+            BuildBuildings();
+            BuildCraftRecipes();
+            BuildPlantRecipes();
+            BuildTips();
+            BuildScenarios();
         }
+
+        static partial void BuildBuildings();
+        static partial void BuildCraftRecipes();
+        static partial void BuildPlantRecipes();
+        static partial void BuildTips();
+        static partial void BuildScenarios();
 
         public static void TipsManager(TipsManager tips)
         {

@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Jalmeria.Example
 {
     /// <summary>What a player's clicks and keys do, through the game's own handlers, with frames played between.</summary>
-    public static class Play
+    public static partial class Play
     {
         /// <summary>A new survival game from the title menu: custom settings (the menu's defaults), the seed, the first three villagers.</summary>
         public static void NewSurvivalGame(string seed)

@@ -31,8 +31,8 @@ namespace Jalmeria.Example
                 Content.Build();
                 Content.BuildMap();
                 Content.BuildModifiers();
-                Content.BuildVillageContent();
                 Content.BuildLevels();
+                Content.BuildVillageContent();
                 Add<GlobalControl>(g =>
                 {
                     g.gameVersion = "1.0";
