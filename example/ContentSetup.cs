@@ -38,6 +38,7 @@ namespace Jalmeria.Example
                 l.customSize = 32;
                 l.raft2SpotsPrefab = Raft2SpotsPrefab;
                 l.raft3SpotsPrefab = Raft3SpotsPrefab;
+                l.crateContentList = CrateContents;
                 l.useGeneratedArrivals = true;
                 l.generatedArrivalsData.minRaftDelay = 3;
                 l.generatedArrivalsData.maxRaftDelay = 6;

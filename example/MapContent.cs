@@ -361,6 +361,8 @@ namespace Jalmeria.Example
             SimpleRenderer renderer = go.AddComponent<SimpleRenderer>();
             renderer.graphics = graphics;
             renderer.moving = moving;
+            // The details panels show it: the skins of a prefab lie under the inactive prefab root.
+            renderer.specialPreviewSprite = Blank;
             return renderer;
         }
 

@@ -51,7 +51,9 @@ namespace Jalmeria.Example
             int turn = Village.Village.Instance.levelMap.calendar.turn;
             Scenes.Find<EndTurnButton>().TryEndTurn();
             Confirm();
-            if (!Engine.PlayUntil(() => Village.Village.Instance.levelMap.calendar.turn > turn && InteractionManager.Instance.UIInteractionPermitted, 20000))
+            // The sun button, which TurnComponent turns through the night, is back at dawn.
+            if (!Engine.PlayUntil(() => Village.Village.Instance.levelMap.calendar.turn > turn && InteractionManager.Instance.UIInteractionPermitted
+                && TurnComponent.Instance.button.enabled, 20000))
             {
                 throw new System.InvalidOperationException("The turn did not end.");
             }

@@ -30,6 +30,7 @@ namespace Jalmeria.Example
             {
                 Content.Build();
                 Content.BuildMap();
+                Content.BuildHarvestables();
                 Content.BuildModifiers();
                 Content.BuildLevels();
                 Content.BuildVillageContent();
@@ -45,9 +46,13 @@ namespace Jalmeria.Example
             }
             AddCommon();
             Add<MainMenuController>();
-            Add<SurvivalMenu>(Content.SurvivalMenu);
+            Add<SurvivalMenu>(m =>
+            {
+                Content.SurvivalMenu(m);
+                Content.SurvivalMenuButtons(m);
+            });
             Add<TeamSelectionPanel>(p => p.teamSlots = Parts<TeamSlot>(p, 3));
-            Add<CampaignNewGameMenu>();
+            Add<CampaignNewGameMenu>(Content.CampaignMenu);
             Add<SaveListPanel>();
             Add<CreditsPanel>();
             Add<TutorialManual>(m =>
@@ -72,21 +77,37 @@ namespace Jalmeria.Example
                 typeof(UnlocksManager), typeof(CrittersManager), typeof(StormManager), typeof(TipsManager), typeof(EventReportManager),
                 typeof(ObjectiveManager), typeof(JournalManager), typeof(UIManager), typeof(TurnComponent), typeof(TabSelector),
                 typeof(VillagerSelector), typeof(DragAndDropManager), typeof(ToolTipLayer), typeof(UIOnMapManager), typeof(EscMenu),
-                typeof(ObjectivesWindow), typeof(EndTurnButton), typeof(GameOver), typeof(ScenarioVictoryPanel), typeof(SurvivalVictoryPanel),
+                typeof(EndTurnButton), typeof(GameOver), typeof(ScenarioVictoryPanel), typeof(SurvivalVictoryPanel),
             })
             {
                 Add(type);
             }
+            Add<UI.Tab.Content.PlantTabContent>(Content.PlantTab);
+            Add<UI.Tab.Content.BuildTabContent>(Content.BuildTab);
+            Add<UI.Tab.Content.CraftTabContent>(Content.CraftTab);
+            Content.VillagerPanel(Find<VillagerSelector>());
+            closed.Add(Add<CharacterWindow>(Content.CharacterWindow).gameObject);
+            // The escape menu's save and load buttons open the save list.
+            Add<SaveListPanel>();
+            Add<HarvestDetailsPanel>(Content.HarvestPanel);
+            // The harvest tooltip shows when the pointer rests on what can be harvested.
+            closed.Add(Add<HarvestTooltip>(Content.HarvestTooltip).gameObject);
+            Add<ObjectivesWindow>(Content.ObjectivesWindow);
             Add<ProcGenManager>(p =>
             {
                 p.levelMapPrefab = Content.LevelMapPrefab;
                 p.emptyMapCellPrefab = Content.MapCellPrefab;
             });
             Content.TipsManager(Find<TipsManager>());
+            Find<CrittersManager>().crittersData = Content.Critters;
+            Content.Night(Find<TurnComponent>(), Find<WindManager>(), Find<StormManager>());
             // The HUD shows once the team has landed.
             UIManager ui = Find<UIManager>();
             ui.uiObjects = new[] { Find<TabSelector>().gameObject, Find<EndTurnButton>().gameObject };
             closed.UnionWith(ui.uiObjects);
+            // The objectives window opens on a scenario's start, the victory panel on its win.
+            closed.Add(Find<ObjectivesWindow>().gameObject);
+            closed.Add(Find<ScenarioVictoryPanel>().gameObject);
             Add<Village.Village>(v =>
             {
                 v.emptyLevelMapPrefab = Content.LevelMapPrefab;

@@ -187,6 +187,11 @@ namespace Jalmeria.Example
         private static object ValueFor(FieldInfo f, Component owner, bool inPrefab)
         {
             Type type = f.FieldType;
+            // Unity loads a serialized array that the scene leaves unset as an empty one, never null.
+            if (type.IsArray)
+            {
+                return f.GetValue(owner) == null ? Array.CreateInstance(type.GetElementType(), 0) : null;
+            }
             if (typeof(Component).IsAssignableFrom(type))
             {
                 foreach (Component c in shared)
@@ -232,6 +237,8 @@ namespace Jalmeria.Example
             }
             GameObject child = new GameObject(f.Name);
             child.transform.SetParent(owner.transform, false);
+            // A UI part is laid out in a RectTransform.
+            child.AddComponent<RectTransform>();
             if (type == typeof(GameObject))
             {
                 return child;
@@ -239,6 +246,11 @@ namespace Jalmeria.Example
             // The game's panels wait, closed, until the game opens them.
             child.SetActive(!(type.Namespace ?? "").StartsWith("Jalmeria.UI"));
             Component part = AddTo(child, type);
+            // A skill's name text is translated where it stands.
+            if (part is Text && (owner is SkillIcon || owner is SkillDescription) && f.Name.EndsWith("NameText"))
+            {
+                child.AddComponent<LocalizedUIText>();
+            }
             if (!inPrefab && IsSingle(type))
             {
                 shared.Add(part);
@@ -269,7 +281,9 @@ namespace Jalmeria.Example
         private static bool IsSingle(Type type)
         {
             string[] kinds = { "Window", "Panel", "Content", "Details", "Manager", "Preview", "Selector", "List", "Tooltip", "Menu", "Layer", "Dialog" };
-            return type.Assembly == typeof(Village.Village).Assembly && Array.Exists(kinds, k => type.Name.EndsWith(k));
+            // An item frame has its own item tooltip.
+            return type.Assembly == typeof(Village.Village).Assembly && Array.Exists(kinds, k => type.Name.EndsWith(k))
+                && type != typeof(UI.Tooltip.ItemTooltip);
         }
 
         /// <summary>The panels that open and close by fading.</summary>

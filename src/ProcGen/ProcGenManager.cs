@@ -51,6 +51,8 @@ namespace Jalmeria.ProcGen
             if (LevelController.Instance.GameMode == GameConstants.GameMode.Survival)
             {
                 procGenParameters.PostMapGenApply(LevelController.Instance.currentLevelData);
+                levelMap.calendar.turn = levelMap.calendar.firstTurnNumber = levelMap.climate.GetSeasonStartDay(procGenParameters.startSeason);
+                levelMap.calendar.displayOffset = -levelMap.calendar.firstTurnNumber;
             }
             yield break;
         }

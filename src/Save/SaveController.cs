@@ -63,6 +63,7 @@ namespace Jalmeria.Save
             surrogateSelector.AddSurrogate(typeof(SoilLayer), streamingContext, monoBehaviourSurrogate);
             surrogateSelector.AddSurrogate(typeof(Fish), streamingContext, monoBehaviourSurrogate);
             surrogateSelector.AddSurrogate(typeof(ItemOnMap), streamingContext, monoBehaviourSurrogate);
+            surrogateSelector.AddSurrogate(typeof(System.Type).GetType(), streamingContext, new TypeSurrogate());
 
             binaryFormatter.SurrogateSelector = surrogateSelector;
             return binaryFormatter;
@@ -512,7 +513,19 @@ namespace Jalmeria.Save
         }
         public static void QuickLoad()
         {
-            Debug.Log("Quick Load not implemented yet");
+            Dictionary<string, SaveInfo> saveInfos = GetSaveInfos();
+            string newest = null;
+            foreach (string fileName in saveInfos.Keys)
+            {
+                if (newest == null || saveInfos[fileName].dateTime > saveInfos[newest].dateTime)
+                {
+                    newest = fileName;
+                }
+            }
+            if (newest != null)
+            {
+                LoadGame(newest);
+            }
         }
         private static void RemoveAllSaves(SaveType type)
         {

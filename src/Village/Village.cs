@@ -93,6 +93,7 @@ namespace Jalmeria.Village
 		public ProcGenManager procGenManager;
 		public StormManager stormManager;
 		public TipsManager tipsManager;
+		public EventReportManager eventReportManager;
 	
 		public LevelMap levelMap;
 		public LevelMap emptyLevelMapPrefab;
@@ -1075,6 +1076,7 @@ namespace Jalmeria.Village
 		private void VillagerSkillUp(Villager villager, KnownSkill knownSkill)
 		{
 			CheckForNewUnlocks();
+			eventReportManager.SkillUp(villager, knownSkill);
 			if (onVillagerSkillUp != null)
 				onVillagerSkillUp();
 		}

@@ -74,6 +74,7 @@ namespace Jalmeria.Village
                 {
                     value.transform.SetParent(transform, false);
                 }
+                Village.Instance.EquippedToolChanged(value);
             }
         }
 

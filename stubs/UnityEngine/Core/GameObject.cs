@@ -190,10 +190,27 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// An asset's object (under an inactive root kept on load, as the start program keeps its
+        /// prefabs), active up to that root: Unity searches a prefab asset as active.
+        /// </summary>
+        private bool IsAsset()
+        {
+            Transform t = transform;
+            for (; t.parent != null; t = t.parent)
+            {
+                if (!t.gameObject.active)
+                {
+                    return false;
+                }
+            }
+            return !t.gameObject.active && t.gameObject.keptOnLoad;
+        }
+
         /// <summary>Depth-first: this object's components, then each child's; inactive objects only when asked.</summary>
         private static bool Collect(GameObject go, bool includeInactive, Predicate<Component> match, List<Component> found, bool firstOnly, bool top = true)
         {
-            if (!includeInactive && !(top ? go.activeInHierarchy : go.active))
+            if (!includeInactive && !(top ? go.activeInHierarchy || go.IsAsset() : go.active))
             {
                 return false;
             }

@@ -1,0 +1,60 @@
+using System.Linq;
+using Jalmeria.Map;
+using Jalmeria.Map.Physics;
+using Jalmeria.Map.Plant;
+using Jalmeria.Recipe;
+using Jalmeria.UI;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Jalmeria.Example
+{
+    /// <summary>
+    /// The harvest's part: the fish shoals and the lizards as harvestables, the details panel
+    /// and the tooltip that show what a harvest needs and gives.
+    /// </summary>
+    public static partial class Content
+    {
+        /// <summary>Product frames of the harvest panel and tooltip: products, and one for a surprise.</summary>
+        public const int HarvestFrames = 8;
+
+        /// <summary>A shoal is fished by hand with a rod; a lizard, a critter, is hunted.</summary>
+        public static void BuildHarvestables()
+        {
+            // A shoal swims in the water's centre, where a pointer on the water finds it.
+            FishPrefab.GetComponent<MapEntity>().physicsModel.SetSpacesAt(0, 0, new[]
+            {
+                new PhysicalSpace { part = (Physics.FloorPartEnum)Physics.AnimalLayerEnum.SmallFish },
+                new PhysicalSpace { floor = (int)Physics.FloorEnum.UnderwaterFloor - (int)Physics.FloorEnum.AnimalLayer, part = Physics.FloorPartEnum.Center },
+            });
+            Harvest(FishPrefab.gameObject, "Fishing", 2, "Fish 2");
+            GameObject lizard = MapEntities["Lizard"].gameObject;
+            lizard.AddComponent<Animal>();
+            Harvest(lizard, "Hunting", 1, "Meat 1");
+        }
+
+        /// <summary>The harvest details panel: its preview in a laid-out frame, its product frames.</summary>
+        public static void HarvestPanel(HarvestDetailsPanel panel)
+        {
+            panel.gameObject.AddComponent<RectTransform>();
+            GameObject preview = new GameObject("Preview");
+            preview.transform.SetParent(panel.transform, false);
+            preview.AddComponent<RectTransform>();
+            preview.AddComponent<LayoutElement>();
+            panel.image = Scenes.Parts<Image>(preview.transform, 1)[0];
+            panel.productItemFrames = Scenes.Parts<ProductItemFrame>(panel, HarvestFrames);
+            panel.harvestButtonKey = "HarvestButton";
+            panel.recycleButtonKey = "RecycleButton";
+            panel.harvestActionSprite = panel.recycleActionSprite = Blank;
+        }
+
+        /// <summary>The tooltip that follows the pointer over what can be harvested.</summary>
+        public static void HarvestTooltip(HarvestTooltip tooltip)
+        {
+            tooltip.gameObject.AddComponent<RectTransform>();
+            tooltip.productItemFrames = Scenes.Parts<ProductItemFrame>(tooltip, HarvestFrames);
+            tooltip.harvestActionSprite = tooltip.recycleActionSprite = Blank;
+            tooltip.appearanceDelay = 0.5f;
+        }
+    }
+}

@@ -1,0 +1,104 @@
+using System.Linq;
+using Jalmeria.Item.Tool;
+using Jalmeria.Map;
+using Jalmeria.UI;
+using Jalmeria.UI.Tab.Content;
+using Jalmeria.UI.VillagerUI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Jalmeria.Example
+{
+    public static partial class Play
+    {
+        /// <summary>The first entity of that name on the map, nearest the island's centre; null when there is none.</summary>
+        public static MapEntity FindOnMap(string name)
+        {
+            LevelMap map = Village.Village.Instance.levelMap;
+            Vector2I centre = new Vector2I(map.size / 2, map.size / 2);
+            return map.GetEntities().Where(e => e != null && e.name.Replace("(Clone)", "") == name)
+                .OrderBy(e => e.positionOnMap.DistanceSquare(centre)).FirstOrDefault();
+        }
+
+        /// <summary>The pointer enters the cell, as the map's cell collider tells it.</summary>
+        public static void Hover(Vector2I position)
+        {
+            Village.Village.Instance.levelMap.GetCell(position).OnPointerEnter(new PointerEventData(null));
+        }
+
+        /// <summary>The pointer leaves the cell.</summary>
+        public static void Leave(Vector2I position)
+        {
+            Village.Village.Instance.levelMap.GetCell(position).OnPointerExit(new PointerEventData(null));
+        }
+
+        /// <summary>A click of that button on the cell, the pointer over it first; then a frame.</summary>
+        public static void ClickCell(Vector2I position, PointerEventData.InputButton button)
+        {
+            Hover(position);
+            MapCell cell = Village.Village.Instance.levelMap.GetCell(position);
+            cell.OnPointerDown(new PointerEventData(null) { button = button });
+            cell.OnPointerUp(new PointerEventData(null) { button = button });
+            Engine.PlayFrame();
+        }
+
+        /// <summary>
+        /// A right click on what can be harvested or recycled at the cell opens its details
+        /// panel; the panel, or null when the click opened none.
+        /// </summary>
+        public static HarvestDetailsPanel OpenHarvestDetails(Vector2I position)
+        {
+            ClickCell(position, PointerEventData.InputButton.Right);
+            HarvestDetailsPanel panel = UIManager.Instance.harvestTooltip.harvestDetailsPanel;
+            return panel.gameObject.activeInHierarchy ? panel : null;
+        }
+
+        /// <summary>
+        /// The details panel's harvest (or recycle) button for what lies at the cell, with the
+        /// selected villager; then frames until the products have flown to the stock.
+        /// </summary>
+        public static void HarvestFromPanel(Vector2I position)
+        {
+            HarvestDetailsPanel panel = OpenHarvestDetails(position);
+            if (panel == null)
+            {
+                throw new System.InvalidOperationException("Nothing to harvest at " + position.x + "," + position.y + ".");
+            }
+            panel.HarvestIfPossible();
+            Engine.PlayFrames(200);
+        }
+
+        /// <summary>The villager panel's selection of that villager.</summary>
+        public static Village.Villager SelectVillager(string name)
+        {
+            Village.Villager villager = Village.Village.Instance.Villagers.First(v => v.name.Replace("(Clone)", "") == name);
+            VillagerSelector.Instance.SetSelectedVillager(villager);
+            return villager;
+        }
+
+        /// <summary>
+        /// A tool of that name comes to the stock (as a crate's content would), and the tool
+        /// list's item for it is clicked: the selected villager equips it. The tool is returned.
+        /// </summary>
+        public static ToolInstance GiveTool(string name)
+        {
+            Village.Village village = Village.Village.Instance;
+            ItemOnMap tool = Object.Instantiate(Content.Items[name].mapEntity.GetComponent<ItemOnMap>());
+            village.AddItemNearPosition(tool, new Vector2I(village.levelMap.size / 2, village.levelMap.size / 2));
+            Engine.PlayFrames(200);
+            GameObject list = new GameObject("Tool List");
+            ToolListItem item = Object.Instantiate(Scenes.Prefab<ToolListItem>("Tool List Item"), list.transform, false);
+            item.SetData(tool, null, list);
+            item.OnPointerClick(new PointerEventData(null));
+            Object.Destroy(list);
+            Engine.PlayFrame();
+            return tool.GetComponent<ToolInstance>();
+        }
+
+        /// <summary>Quantity of that item in the village's stock.</summary>
+        public static int Stock(string item)
+        {
+            return Village.Village.Instance.GetItemInstances().Where(i => i.item.name == item).Sum(i => i.quantity);
+        }
+    }
+}

@@ -1,0 +1,223 @@
+using System.Collections.Generic;
+using System.Linq;
+using Jalmeria.Example;
+using Jalmeria.Map;
+using Jalmeria.Recipe;
+using Jalmeria.Save;
+using Jalmeria.UI;
+using Jalmeria.Village;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Jalmeria.Tests
+{
+    /// <summary>Job 12: the end of the turn (night, storms, the new day), and job 17's tips.</summary>
+    public class EndTurnTests
+    {
+        [Fact]
+        public void TheEndTurnKeyPlaysTheNightThenOpensTheJournalOfTheNewDay()
+        {
+            Setup.Survival("1234");
+            Calendar calendar = Village.Village.Instance.levelMap.calendar;
+            Input.SetKey(KeyCode.Space, true);
+            Engine.PlayFrame();
+            Input.SetKey(KeyCode.Space, false);
+            // Hours are left: the game asks first.
+            Assert.True(UI.Dialog.DialogManager.Instance.confirmDialog.gameObject.activeSelf);
+            Play.Confirm();
+            Engine.PlayFrames(100);
+            Assert.Equal(0, calendar.turn);
+            Assert.False(TurnComponent.Instance.button.enabled);
+
+            Assert.True(Engine.PlayUntil(() => TurnComponent.Instance.button.enabled, 1000));
+            Assert.Equal(1, calendar.turn);
+            Assert.True(UIManager.Instance.journalWindow.gameObject.activeSelf);
+            Assert.Contains("Turn 1", Texts());
+            Assert.Contains("Build a dwelling so that your villagers sleep under a roof.", Texts());
+            Assert.True(InteractionManager.Instance.UIInteractionPermitted);
+        }
+
+        [Theory]
+        [InlineData(2, 0, new[] { true, true, false })]
+        [InlineData(5, 2, new[] { true, true, true })]
+        public void FoodIsSharedOneUnitAtATimeUntilEachStomachIsFull(int food, int left, bool[] full)
+        {
+            // Bram cooks: one unit fills each stomach.
+            Setup.Survival("1234");
+            Give("Berries", food);
+            Play.EndTurn();
+            List<Villager> villagers = Village.Village.Instance.Villagers;
+            Assert.Equal(left, Village.Village.Instance.GetAvailableFoodQuantity());
+            for (int i = 0; i < villagers.Count; i++)
+            {
+                Assert.Equal(full[i], villagers[i].modifiers.Contains(Content.Modifiers["fullStomachModifier"]));
+                Assert.Equal(!full[i], villagers[i].modifiers.Contains(Content.Modifiers["starvingModifier"]));
+            }
+        }
+
+        [Theory]
+        [InlineData(Villager.Trait.Lucky, "outdoorSleepingModifier", 9, 10)]
+        [InlineData(Villager.Trait.WellClothed, "wellClothedOutdoorSleepingModifier", 10, 10)]
+        [InlineData(Villager.Trait.ColdSensitive, "coldSensitiveOutdoorSleepingModifier", 8, 10)]
+        [InlineData(Villager.Trait.Fearful, "fearfulOutdoorSleepingModifier", 9, 9)]
+        [InlineData(Villager.Trait.Insomniac, "insomniacModifier", 9, 9)]
+        public void SleepingOutdoorsCostsWhatTheTraitSays(Villager.Trait trait, string modifier, int health, int time)
+        {
+            Setup.Survival("1234");
+            Give("Berries", 10);
+            Villager ada = Village.Village.Instance.Villagers[0];
+            ada.traits = new[] { trait };
+            Play.EndTurn();
+            Assert.Contains(Content.Modifiers[modifier], ada.modifiers);
+            Assert.Equal(health, ada.currentHealth);
+            // Health of 8 and more gives an hour more.
+            Assert.Contains(Content.Modifiers["highHealthModifier"], ada.modifiers);
+            Assert.Equal(time, ada.actionTime);
+        }
+
+        [Theory]
+        [InlineData(5, true)]
+        [InlineData(3, false)]
+        public void StarvingVillagersDieAndTheGameIsLostUnlessARaftIsComing(int raftDistance, bool lost)
+        {
+            Setup.Survival("1234");
+            Village.Village village = Village.Village.Instance;
+            LevelController.Instance.nextRaftDistance = raftDistance;
+            Play.EndTurn();
+            Play.EndTurn();
+            // Health 3: low health costs two hours.
+            Assert.All(village.Villagers, v => Assert.Contains(Content.Modifiers["lowHealthModifier"], v.modifiers));
+            Assert.Equal(new[] { 7, 7, 7 }, village.Villagers.Select(v => v.actionTime));
+            Play.EndTurn();
+
+            Assert.Equal(new[] { "Ada", "Bram", "Cleo" }, village.DeadVillagers.Select(v => v.name.Replace("(Clone)", "")));
+            Assert.Equal(3, UIManager.Instance.journalWindow.villagerReportList.GetComponentsInChildren<UI.Journal.VillagerReportPanel>()
+                .Count(p => p.deadIcon.activeSelf));
+            Assert.Equal(lost, village.gameOverPanel.gameObject.activeSelf);
+            if (lost)
+            {
+                Assert.Equal("All your villagers died on day 3.", village.gameOverPanel.messageText.text);
+            }
+            else
+            {
+                Engine.PlayFrames(2);
+                Assert.NotEmpty(village.Villagers);
+            }
+        }
+
+        [Fact]
+        public void TheSeasonTurnsWithTheCalendar()
+        {
+            Setup.Survival("1234");
+            Give("Berries", 30);
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.Equal(Climate.Season.SPRING, Village.Village.Instance.levelMap.calendar.Season);
+                Play.EndTurn();
+            }
+            Assert.Equal(Climate.Season.SUMMER, Village.Village.Instance.levelMap.calendar.Season);
+            // The journal tells of the day that ended.
+            Assert.Contains("Year 1, day 4", Texts());
+            Assert.Equal(360 - 4 * 22.5f, TurnComponent.Instance.seasonWheelRotationTransform.localEulerAngles.z, 2);
+        }
+
+        [Theory]
+        [InlineData(12, new[] { 1, 2 })]
+        [InlineData(3, new int[0])]
+        public void ARaftBringsNewcomersWhenItsCountdownEndsAndTheVillageHasRoom(int maxVillagers, int[] newcomers)
+        {
+            Setup.Survival("1234");
+            Village.Village village = Village.Village.Instance;
+            GameConstants.Instance.maxAliveVillagersCount = maxVillagers;
+            Give("Berries", 30);
+            int rafts = Rafts();
+            LevelController.Instance.nextRaftDistance = 1;
+            Play.EndTurn();
+            Engine.PlayFrames(2);
+
+            int count = village.Villagers.Count - 3;
+            Assert.Equal(newcomers.Length > 0, newcomers.Contains(count));
+            Assert.Equal(count, UIManager.Instance.journalWindow.newcomersPanel.GetComponentsInChildren<UI.Journal.NewcomerReportImage>().Length);
+            Assert.Equal(rafts + (count > 0 ? 1 : 0), Rafts());
+            // The countdown starts again either way.
+            Assert.InRange(LevelController.Instance.nextRaftDistance, 3, 5);
+        }
+
+        [Fact]
+        public void AStormFellsTreesAndShowsInTheJournal()
+        {
+            Setup.Survival("1234");
+            Give("Berries", 10);
+            int trees = Trees();
+            GlobalControl.Instance.forceStorm = Content.Storm;
+            Play.EndTurn();
+            GlobalControl.Instance.forceStorm = null;
+            Assert.True(Trees() < trees);
+            Assert.Contains("Wind storm", Texts());
+            Assert.Contains("Strength: 2", Texts());
+            Assert.Contains("Destroyed buildings: 0", Texts());
+        }
+
+        [Fact]
+        public void EachTipShowsOnlyWhileItsConditionHolds()
+        {
+            Setup.Survival("1234");
+            Village.Village village = Village.Village.Instance;
+            Assert.True(Content.NoHouseTip.ConditionsMet());
+            Assert.True(Content.RaftNotRecycledTip.ConditionsMet());
+            Assert.True(Content.NoSeedPlantedTip.ConditionsMet());
+            Assert.True(Content.NoSoilAddedTip.ConditionsMet());
+
+            Assert.True(Content.NoAxeTip.ConditionsMet());
+            Give("Stone Pickaxe", 1);
+            Assert.True(Content.NoAxeTip.ConditionsMet());
+            Give("Stone Axe", 1);
+            Assert.False(Content.NoAxeTip.ConditionsMet());
+
+            Assert.False(Content.LifeLowTip.ConditionsMet());
+            Play.EndTurn();
+            Play.EndTurn();
+            Assert.True(Content.LifeLowTip.ConditionsMet());
+            Assert.Equal("Ada is in poor health: feed them well and give them a roof.", Content.LifeLowTip.GetText());
+
+            // Fed until the storm planned in the fall: winter's tip on the fall's first day, the
+            // storm's tip the day before each storm.
+            Give("Berries", 200);
+            int[] storms = LevelController.Instance.PlannedStormsTurn;
+            Calendar calendar = village.levelMap.calendar;
+            while (calendar.turn < 22)
+            {
+                Assert.Equal(calendar.turn == 9, Content.WinterComingTip.ConditionsMet());
+                Assert.Equal(storms.Contains(calendar.turn + 1) && calendar.Season >= Climate.Season.FALL, Content.StormComingTip.ConditionsMet());
+                Play.EndTurn();
+                storms = LevelController.Instance.PlannedStormsTurn;
+            }
+        }
+
+        /// <summary>The journal's texts, as shown.</summary>
+        private static string[] Texts()
+        {
+            return UIManager.Instance.journalWindow.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
+        }
+
+        /// <summary>Items of the village, as a harvest or a crate would give them, then frames while they fly.</summary>
+        private static void Give(string item, int quantity)
+        {
+            ItemOnMap product = RecipeUtility.InstantiateProduct(new CraftProduct { item = Content.Items[item], quantity = quantity });
+            LevelMap map = Village.Village.Instance.levelMap;
+            Village.Village.Instance.AddItemNearPosition(product, new Vector2I(map.size / 2, map.size / 2));
+            Engine.PlayFrames(100);
+        }
+
+        private static int Trees()
+        {
+            return Village.Village.Instance.levelMap.GetEntities().Count(e => e != null && e.name.EndsWith(" Tree"));
+        }
+
+        private static int Rafts()
+        {
+            return Village.Village.Instance.levelMap.ListMapEntitiesWithComponent<RecyclableRaft>().Length;
+        }
+    }
+}
