@@ -9,6 +9,7 @@ using Jalmeria.Map.Graphics;
 using Jalmeria.Map.Physics;
 using Jalmeria.Map.Renderer;
 using Jalmeria.Recipe;
+using Jalmeria.UI;
 using Jalmeria.UI.Build;
 using Jalmeria.UI.Tab;
 using Jalmeria.UI.Tab.Content;
@@ -140,7 +141,14 @@ namespace Jalmeria.Example
             }).ToArray();
             tab.defaultGroupButton = tab.buildingGroupButtons[0];
             // The rows of a part's bars and material choice flash their background when short.
-            tab.requiredElementBarsPrefab = Scenes.Prefab<BuildingRequiredElementBars>("Required Element Bars", b => b.gameObject.AddComponent<Image>());
+            tab.requiredElementBarsPrefab = Scenes.Prefab<BuildingRequiredElementBars>("Required Element Bars", b =>
+            {
+                b.gameObject.AddComponent<Image>();
+                b.structureBar = Stars("Structure", b.transform, 5);
+                b.thermalBar = Stars("Warmth", b.transform, 5);
+            });
+            tab.mainStructureBar = Stars("Structure", tab.transform, 10);
+            tab.mainThermalBar = Stars("Warmth", tab.transform, 10);
             tab.requiredElementMaterialPrefab = Scenes.Prefab<BuildingMaterialSelector>("Building Material Selector", m => m.gameObject.AddComponent<Image>());
 
             BuildTool tool = Scenes.Find<BuildTool>();
@@ -156,6 +164,62 @@ namespace Jalmeria.Example
             BuildTabItem.titleKey = "BuildTabTitle";
             BuildTabItem.content = tab;
             BuildTabItem.mapInteractionTool = tool;
+        }
+
+        /// <summary>
+        /// The building details panel: the first panel with the building's image, its structure
+        /// and warmth stars, the repair button whose tooltip repairs and the recycle tooltip; the
+        /// site panel with its three buttons, each filling a bar under a growing mask while the
+        /// villager works.
+        /// </summary>
+        public static void BuildingDetails(UI.BuildingDetails details)
+        {
+            BuildingDetailsFirstPanel first = UiPart("First Panel", details.transform).AddComponent<BuildingDetailsFirstPanel>();
+            details.firstPanel = first;
+            first.buildingImage = UiPart("Building Image", first.transform).AddComponent<Image>();
+            first.buildingImage.gameObject.AddComponent<OptimalSizeImage>();
+            first.structureIndicator = Stars("Structure", first.transform, 10);
+            first.thermicIndicator = Stars("Warmth", first.transform, 10);
+            first.repairButton = UiPart("Repair Button", first.transform).AddComponent<Button>();
+            first.repairTooltip = UiPart("Repair Tooltip", first.transform).AddComponent<UI.Tab.Content.Selection.RepairTooltip>();
+            first.repairButton.gameObject.AddComponent<ToolTipDisplayer>().toolTipContent = first.repairTooltip.gameObject;
+            first.repairTooltip.requiredMaterialPrefab = Scenes.Prefab<UI.Material.RequiredMaterialFrame>("Repair Material Frame", f => f.gameObject.AddComponent<Image>());
+            first.recycleTooltip = UiPart("Recycle Tooltip", first.transform).AddComponent<UI.Tab.Content.Selection.RecycleTooltip>();
+            first.repairTooltip.notEnoughMaterialBackgroundColor = Color.red;
+
+            BuildingSiteDetails site = UiPart("Building Site Details", details.transform).AddComponent<BuildingSiteDetails>();
+            site.gameObject.SetActive(false);
+            details.buildingSiteDetails = site;
+            site.spend1HButton = SpendButton("Spend One Hour", site.transform);
+            site.spend5HButton = SpendButton("Spend Five Hours", site.transform);
+            site.spendMaxTimeButton = SpendButton("Spend Most", site.transform);
+            site.elementAppearanceDuration = 0.1f;
+        }
+
+        private static Button SpendButton(string name, Transform parent)
+        {
+            GameObject button = UiPart(name, parent);
+            GameObject fill = UiPart(name + " Fill", button.transform);
+            fill.AddComponent<Mask>();
+            fill.AddComponent<ProgressBarAnim>();
+            UiPart("Fill", fill.transform).AddComponent<Image>();
+            return button.AddComponent<Button>();
+        }
+
+        /// <summary>A star bar of that many stars, each worth two.</summary>
+        private static BuildingStarBar Stars(string name, Transform parent, int stars)
+        {
+            BuildingStarBar bar = UiPart(name, parent).AddComponent<BuildingStarBar>();
+            Scenes.Parts<Image>(bar, stars);
+            return bar;
+        }
+
+        private static GameObject UiPart(string name, Transform parent)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.AddComponent<RectTransform>();
+            return go;
         }
 
         private static GameObject Constraint(string name, params Type[] kinds)

@@ -9,12 +9,12 @@ using UnityEngine;
 namespace Jalmeria.Example
 {
     /// <summary>
-    /// The campaign: four scenarios on small generated islands, each unlocking a villager of its
+    /// The campaign: five scenarios on small generated islands, each unlocking a villager of its
     /// own, with objectives of the kinds the game tracks.
     /// </summary>
     public static partial class Content
     {
-        /// <summary>A fixed team of three; end one day to win. Playable in the demo.</summary>
+        /// <summary>A fixed team of three; end one day to win; the objectives window stays open. Playable in the demo.</summary>
         public static Scenario FirstLanding;
         /// <summary>Requires First Landing; the chosen team survives until the deadline. Playable in the demo.</summary>
         public static Scenario HardTimes;
@@ -22,10 +22,13 @@ namespace Jalmeria.Example
         public static Scenario Settlers;
         /// <summary>A fixed team with a frail villager, and a loss if anyone dies. Not in the demo.</summary>
         public static Scenario Castaways;
+        /// <summary>The chosen team places a dwelling, then finishes it to win. Playable in the demo.</summary>
+        public static Scenario Builders;
         /// <summary>The villagers the scenarios unlock, locked until their scenario is cleared; Gus is frail.</summary>
-        public static Villager Gus, Hana, Ivo, Jon;
+        public static Villager Gus, Hana, Ivo, Jon, Kai;
         /// <summary>The scenarios' objectives.</summary>
-        public static Objective EndDay, NobodyDies, StoreFood, StoreSeeds, StoreFiber, SkilledFarmers, ThreeTrees, HealthLost;
+        public static Objective EndDay, NobodyDies, StoreFood, StoreSeeds, StoreFiber, SkilledFarmers, ThreeTrees, HealthLost,
+            PlaceDwelling, FinishDwelling, FinishThatch;
 
         static partial void BuildScenarios()
         {
@@ -33,14 +36,19 @@ namespace Jalmeria.Example
             Hana = NewVillager("Hana", 9, Villager.Trait.Builder);
             Ivo = NewVillager("Ivo", 10, Villager.Trait.Cook);
             Jon = NewVillager("Jon", 10, Villager.Trait.Lucky);
+            Kai = NewVillager("Kai", 10, Villager.Trait.Builder);
             foreach (Villager farmer in new[] { Hana, Ivo })
             {
                 farmer.knownSkills.First(k => k.skill == Skills["Farming"]).progress = 0.96f;
             }
-            Villagers.AddRange(new[] { Gus, Hana, Ivo, Jon });
+            Villagers.AddRange(new[] { Gus, Hana, Ivo, Jon, Kai });
 
             EndDay = Goal<EndTurnObjective>("End the First Day", "ObjectiveEndDay", o => o.requiredToWin = true);
-            FirstLanding = NewScenario("First Landing", "landing", 5, Gus, true, new[] { EndDay }, s => s.fixedTeam = Villagers.Take(3).ToArray());
+            FirstLanding = NewScenario("First Landing", "landing", 5, Gus, true, new[] { EndDay }, s =>
+            {
+                s.fixedTeam = Villagers.Take(3).ToArray();
+                s.allowCloseObjectives = false;
+            });
 
             NobodyDies = Goal<DeadVillagerObjective>("Nobody Dies", "ObjectiveNobodyDies", o =>
             {
@@ -78,7 +86,22 @@ namespace Jalmeria.Example
 
             Castaways = NewScenario("Castaways", "castaways", 5, Jon, false, new[] { NobodyDies }, s => s.fixedTeam = new[] { Gus, Villagers[1], Villagers[2] });
 
-            Scenarios = new[] { FirstLanding, HardTimes, Settlers, Castaways };
+            PlaceDwelling = Goal<BuildingPlacedObjective>("Place a Dwelling", "ObjectivePlaceDwelling", o => o.buildingPrefab = Buildings["Dwelling"]);
+            FinishDwelling = Goal<BuildingFinishedObjective>("Finish a Dwelling", "ObjectiveFinishDwelling", o =>
+            {
+                o.buildingPrefab = Buildings["Dwelling"];
+                o.goalValue = 1;
+                o.requiredToWin = true;
+                o.requirements = new[] { PlaceDwelling };
+            });
+            FinishThatch = Goal<BuildingOfConstProcFinishedObjective>("Finish Timber and Thatch", "ObjectiveFinishThatch", o =>
+            {
+                o.constProc = Processes["Timber and Thatch"];
+                o.requirements = new[] { PlaceDwelling };
+            });
+            Builders = NewScenario("Builders", "builders", 5, Kai, true, new[] { PlaceDwelling, FinishDwelling, FinishThatch }, null);
+
+            Scenarios = new[] { FirstLanding, HardTimes, Settlers, Castaways, Builders };
         }
 
         private static T Goal<T>(string name, string textKey, Action<T> set) where T : Objective

@@ -145,6 +145,10 @@ namespace Jalmeria.Example
                 b.structureBar = StarBar(b.transform);
             });
             tab.requiredElementMaterialPrefab = Scenes.Prefab<RequiredMaterialSelector>("Required Material Selector", s => s.gameObject.AddComponent<Image>());
+            // A locked recipe shows the skill and the workshop that unlock it, in a section of their own.
+            tab.unlockRequirementsSection = UiObject("Unlock Requirements", tab.transform);
+            tab.unlockRequirementsContainer = UiObject("Requirements", tab.unlockRequirementsSection.transform).transform;
+            tab.buildingRequirementPrefab = Scenes.Prefab<BuildingIcon>("Building Requirement Icon", i => i.gameObject.AddComponent<ToolTipDisplayer>());
 
             TabSelector selector = Scenes.Find<TabSelector>();
             GameObject item = new GameObject("Craft Tab");

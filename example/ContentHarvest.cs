@@ -28,7 +28,9 @@ namespace Jalmeria.Example
                 new PhysicalSpace { floor = (int)Physics.FloorEnum.UnderwaterFloor - (int)Physics.FloorEnum.AnimalLayer, part = Physics.FloorPartEnum.Center },
             });
             Harvest(FishPrefab.gameObject, "Fishing", 2, "Fish 2");
+            // A lizard stands on its cell's centre.
             GameObject lizard = MapEntities["Lizard"].gameObject;
+            lizard.GetComponent<MapEntity>().physicsModel.SetSpacesAt(0, 0, new[] { new PhysicalSpace { part = Physics.FloorPartEnum.Center } });
             lizard.AddComponent<Animal>();
             Harvest(lizard, "Hunting", 1, "Meat 1");
         }

@@ -21,7 +21,11 @@ namespace Jalmeria.Example
     {
         /// <summary>Plant recipes by the name of the item they consume.</summary>
         public static Dictionary<string, PlantRecipe> PlantRecipes;
+
+        /// <summary>The plant tab's groups of recipes: crops, trees and soil.</summary>
         public static PlantRecipeList Crops, Trees, Soils;
+
+        /// <summary>The marks the plant tool lays on the hovered cell, where the ghost may or may not be placed.</summary>
         public static MapEntity ValidCellMarker, InvalidCellMarker;
 
         /// <summary>The level scene's tab item that opens the plant tab; set when the level is built.</summary>

@@ -1,4 +1,3 @@
-using System.Linq;
 using Jalmeria.Storm;
 using Jalmeria.Tips;
 using Jalmeria.UI;
@@ -34,8 +33,7 @@ namespace Jalmeria.Example
             NoHouseTip = Tip<NoHouseTip>("No House Tip", 3, 3);
             RaftNotRecycledTip = Tip<RaftNotRecycledTip>("Raft Not Recycled Tip", 2, 2);
             NoAxeTip = Tip<NoToolTip>("No Axe Tip", 2, 2, t => t.toolCategory = ToolCategories["Axe"]);
-            BuildingNotBuiltTip = Tip<BuildingNotBuiltTip>("Warehouse Not Built Tip", 1, 2,
-                t => t.buildingPrefab = BuildingList.groups.SelectMany(g => g.buildings).FirstOrDefault(b => b.name == "Warehouse"));
+            BuildingNotBuiltTip = Tip<BuildingNotBuiltTip>("Warehouse Not Built Tip", 1, 2, t => t.buildingPrefab = Buildings["Warehouse"]);
             NoSoilAddedTip = Tip<NoSoilAddedTip>("No Soil Added Tip", 1, 2);
             NoSeedPlantedTip = Tip<NoSeedPlantedTip>("No Seed Planted Tip", 1, 2);
             Tips = new AbstractTip[]

@@ -1,6 +1,5 @@
 using System.Linq;
 using Jalmeria.Item;
-using Jalmeria.Map;
 using Jalmeria.Recipe;
 using Jalmeria.UI;
 using Jalmeria.UI.Craft;
@@ -25,6 +24,20 @@ namespace Jalmeria.Example
             }
             Engine.PlayFrames(2);
             return Scenes.Find<CraftTabContent>();
+        }
+
+        /// <summary>The craft tab's group button of the recipe list clicked.</summary>
+        public static void ClickCraftGroup(CraftRecipeList list)
+        {
+            Scenes.Find<CraftTabContent>().craftGroupButtons.First(b => b.craftRecipeList == list).Click();
+            Engine.PlayFrame();
+        }
+
+        /// <summary>The recipe button of that product clicked in the craft tab's list (a click on the selected one deselects it).</summary>
+        public static void ClickCraftRecipe(string product)
+        {
+            Scenes.Find<CraftTabContent>().recipeListContainer.GetComponentsInChildren<CraftRecipeButton>().First(b => b.Recipe == Content.CraftRecipes[product]).Click();
+            Engine.PlayFrame();
         }
 
         /// <summary>The craft tab opened on the recipe of that product, as a link to it does: its group, then the recipe, kept selected.</summary>
@@ -53,17 +66,6 @@ namespace Jalmeria.Example
             Engine.PlayFrames(10);
             Engine.PlayUntil(() => InteractionManager.Instance.UIInteractionPermitted, 2000);
             Engine.PlayFrames(150);
-        }
-
-        /// <summary>Items of that kind brought to the village (as a crate or a harvest would), in one stack; then frames until they lie in the stock.</summary>
-        public static ItemOnMap GiveItems(string item, int quantity)
-        {
-            Village.Village village = Village.Village.Instance;
-            ItemOnMap onMap = Object.Instantiate(Content.Items[item].mapEntity).GetComponent<ItemOnMap>();
-            onMap.Quantity = quantity;
-            village.AddItemNearPosition(onMap, new Vector2I(village.levelMap.size / 2, village.levelMap.size / 2));
-            Engine.PlayFrames(150);
-            return onMap;
         }
 
         /// <summary>The selected villager's tool slot clicked: the list of the other tools opens.</summary>

@@ -77,8 +77,8 @@ namespace Jalmeria.Example
         }
 
         /// <summary>
-        /// A tool of that name comes to the stock (as a crate's content would), and the tool
-        /// list's item for it is clicked: the selected villager equips it. The tool is returned.
+        /// A tool of that name comes to the stock (as a crate's content would), then the tool
+        /// list's entry for it is clicked: the selected villager equips it. The tool is returned.
         /// </summary>
         public static ToolInstance GiveTool(string name)
         {
@@ -86,13 +86,50 @@ namespace Jalmeria.Example
             ItemOnMap tool = Object.Instantiate(Content.Items[name].mapEntity.GetComponent<ItemOnMap>());
             village.AddItemNearPosition(tool, new Vector2I(village.levelMap.size / 2, village.levelMap.size / 2));
             Engine.PlayFrames(200);
-            GameObject list = new GameObject("Tool List");
-            ToolListItem item = Object.Instantiate(Scenes.Prefab<ToolListItem>("Tool List Item"), list.transform, false);
-            item.SetData(tool, null, list);
-            item.OnPointerClick(new PointerEventData(null));
-            Object.Destroy(list);
-            Engine.PlayFrame();
+            EquipFromToolList(tool);
             return tool.GetComponent<ToolInstance>();
+        }
+
+        /// <summary>
+        /// A finished building of that name: its materials brought, its site placed where it
+        /// fits nearest the centre, and every villager's time spent on it (turns ended between)
+        /// until it stands. Null when no site could be placed.
+        /// </summary>
+        public static Building.Building StandingBuilding(string name, System.Func<Vector2I, bool> where = null)
+        {
+            Bring("Oak Log", 20);
+            Bring("Reed Fiber", 20);
+            Bring("Granite Stone", 20);
+            Vector2I? position = FindSite(name, where);
+            Building.Building site = position == null ? null : PlaceSite(name, position.Value);
+            for (int turn = 0; site != null && site.IsBeingBuilt() && turn < 5; turn++)
+            {
+                foreach (Village.Villager villager in Village.Village.Instance.Villagers.ToArray())
+                {
+                    if (site.IsBeingBuilt() && villager.actionTime > 0)
+                    {
+                        WorkOnSite(site, villager.name.Replace("(Clone)", ""));
+                    }
+                }
+                if (site.IsBeingBuilt())
+                {
+                    Bring("Berries", 10);
+                    EndTurn();
+                }
+            }
+            return site;
+        }
+
+        /// <summary>
+        /// The building's details shown, then its production button (the farming panel's), with
+        /// the selected villager; frames until the products have flown and the panel is free.
+        /// </summary>
+        public static void Produce(Building.Building building)
+        {
+            ShowBuildingDetails(building).farmingBuildingDetails.Farm(true);
+            Engine.PlayFrames(10);
+            Engine.PlayUntil(() => InteractionManager.Instance.UIInteractionPermitted, 5000);
+            Engine.PlayFrames(200);
         }
 
         /// <summary>Quantity of that item in the village's stock.</summary>

@@ -54,12 +54,15 @@ namespace Jalmeria.Example
             Add<TeamSelectionPanel>(p => p.teamSlots = Parts<TeamSlot>(p, 3));
             Add<CampaignNewGameMenu>(Content.CampaignMenu);
             Add<SaveListPanel>();
-            Add<CreditsPanel>();
-            Add<TutorialManual>(m =>
+            // The credits and the manual open from their title buttons.
+            closed.Add(Add<CreditsPanel>().gameObject);
+            closed.Add(Add<TutorialManual>(m =>
             {
                 m.sprites = new[] { Content.Blank, Content.Blank, Content.Blank };
                 m.textKeys = new[] { "TutorialPage1", "TutorialPage2", "TutorialPage3" };
-            });
+            }).gameObject);
+            Add<UI.TitleScreen.UsefulKeysPanel>(Content.UsefulKeys);
+            Add<URLOpener>();
         }
 
         /// <summary>The level scene: the village and its managers, the level's UI and panels.</summary>
@@ -84,6 +87,8 @@ namespace Jalmeria.Example
             }
             Add<UI.Tab.Content.PlantTabContent>(Content.PlantTab);
             Add<UI.Tab.Content.BuildTabContent>(Content.BuildTab);
+            // The building details' site panel subscribes to its buttons' bars on waking.
+            woken.Add(Add<BuildingDetails>(Content.BuildingDetails).gameObject);
             Add<UI.Tab.Content.CraftTabContent>(Content.CraftTab);
             Content.VillagerPanel(Find<VillagerSelector>());
             closed.Add(Add<CharacterWindow>(Content.CharacterWindow).gameObject);
@@ -103,11 +108,17 @@ namespace Jalmeria.Example
             Content.Night(Find<TurnComponent>(), Find<WindManager>(), Find<StormManager>());
             // The HUD shows once the team has landed.
             UIManager ui = Find<UIManager>();
+            Content.UiCanvas(ui);
             ui.uiObjects = new[] { Find<TabSelector>().gameObject, Find<EndTurnButton>().gameObject };
             closed.UnionWith(ui.uiObjects);
             // The objectives window opens on a scenario's start, the victory panel on its win.
             closed.Add(Find<ObjectivesWindow>().gameObject);
             closed.Add(Find<ScenarioVictoryPanel>().gameObject);
+            // The escape menu opens from its wheel button; the villager panels open when the game shows them.
+            Content.EscMenu(Find<EscMenu>());
+            Add<EscMenuButton>(b => Content.EscMenuButton(b, Find<EscMenu>()));
+            Add<VillagerDialogPanel>();
+            Add<VillagerDeathPanel>(Content.DeathPanel);
             Add<Village.Village>(v =>
             {
                 v.emptyLevelMapPrefab = Content.LevelMapPrefab;

@@ -28,6 +28,8 @@ namespace Jalmeria.Example
         private static readonly List<GameObject> pending = new List<GameObject>();
         /// <summary>Main objects that the game opens itself later, such as the HUD before the team lands.</summary>
         private static readonly HashSet<GameObject> closed = new HashSet<GameObject>();
+        /// <summary>Closed panels that the scene's data holds open at load: they wake there (Awake), then close.</summary>
+        private static readonly HashSet<GameObject> woken = new HashSet<GameObject>();
         private static Transform prefabRoot;
         private static readonly Dictionary<string, GameObject> ids = new Dictionary<string, GameObject>();
 
@@ -66,6 +68,12 @@ namespace Jalmeria.Example
             {
                 go.SetActive(!closed.Contains(go) && go.GetComponent<FadingUI>() == null);
             }
+            foreach (GameObject go in woken)
+            {
+                go.SetActive(true);
+                go.SetActive(false);
+            }
+            woken.Clear();
             closed.Clear();
             pending.Clear();
         }

@@ -27,17 +27,27 @@ namespace Jalmeria.Tests
             Play.HarvestFromPanel(Play.FindOnMap(entity).positionOnMap);
         }
 
+        /// <summary>The cancel key pressed for a frame.</summary>
+        private static void Cancel()
+        {
+            Input.SetKey(KeyCode.Escape, true);
+            Engine.PlayFrame();
+            Input.SetKey(KeyCode.Escape, false);
+            Engine.PlayFrame();
+        }
+
         private static ScenarioListItem[] Items()
         {
             return Scenes.Find<CampaignNewGameMenu>().scenarioList.GetComponentsInChildren<ScenarioListItem>();
         }
 
-        /// <summary>The end-turn button on the deadline's eve: the night stops short and the game over panel opens.</summary>
-        private static void EndLastTurn()
+        /// <summary>The end-turn button on the deadline's eve: no new day comes, the panel that ends the scenario opens.</summary>
+        private static void EndLastTurn(GameObject panel)
         {
             Scenes.Find<EndTurnButton>().TryEndTurn();
             Play.Confirm();
-            Assert.True(Engine.PlayUntil(() => Scenes.Find<GameOver>().gameObject.activeSelf, 20000));
+            Assert.True(Engine.PlayUntil(() => panel.activeSelf, 20000));
+            Assert.Equal(2, Village.Village.Instance.levelMap.calendar.DisplayTurn);
         }
 
         [Fact]
@@ -60,6 +70,9 @@ namespace Jalmeria.Tests
             Assert.Equal(new[] { "ObjectiveEndDay" }, Lines(Window.completedObjectivesList));
             Assert.True(SaveController.LoadCampaignSaveData().GetScenarioData("First Landing").cleared);
             Assert.False(SaveController.LoadCampaignSaveData().GetScenarioData("Settlers").cleared);
+            // This scenario keeps its objectives in sight.
+            Cancel();
+            Assert.True(Window.gameObject.activeSelf);
         }
 
         [Fact]
@@ -88,9 +101,10 @@ namespace Jalmeria.Tests
             Assert.True(Play.NewScenario(1));
             Assert.Equal(new[] { "Ada", "Bram", "Cleo" }, Village.Village.Instance.Villagers.Select(v => v.name).ToArray());
             Play.EndTurn();
-            Assert.False(Scenes.Find<ScenarioVictoryPanel>().gameObject.activeSelf);
             Play.EndTurn();
-            Assert.True(Engine.PlayUntil(() => Scenes.Find<ScenarioVictoryPanel>().gameObject.activeSelf, 2000));
+            Assert.False(Scenes.Find<ScenarioVictoryPanel>().gameObject.activeSelf);
+            EndLastTurn(Scenes.Find<ScenarioVictoryPanel>().gameObject);
+            Assert.False(Scenes.Find<GameOver>().gameObject.activeSelf);
             Assert.True(SaveController.LoadCampaignSaveData().GetScenarioData("Hard Times").cleared);
         }
 
@@ -114,6 +128,8 @@ namespace Jalmeria.Tests
             Assert.Equal("1", Window.newObjectivesNumber.numberText.text);
             Window.OpenWindow();
             Assert.False(Window.newObjectivesNumber.gameObject.activeSelf);
+            Cancel();
+            Assert.False(Window.gameObject.activeSelf);
         }
 
         [Fact]
@@ -142,6 +158,36 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
+        public void BuildingObjectivesCompleteWhenTheSiteIsPlacedAndWhenTheBuildingStands()
+        {
+            Setup.Title();
+            Assert.True(Play.NewScenario(4));
+            Assert.Equal(new[] { "ObjectivePlaceDwelling" }, Lines(Window.activeObjectivesList));
+            Play.Bring("Oak Log", 20);
+            Play.Bring("Reed Fiber", 20);
+
+            Building.Building site = Play.PlaceSite("Dwelling", Play.FindSite("Dwelling").Value);
+            Assert.Equal(new[] { "ObjectivePlaceDwelling" }, Lines(Window.completedObjectivesList));
+            Assert.Equal(new[] { "ObjectiveFinishDwelling", "ObjectiveFinishThatch" }, Lines(Window.activeObjectivesList));
+            for (int turn = 0; site.IsBeingBuilt() && turn < 3; turn++)
+            {
+                foreach (string villager in new[] { "Ada", "Bram", "Cleo" })
+                {
+                    Play.WorkOnSite(site, villager);
+                }
+                if (site.IsBeingBuilt())
+                {
+                    Assert.Empty(Lines(Window.activeObjectivesList).Except(new[] { "ObjectiveFinishDwelling", "ObjectiveFinishThatch" }));
+                    Play.Bring("Berries", 10);
+                    Play.EndTurn();
+                }
+            }
+
+            Assert.Equal(new[] { "ObjectivePlaceDwelling", "ObjectiveFinishDwelling", "ObjectiveFinishThatch" }, Lines(Window.completedObjectivesList));
+            Assert.True(Scenes.Find<ScenarioVictoryPanel>().gameObject.activeSelf);
+        }
+
+        [Fact]
         public void ADeathLosesAScenarioWhoseObjectiveForbidsIt()
         {
             Setup.Title();
@@ -162,7 +208,8 @@ namespace Jalmeria.Tests
             Assert.True(Play.NewScenario(2));
             Play.EndTurn();
             Play.EndTurn();
-            EndLastTurn();
+            Assert.False(Scenes.Find<GameOver>().gameObject.activeSelf);
+            EndLastTurn(Scenes.Find<GameOver>().gameObject);
 
             Assert.Equal("You ran out of time.", Scenes.Find<GameOver>().messageText.text);
             Assert.False(Scenes.Find<ScenarioVictoryPanel>().gameObject.activeSelf);

@@ -76,6 +76,24 @@ namespace Jalmeria.Tests
             Assert.Equal(time, ada.actionTime);
         }
 
+        [Fact]
+        public void UnderARoofTheOutdoorCostIsSparedButNotTheNoise()
+        {
+            Setup.Survival("1234");
+            Give("Berries", 10);
+            List<Villager> villagers = Village.Village.Instance.Villagers;
+            // Ada and Bram in the dwelling's two slots, as the housing tab puts them.
+            Building.Dwelling dwelling = Build("Dwelling").GetComponent<Building.Dwelling>();
+            dwelling.villagers[0] = villagers[0];
+            dwelling.villagers[1] = villagers[1];
+            villagers[0].traits = new[] { Villager.Trait.Noisy, Villager.Trait.Social };
+            Play.EndTurn();
+
+            Assert.Equal(new[] { false, false, true }, villagers.Select(v => v.modifiers.Contains(Content.Modifiers["outdoorSleepingModifier"])));
+            Assert.Equal(new[] { false, true, false }, villagers.Select(v => v.modifiers.Contains(Content.Modifiers["sleepingWithNoisyVillagerModifier"])));
+            Assert.Contains(Content.Modifiers["socialModifer"], villagers[0].modifiers);
+        }
+
         [Theory]
         [InlineData(5, true)]
         [InlineData(3, false)]
@@ -160,14 +178,51 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
+        public void ATornadoDamagesWhatItsWindBeatsAndBlowsAwayWhatFallsToNothing()
+        {
+            Setup.Survival("1234");
+            Village.Village village = Village.Village.Instance;
+            Give("Berries", 10);
+            Building.Building dwelling = Build("Dwelling");
+            Building.Building warehouse = Build("Warehouse");
+            GlobalControl.Instance.forceStorm = Content.Tornado;
+            // Wind 5 against 3 for timber and thatch, 5 for timber and stone.
+            Play.EndTurn();
+            Assert.Equal(new[] { 2, 5 }, new[] { dwelling.CurrentStructure, warehouse.CurrentStructure });
+            Assert.Contains("Destroyed buildings: 0", Texts());
+
+            Play.EndTurn();
+            GlobalControl.Instance.forceStorm = null;
+            Assert.Contains("Destroyed buildings: 1", Texts());
+            Assert.Empty(village.Dwellings);
+            Assert.Empty(Play.Buildings("Dwelling"));
+            Assert.Equal(5, warehouse.CurrentStructure);
+        }
+
+        [Fact]
         public void EachTipShowsOnlyWhileItsConditionHolds()
         {
             Setup.Survival("1234");
             Village.Village village = Village.Village.Instance;
-            Assert.True(Content.NoHouseTip.ConditionsMet());
             Assert.True(Content.RaftNotRecycledTip.ConditionsMet());
+
+            Assert.True(Content.NoHouseTip.ConditionsMet());
+            Assert.True(Content.BuildingNotBuiltTip.ConditionsMet());
+            Build("Dwelling");
+            Assert.False(Content.NoHouseTip.ConditionsMet());
+            Assert.True(Content.BuildingNotBuiltTip.ConditionsMet());
+            Build("Warehouse");
+            Assert.False(Content.BuildingNotBuiltTip.ConditionsMet());
+
             Assert.True(Content.NoSeedPlantedTip.ConditionsMet());
             Assert.True(Content.NoSoilAddedTip.ConditionsMet());
+            Give("Wheat Seeds", 2);
+            Give("Soil", 4);
+            PlantOnFreeCell("Wheat Seeds", true);
+            Assert.False(Content.NoSeedPlantedTip.ConditionsMet());
+            Assert.True(Content.NoSoilAddedTip.ConditionsMet());
+            PlantOnFreeCell("Soil", false);
+            Assert.False(Content.NoSoilAddedTip.ConditionsMet());
 
             Assert.True(Content.NoAxeTip.ConditionsMet());
             Give("Stone Pickaxe", 1);
@@ -181,18 +236,42 @@ namespace Jalmeria.Tests
             Assert.True(Content.LifeLowTip.ConditionsMet());
             Assert.Equal("Ada is in poor health: feed them well and give them a roof.", Content.LifeLowTip.GetText());
 
-            // Fed until the storm planned in the fall: winter's tip on the fall's first day, the
-            // storm's tip the day before each storm.
-            Give("Berries", 200);
-            int[] storms = LevelController.Instance.PlannedStormsTurn;
+            // Fed into the winter: winter's tip on the fall's first day; the storm's tip the day
+            // before the fall's storm, and before one more planned once that one has passed.
+            Give("Berries", 100);
             Calendar calendar = village.levelMap.calendar;
-            while (calendar.turn < 22)
+            int first = LevelController.Instance.PlannedStormsTurn[0];
+            while (calendar.turn < first + 3)
             {
+                if (calendar.turn == first + 1)
+                {
+                    LevelController.Instance.PlannedStormsTurn = new[] { first, first + 3 }.Concat(LevelController.Instance.PlannedStormsTurn.Skip(1)).ToArray();
+                }
                 Assert.Equal(calendar.turn == 9, Content.WinterComingTip.ConditionsMet());
-                Assert.Equal(storms.Contains(calendar.turn + 1) && calendar.Season >= Climate.Season.FALL, Content.StormComingTip.ConditionsMet());
+                Assert.Equal(calendar.turn == first - 1 || calendar.turn == first + 2, Content.StormComingTip.ConditionsMet());
                 Play.EndTurn();
-                storms = LevelController.Instance.PlannedStormsTurn;
             }
+        }
+
+        [Fact]
+        public void TheJournalShowsTheMostUrgentTipNeverTwiceInARowAndEachOnlyItsTimes()
+        {
+            Setup.Survival("1234");
+            Give("Berries", 60);
+            Tips.TipsManager manager = Scenes.Find<Tips.TipsManager>();
+            List<Tips.AbstractTip> shown = new List<Tips.AbstractTip>();
+            for (int i = 0; i < 8; i++)
+            {
+                Play.EndTurn();
+                shown.Add(manager.conditionalTips[manager.lastShownTipIndex]);
+                Assert.Equal(shown[i].GetText(), UIManager.Instance.journalWindow.tipText.text);
+            }
+            Assert.Equal(new Tips.AbstractTip[] { Content.NoHouseTip, Content.NoHouseTip, Content.NoHouseTip }, new[] { shown[0], shown[2], shown[4] });
+            // Then the two of the next priority, twice each, taking turns.
+            Tips.AbstractTip[] next = { shown[1], shown[3], shown[5], shown[6] };
+            Assert.All(new Tips.AbstractTip[] { Content.RaftNotRecycledTip, Content.NoAxeTip }, t => Assert.Equal(2, next.Count(n => n == t)));
+            Assert.NotEqual(shown[5], shown[6]);
+            Assert.Equal(1, shown[7].priority);
         }
 
         /// <summary>The journal's texts, as shown.</summary>
@@ -208,6 +287,27 @@ namespace Jalmeria.Tests
             LevelMap map = Village.Village.Instance.levelMap;
             Village.Village.Instance.AddItemNearPosition(product, new Vector2I(map.size / 2, map.size / 2));
             Engine.PlayFrames(100);
+        }
+
+        /// <summary>A finished building on the nearest free site, as god mode builds it at once.</summary>
+        private static Building.Building Build(string name)
+        {
+            GlobalControl.Instance.godMode = true;
+            Building.Building building = Play.PlaceSite(name, Play.FindSite(name).Value);
+            GlobalControl.Instance.godMode = false;
+            return building;
+        }
+
+        /// <summary>The item planted from the plant tab on the first free cell that is (or is not) fertile.</summary>
+        private static void PlantOnFreeCell(string item, bool fertile)
+        {
+            LevelMap map = Village.Village.Instance.levelMap;
+            Vector2I cell = Enumerable.Range(1, map.size - 2).SelectMany(i => Enumerable.Range(1, map.size - 2).Select(j => new Vector2I(i, j)))
+                .First(p => Map.Plant.PlantUtil.IsFertilizable(p, map) == fertile && MapUtility.GetWaterHeight(p, map) == 0
+                    && MapUtility.GetTopSoilLayer(map, p) != null && MapUtility.GetEntityOccupyingCenter(map, p) == null);
+            Play.OpenPlantTab();
+            Play.SelectPlantRecipe(item);
+            Play.PlantAt(cell);
         }
 
         private static int Trees()

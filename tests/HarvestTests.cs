@@ -21,7 +21,7 @@ namespace Jalmeria.Tests
             var v = UI.VillagerUI.VillagerSelector.Instance.SelectedVillager;
             int t = v.actionTime;
             var panel = Play.OpenHarvestDetails(e.positionOnMap);
-            output.WriteLine(name + " at " + e.positionOnMap.x + "," + e.positionOnMap.y + " panel " + (panel != null) + " msg " + panel?.messageText.text);
+            output.WriteLine(name + " at " + e.positionOnMap.x + "," + e.positionOnMap.y + " panel " + (panel != null) + " msg " + panel?.messageText.text + " key " + panel?.nameText.Key + " frames " + string.Join(",", panel?.productItemFrames.Where(f => f.gameObject.activeSelf).Select(f => f.quantityText.text) ?? new string[0]));
             if (panel != null) { panel.HarvestIfPossible(); Engine.PlayFrames(200); }
             output.WriteLine("  time " + t + " -> " + v.actionTime + " entity alive " + (e != null) + " tool " + v.EquippedTool?.GetComponent<Item.Tool.ToolInstance>()?.remainingUses);
             output.WriteLine(Report.Village());
@@ -49,6 +49,13 @@ namespace Jalmeria.Tests
                 output.WriteLine("animals " + Village.Village.Instance.animalsHarvested);
                 Try("Fertile Soil");
                 Try("Reeds");
+                var r = Play.FindOnMap("Reeds");
+                Play.Hover(r.positionOnMap);
+                Engine.PlayFrames(50);
+                output.WriteLine("tooltip active " + UIManager.Instance.harvestTooltip.gameObject.activeSelf);
+                Play.ClickCell(r.positionOnMap, UnityEngine.EventSystems.PointerEventData.InputButton.Left);
+                Engine.PlayFrames(200);
+                output.WriteLine("reeds gone " + (r == null) + " " + Report.Village());
             }
             finally { Console.SetError(old); output.WriteLine(err.ToString()); }
         }

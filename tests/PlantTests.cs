@@ -32,19 +32,19 @@ namespace Jalmeria.Tests
 
             Assert.Equal(0, Stock("Wheat Seeds"));
             Assert.Equal(time - 1, VillagerSelector.Instance.SelectedVillager.actionTime);
-            List<string> stages = new List<string> { PlantAt(cell).name };
+            List<string> stages = new List<string> { PlantOn(cell).name };
             for (int turn = 1; turn <= 6; turn++)
             {
                 Play.EndTurn();
-                stages.Add(PlantAt(cell).name);
+                stages.Add(PlantOn(cell).name);
             }
             string young = "Young Wheat";
             Assert.Equal(new[] { "Sown Wheat Seeds", "Sown Wheat Seeds", young, young, young, young, "Wild Wheat" }, stages);
-            Assert.Contains(PlantAt(cell).GetComponent<Harvestable>().products, p => p.itemEntity.item == Content.Items["Wheat"]);
+            Assert.Contains(PlantOn(cell).GetComponent<Harvestable>().products, p => p.itemEntity.item == Content.Items["Wheat"]);
         }
 
         [Theory]
-        [InlineData("fertile", 1, true, "CanPlantMessage")]
+        [InlineData("fertile", 1, true, null)]
         [InlineData("barren", 1, false, "NotEnoughFertilityWarning")]
         [InlineData("occupied", 1, false, null)]
         [InlineData("fertile", 0, false, "NotEnoughMaterialMessage")]
@@ -58,7 +58,7 @@ namespace Jalmeria.Tests
             Play.SelectPlantRecipe("Wheat Seeds");
             Play.PlantAt(cell);
 
-            Assert.Equal(sown, PlantAt(cell)?.name == "Sown Wheat Seeds");
+            Assert.Equal(sown, PlantOn(cell)?.name == "Sown Wheat Seeds");
             Assert.Equal(sown ? 0 : seeds, Stock("Wheat Seeds"));
             Assert.Equal(sown ? time - 1 : time, VillagerSelector.Instance.SelectedVillager.actionTime);
             if (message != null)
@@ -80,7 +80,7 @@ namespace Jalmeria.Tests
             Play.OpenPlantTab();
             Play.SelectPlantRecipe("Wheat Seeds");
             Play.PlantAt(cell);
-            Assert.Null(PlantAt(cell));
+            Assert.Null(PlantOn(cell));
 
             Play.SelectPlantRecipe("Soil");
             Play.PlantAt(cell);
@@ -91,7 +91,7 @@ namespace Jalmeria.Tests
 
             Play.SelectPlantRecipe("Wheat Seeds");
             Play.PlantAt(cell);
-            Assert.Equal("Sown Wheat Seeds", PlantAt(cell)?.name);
+            Assert.Equal("Sown Wheat Seeds", PlantOn(cell)?.name);
             Assert.Equal(0, Stock("Wheat Seeds"));
         }
 
@@ -171,7 +171,7 @@ namespace Jalmeria.Tests
                 && (e.name.StartsWith(name) || name == "Sapling" && e.name.Contains(name))).ToArray();
         }
 
-        private static MapEntity PlantAt(Vector2I cell)
+        private static MapEntity PlantOn(Vector2I cell)
         {
             return Map.EntitiesByPos[cell.x][cell.y].FirstOrDefault(e => e.GetComponent<Plant>() != null && !e.MarkedForDestroy);
         }

@@ -125,7 +125,8 @@ namespace Jalmeria.UI.Options
             uiScaleSlider.maxValue = Mathf.Max(MIN_UI_SCALE_X10, ScreenManager.GetMaxUIScaleX10(width, height));
             uiScaleSlider.value = PlayerPrefs.GetInt("UIScale", 10);
             SetUIScale(uiScaleSlider.value);
-            UpdateScreenTexts();
+            resolutionText.text = width + " x " + height;
+            fullscreenCheckmark.SetActive(fullscreen);
         }
 
         private void UpdateScreenTexts()

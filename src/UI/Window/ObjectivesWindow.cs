@@ -26,6 +26,8 @@ namespace Jalmeria.UI.Window
         private void OnEnable()
         {
             LocalizationManager.Instance.onLanguageChanged += UpdateContent;
+            // A scenario can keep its objectives in sight: then the window does not close on its keys.
+            allowClose = !LevelController.Instance.IsCurrentLevelCampaign() || LevelController.Instance.CurrentScenario.allowCloseObjectives;
             newObjectives = 0;
             newObjectivesNumber.SetNumber(0);
             UpdateContent();

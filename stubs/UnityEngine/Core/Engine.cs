@@ -71,7 +71,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in gameObjects.ToArray())
             {
-                if (!go.destroyed && go.transform.parent == null)
+                if (!go.destroyed && go.transform.treeParent == null)
                 {
                     DestroyNow(go);
                 }

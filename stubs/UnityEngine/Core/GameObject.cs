@@ -48,7 +48,7 @@ namespace UnityEngine
         {
             get
             {
-                for (Transform t = transform; t != null; t = t.parent)
+                for (Transform t = transform; t != null; t = t.treeParent)
                 {
                     if (!t.gameObject.active)
                     {
@@ -197,7 +197,7 @@ namespace UnityEngine
         private bool IsAsset()
         {
             Transform t = transform;
-            for (; t.parent != null; t = t.parent)
+            for (; t.treeParent != null; t = t.treeParent)
             {
                 if (!t.gameObject.active)
                 {

@@ -37,7 +37,7 @@ namespace UnityEngine.SceneManagement
             pending = null;
             foreach (GameObject go in Engine.gameObjects.ToArray())
             {
-                if (!go.destroyed && go.transform.parent == null && !go.keptOnLoad)
+                if (!go.destroyed && go.transform.treeParent == null && !go.keptOnLoad)
                 {
                     Engine.DestroyNow(go);
                 }

@@ -16,11 +16,18 @@ namespace UnityEngine
 
         public Vector3 localScale { get; set; } = Vector3.one;
 
+        /// <summary>
+        /// None for an asset's root (right under the inactive root kept on load that holds the
+        /// start program's prefabs), as a prefab asset has no parent in Unity.
+        /// </summary>
         public Transform parent
         {
-            get => parentTransform;
+            get => parentTransform != null && parentTransform.parentTransform == null && !parentTransform.gameObject.active && parentTransform.gameObject.keptOnLoad ? null : parentTransform;
             set => SetParent(value, true);
         }
+
+        /// <summary>The parent in the tree, the assets' holder included.</summary>
+        internal Transform treeParent => parentTransform;
 
         public Transform root => parentTransform == null ? this : parentTransform.root;
 

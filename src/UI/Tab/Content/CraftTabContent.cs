@@ -265,7 +265,7 @@ public class CraftTabContent : TabContent
 			unlockRequirementsSection.SetActive(true);
 			nameAndDescriptionSection.SetActive(false);
 			Utility.RemoveAllChildren(unlockRequirementsContainer);
-			if(recipe.workshopRequirement != null){
+			if(recipe.workshopRequirement.workshopPrefab != null){
 				Building.Building workshop = recipe.workshopRequirement.workshopPrefab.GetComponent<Building.Building>();
 				bool workshopUnlocked = Village.Instance.unlocksManager.IsUnlocked(workshop);
 				BuildingIcon workshopIcon = Instantiate(buildingRequirementPrefab, unlockRequirementsContainer, false);

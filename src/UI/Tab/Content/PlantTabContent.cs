@@ -366,7 +366,7 @@ namespace Jalmeria.UI.Tab.Content
                 SetSelectedGroupButton(this.selectedGroupButton);
                 RuntimeManager.PlayOneShot(selectedRecipe.plantSound);
                 // God mode places the plant without consuming items.
-                plantTool.PlacePlantOnMap(GlobalControl.Instance.godMode ? null : Utility.GetConsumeItemInfoFromRequiredMaterialSelectors(requiredElementMaterialList, 1));
+                plantTool.PlacePlantOnMap(GlobalControl.Instance.godMode ? null : Utility.GetConsumeItemInfoFromRequiredMaterialSelectors(requiredElementMaterialList, selectedRecipe.requiredQuantity));
                 return true;
             }
             return false;
