@@ -188,7 +188,6 @@ namespace Jalmeria.Example
             first.repairTooltip.notEnoughMaterialBackgroundColor = Color.red;
 
             BuildingSiteDetails site = UiPart("Building Site Details", details.transform).AddComponent<BuildingSiteDetails>();
-            site.gameObject.SetActive(false);
             details.buildingSiteDetails = site;
             site.spend1HButton = SpendButton("Spend One Hour", site.transform);
             site.spend5HButton = SpendButton("Spend Five Hours", site.transform);

@@ -21,7 +21,9 @@ namespace Jalmeria.Example
     /// <summary>
     /// The craft's part: rope from reed fibre, and stone tools from a wooden handle and a stone
     /// head, whose uses come from the solidity of the materials chosen. The pickaxe needs a
-    /// beginner crafter, the hammer a workshop. The craft tab lists them in two groups.
+    /// beginner crafter, the hammer a workshop. The craft tab lists them in two groups. The
+    /// villagers' part: the selected villager's tool slot with the tool list, and the character
+    /// window with the villager's skills.
     /// </summary>
     public static partial class Content
     {

@@ -4,6 +4,7 @@ using Jalmeria.Map.Physics;
 using Jalmeria.Map.Plant;
 using Jalmeria.Recipe;
 using Jalmeria.UI;
+using Jalmeria.UI.Tab.Content;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -28,6 +29,11 @@ namespace Jalmeria.Example
                 new PhysicalSpace { floor = (int)Physics.FloorEnum.UnderwaterFloor - (int)Physics.FloorEnum.AnimalLayer, part = Physics.FloorPartEnum.Center },
             });
             Harvest(FishPrefab.gameObject, "Fishing", 2, "Fish 2");
+            // A quarry digging down to a vein gets the rock the ore lies in.
+            foreach (string ore in new[] { "Cassiterite", "Malachite", "Magnetite" })
+            {
+                Harvest(MapEntities[ore + " Vein"].gameObject, "Mining", 3, "Granite Stone 1");
+            }
             // A lizard stands on its cell's centre.
             GameObject lizard = MapEntities["Lizard"].gameObject;
             lizard.GetComponent<MapEntity>().physicsModel.SetSpacesAt(0, 0, new[] { new PhysicalSpace { part = Physics.FloorPartEnum.Center } });
@@ -48,6 +54,31 @@ namespace Jalmeria.Example
             panel.harvestButtonKey = "HarvestButton";
             panel.recycleButtonKey = "RecycleButton";
             panel.harvestActionSprite = panel.recycleActionSprite = Blank;
+        }
+
+        /// <summary>
+        /// The building details' panel for a producing building (farming, fishing, mine, quarry):
+        /// its button fills a bar under a growing mask while the villager works there.
+        /// </summary>
+        public static void FarmingBuildingPanel(BuildingDetails details)
+        {
+            GameObject go = new GameObject("Farming Building Details");
+            go.transform.SetParent(details.transform, false);
+            go.AddComponent<RectTransform>();
+            go.SetActive(false);
+            FarmingBuildingDetails panel = go.AddComponent<FarmingBuildingDetails>();
+            GameObject button = new GameObject("Produce Button");
+            button.transform.SetParent(go.transform, false);
+            button.AddComponent<RectTransform>();
+            button.AddComponent<Button>();
+            GameObject fill = new GameObject("Produce Button Fill");
+            fill.transform.SetParent(button.transform, false);
+            fill.AddComponent<RectTransform>();
+            fill.AddComponent<Mask>();
+            panel.okButtonAnim = fill.AddComponent<ProgressBarAnim>();
+            Scenes.Parts<Image>(fill.transform, 1)[0].gameObject.AddComponent<RectTransform>();
+            panel.animationIterationDuration = 0.5f;
+            details.farmingBuildingDetails = panel;
         }
 
         /// <summary>The tooltip that follows the pointer over what can be harvested.</summary>

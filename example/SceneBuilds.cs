@@ -89,7 +89,13 @@ namespace Jalmeria.Example
             Add<UI.Tab.Content.BuildTabContent>(Content.BuildTab);
             // The building details' site panel subscribes to its buttons' bars on waking.
             woken.Add(Add<BuildingDetails>(Content.BuildingDetails).gameObject);
+            Content.FarmingBuildingPanel(Find<BuildingDetails>());
             Add<UI.Tab.Content.CraftTabContent>(Content.CraftTab);
+            Add<UI.Tab.Content.HouseTabContent>(Content.HouseTab);
+            // The HUD's previews of housing and food; the storage window opens on its key.
+            Add<HousingPreview>();
+            Add<FoodStockPreview>();
+            closed.Add(Add<StorageWindow>(Content.StorageWindow).gameObject);
             Content.VillagerPanel(Find<VillagerSelector>());
             closed.Add(Add<CharacterWindow>(Content.CharacterWindow).gameObject);
             // The escape menu's save and load buttons open the save list.

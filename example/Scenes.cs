@@ -212,6 +212,8 @@ namespace Jalmeria.Example
                 }
             }
             bool ui = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && IsUi(type);
+            // A transform field is a container of the owner's own (never the owner itself, which
+            // the owner would empty when it refills the container).
             if (ui && type != typeof(GameObject))
             {
                 // A part that points back at a whole it belongs to, or at a neighbour on its own

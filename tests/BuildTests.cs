@@ -19,7 +19,7 @@ namespace Jalmeria.Tests
             var v = Village.Village.Instance;
             var d = Scenes.Find<Jalmeria.UI.BuildingDetails>();
             var sd = d.buildingSiteDetails;
-            output.WriteLine("details site " + sd.name + " parent " + sd.transform.parent?.name + " 5h " + sd.spend5HButton.name + " active " + sd.spend5HButton.gameObject.activeSelf + " subs1 " + (sd.spend1HButton.GetComponentInChildren<Jalmeria.UI.ProgressBarAnim>(true).animationEndedListeners != null) + " subsmax " + (sd.spendMaxTimeButton.GetComponentInChildren<Jalmeria.UI.ProgressBarAnim>(true).animationEndedListeners != null) + " pba " + (sd.spend5HButton.GetComponentInChildren<Jalmeria.UI.ProgressBarAnim>(true) != null));
+            output.WriteLine("awoken " + typeof(Component).GetField("awoken", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(sd) + " details root " + (d.transform.parent == null) + " first " + (d.firstPanel.name) + " site " + sd.name + " parent " + sd.transform.parent?.name + " 5h " + sd.spend5HButton.name + " active " + sd.spend5HButton.gameObject.activeSelf + " subs1 " + (sd.spend1HButton.GetComponentInChildren<Jalmeria.UI.ProgressBarAnim>(true).animationEndedListeners != null) + " subsmax " + (sd.spendMaxTimeButton.GetComponentInChildren<Jalmeria.UI.ProgressBarAnim>(true).animationEndedListeners != null) + " pba " + (sd.spend5HButton.GetComponentInChildren<Jalmeria.UI.ProgressBarAnim>(true) != null));
             Play.Bring("Oak Log", 10);
             Play.Bring("Reed Fiber", 10);
             output.WriteLine("stock: " + string.Join(", ", v.GetItemInstances().GroupBy(i => i.item.name).Select(g => g.Key + " " + g.Sum(i => i.quantity))));

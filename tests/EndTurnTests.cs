@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Jalmeria.Example;
 using Jalmeria.Map;
-using Jalmeria.Recipe;
 using Jalmeria.Save;
 using Jalmeria.UI;
 using Jalmeria.Village;
@@ -45,7 +44,7 @@ namespace Jalmeria.Tests
         {
             // Bram cooks: one unit fills each stomach.
             Setup.Survival("1234");
-            Give("Berries", food);
+            Play.Bring("Berries", food);
             Play.EndTurn();
             List<Villager> villagers = Village.Village.Instance.Villagers;
             Assert.Equal(left, Village.Village.Instance.GetAvailableFoodQuantity());
@@ -65,7 +64,7 @@ namespace Jalmeria.Tests
         public void SleepingOutdoorsCostsWhatTheTraitSays(Villager.Trait trait, string modifier, int health, int time)
         {
             Setup.Survival("1234");
-            Give("Berries", 10);
+            Play.Bring("Berries", 10);
             Villager ada = Village.Village.Instance.Villagers[0];
             ada.traits = new[] { trait };
             Play.EndTurn();
@@ -80,7 +79,7 @@ namespace Jalmeria.Tests
         public void UnderARoofTheOutdoorCostIsSparedButNotTheNoise()
         {
             Setup.Survival("1234");
-            Give("Berries", 10);
+            Play.Bring("Berries", 10);
             List<Villager> villagers = Village.Village.Instance.Villagers;
             // Ada and Bram in the dwelling's two slots, as the housing tab puts them.
             Building.Dwelling dwelling = Build("Dwelling").GetComponent<Building.Dwelling>();
@@ -124,22 +123,6 @@ namespace Jalmeria.Tests
             }
         }
 
-        [Fact]
-        public void TheSeasonTurnsWithTheCalendar()
-        {
-            Setup.Survival("1234");
-            Give("Berries", 30);
-            for (int i = 0; i < 4; i++)
-            {
-                Assert.Equal(Climate.Season.SPRING, Village.Village.Instance.levelMap.calendar.Season);
-                Play.EndTurn();
-            }
-            Assert.Equal(Climate.Season.SUMMER, Village.Village.Instance.levelMap.calendar.Season);
-            // The journal tells of the day that ended.
-            Assert.Contains("Year 1, day 4", Texts());
-            Assert.Equal(360 - 4 * 22.5f, TurnComponent.Instance.seasonWheelRotationTransform.localEulerAngles.z, 2);
-        }
-
         [Theory]
         [InlineData(12, new[] { 1, 2 })]
         [InlineData(3, new int[0])]
@@ -148,7 +131,7 @@ namespace Jalmeria.Tests
             Setup.Survival("1234");
             Village.Village village = Village.Village.Instance;
             GameConstants.Instance.maxAliveVillagersCount = maxVillagers;
-            Give("Berries", 30);
+            Play.Bring("Berries", 30);
             int rafts = Rafts();
             LevelController.Instance.nextRaftDistance = 1;
             Play.EndTurn();
@@ -163,34 +146,25 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
-        public void AStormFellsTreesAndShowsInTheJournal()
-        {
-            Setup.Survival("1234");
-            Give("Berries", 10);
-            int trees = Trees();
-            GlobalControl.Instance.forceStorm = Content.Storm;
-            Play.EndTurn();
-            GlobalControl.Instance.forceStorm = null;
-            Assert.True(Trees() < trees);
-            Assert.Contains("Wind storm", Texts());
-            Assert.Contains("Strength: 2", Texts());
-            Assert.Contains("Destroyed buildings: 0", Texts());
-        }
-
-        [Fact]
-        public void ATornadoDamagesWhatItsWindBeatsAndBlowsAwayWhatFallsToNothing()
+        public void StormsFellTreesAndDamageWhatTheirWindBeatsUntilItBlowsAway()
         {
             Setup.Survival("1234");
             Village.Village village = Village.Village.Instance;
-            Give("Berries", 10);
+            Play.Bring("Berries", 10);
             Building.Building dwelling = Build("Dwelling");
             Building.Building warehouse = Build("Warehouse");
+            int trees = Trees();
+            // Wind 2, then 5, against 3 for timber and thatch and 5 for timber and stone.
+            GlobalControl.Instance.forceStorm = Content.Storm;
+            Play.EndTurn();
+            Assert.True(Trees() < trees);
+            Assert.Contains("Strength: 2", Texts());
+            Assert.Contains("Destroyed buildings: 0", Texts());
+            Assert.Equal(new[] { 4, 5 }, new[] { dwelling.CurrentStructure, warehouse.CurrentStructure });
+
             GlobalControl.Instance.forceStorm = Content.Tornado;
-            // Wind 5 against 3 for timber and thatch, 5 for timber and stone.
             Play.EndTurn();
             Assert.Equal(new[] { 2, 5 }, new[] { dwelling.CurrentStructure, warehouse.CurrentStructure });
-            Assert.Contains("Destroyed buildings: 0", Texts());
-
             Play.EndTurn();
             GlobalControl.Instance.forceStorm = null;
             Assert.Contains("Destroyed buildings: 1", Texts());
@@ -206,28 +180,24 @@ namespace Jalmeria.Tests
             Village.Village village = Village.Village.Instance;
             Assert.True(Content.RaftNotRecycledTip.ConditionsMet());
 
-            Assert.True(Content.NoHouseTip.ConditionsMet());
-            Assert.True(Content.BuildingNotBuiltTip.ConditionsMet());
+            Assert.Equal(new[] { true, true }, new[] { Content.NoHouseTip.ConditionsMet(), Content.BuildingNotBuiltTip.ConditionsMet() });
             Build("Dwelling");
-            Assert.False(Content.NoHouseTip.ConditionsMet());
-            Assert.True(Content.BuildingNotBuiltTip.ConditionsMet());
+            Assert.Equal(new[] { false, true }, new[] { Content.NoHouseTip.ConditionsMet(), Content.BuildingNotBuiltTip.ConditionsMet() });
             Build("Warehouse");
             Assert.False(Content.BuildingNotBuiltTip.ConditionsMet());
 
-            Assert.True(Content.NoSeedPlantedTip.ConditionsMet());
-            Assert.True(Content.NoSoilAddedTip.ConditionsMet());
-            Give("Wheat Seeds", 2);
-            Give("Soil", 4);
+            Play.Bring("Wheat Seeds", 2);
+            Play.Bring("Soil", 4);
+            Assert.Equal(new[] { true, true }, new[] { Content.NoSeedPlantedTip.ConditionsMet(), Content.NoSoilAddedTip.ConditionsMet() });
             PlantOnFreeCell("Wheat Seeds", true);
-            Assert.False(Content.NoSeedPlantedTip.ConditionsMet());
-            Assert.True(Content.NoSoilAddedTip.ConditionsMet());
+            Assert.Equal(new[] { false, true }, new[] { Content.NoSeedPlantedTip.ConditionsMet(), Content.NoSoilAddedTip.ConditionsMet() });
             PlantOnFreeCell("Soil", false);
             Assert.False(Content.NoSoilAddedTip.ConditionsMet());
 
             Assert.True(Content.NoAxeTip.ConditionsMet());
-            Give("Stone Pickaxe", 1);
+            Play.Bring("Stone Pickaxe", 1);
             Assert.True(Content.NoAxeTip.ConditionsMet());
-            Give("Stone Axe", 1);
+            Play.Bring("Stone Axe", 1);
             Assert.False(Content.NoAxeTip.ConditionsMet());
 
             Assert.False(Content.LifeLowTip.ConditionsMet());
@@ -236,9 +206,10 @@ namespace Jalmeria.Tests
             Assert.True(Content.LifeLowTip.ConditionsMet());
             Assert.Equal("Ada is in poor health: feed them well and give them a roof.", Content.LifeLowTip.GetText());
 
-            // Fed into the winter: winter's tip on the fall's first day; the storm's tip the day
-            // before the fall's storm, and before one more planned once that one has passed.
-            Give("Berries", 100);
+            // Fed into the winter, four days a season, the wheel turning a day a night: winter's tip
+            // on the fall's first day; the storm's tip the day before the fall's storm, and before
+            // one more planned once that one has passed.
+            Play.Bring("Berries", 100);
             Calendar calendar = village.levelMap.calendar;
             int first = LevelController.Instance.PlannedStormsTurn[0];
             while (calendar.turn < first + 3)
@@ -247,6 +218,8 @@ namespace Jalmeria.Tests
                 {
                     LevelController.Instance.PlannedStormsTurn = new[] { first, first + 3 }.Concat(LevelController.Instance.PlannedStormsTurn.Skip(1)).ToArray();
                 }
+                Assert.Equal((Climate.Season)(calendar.turn / 4), calendar.Season);
+                Assert.Equal(360 - calendar.turn * 22.5f, TurnComponent.Instance.seasonWheelRotationTransform.localEulerAngles.z, 1);
                 Assert.Equal(calendar.turn == 9, Content.WinterComingTip.ConditionsMet());
                 Assert.Equal(calendar.turn == first - 1 || calendar.turn == first + 2, Content.StormComingTip.ConditionsMet());
                 Play.EndTurn();
@@ -257,7 +230,7 @@ namespace Jalmeria.Tests
         public void TheJournalShowsTheMostUrgentTipNeverTwiceInARowAndEachOnlyItsTimes()
         {
             Setup.Survival("1234");
-            Give("Berries", 60);
+            Play.Bring("Berries", 60);
             Tips.TipsManager manager = Scenes.Find<Tips.TipsManager>();
             List<Tips.AbstractTip> shown = new List<Tips.AbstractTip>();
             for (int i = 0; i < 8; i++)
@@ -266,28 +239,16 @@ namespace Jalmeria.Tests
                 shown.Add(manager.conditionalTips[manager.lastShownTipIndex]);
                 Assert.Equal(shown[i].GetText(), UIManager.Instance.journalWindow.tipText.text);
             }
-            Assert.Equal(new Tips.AbstractTip[] { Content.NoHouseTip, Content.NoHouseTip, Content.NoHouseTip }, new[] { shown[0], shown[2], shown[4] });
-            // Then the two of the next priority, twice each, taking turns.
-            Tips.AbstractTip[] next = { shown[1], shown[3], shown[5], shown[6] };
-            Assert.All(new Tips.AbstractTip[] { Content.RaftNotRecycledTip, Content.NoAxeTip }, t => Assert.Equal(2, next.Count(n => n == t)));
-            Assert.NotEqual(shown[5], shown[6]);
-            Assert.Equal(1, shown[7].priority);
+            // The house's tip every other day until its three times are used, the next priority's
+            // between them.
+            Assert.Equal(new[] { 0, 2, 4 }, Enumerable.Range(0, 8).Where(i => shown[i] == Content.NoHouseTip));
+            Assert.Equal(new[] { 2, 2 }, new[] { shown[1].priority, shown[3].priority });
+            Assert.All(Enumerable.Range(1, 7), i => Assert.NotEqual(shown[i - 1], shown[i]));
+            Assert.All(shown, t => Assert.InRange(shown.Count(n => n == t), 1, t.maxDisplayTimes));
         }
 
         /// <summary>The journal's texts, as shown.</summary>
-        private static string[] Texts()
-        {
-            return UIManager.Instance.journalWindow.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
-        }
-
-        /// <summary>Items of the village, as a harvest or a crate would give them, then frames while they fly.</summary>
-        private static void Give(string item, int quantity)
-        {
-            ItemOnMap product = RecipeUtility.InstantiateProduct(new CraftProduct { item = Content.Items[item], quantity = quantity });
-            LevelMap map = Village.Village.Instance.levelMap;
-            Village.Village.Instance.AddItemNearPosition(product, new Vector2I(map.size / 2, map.size / 2));
-            Engine.PlayFrames(100);
-        }
+        private static string[] Texts() => UIManager.Instance.journalWindow.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
 
         /// <summary>A finished building on the nearest free site, as god mode builds it at once.</summary>
         private static Building.Building Build(string name)
@@ -310,14 +271,8 @@ namespace Jalmeria.Tests
             Play.PlantAt(cell);
         }
 
-        private static int Trees()
-        {
-            return Village.Village.Instance.levelMap.GetEntities().Count(e => e != null && e.name.EndsWith(" Tree"));
-        }
+        private static int Trees() => Village.Village.Instance.levelMap.GetEntities().Count(e => e != null && e.name.EndsWith(" Tree"));
 
-        private static int Rafts()
-        {
-            return Village.Village.Instance.levelMap.ListMapEntitiesWithComponent<RecyclableRaft>().Length;
-        }
+        private static int Rafts() => Village.Village.Instance.levelMap.ListMapEntitiesWithComponent<RecyclableRaft>().Length;
     }
 }

@@ -26,10 +26,15 @@ namespace Jalmeria.Tests
         public void ASavedGameLoadsBackTheSameFromTheLoadPanel()
         {
             Setup.Survival("1234");
+            Play.SelectVillager("Ada");
+            Play.GiveTool("Stone Axe");
+            Assert.NotNull(Play.StandingBuilding("Dwelling"));
             Play.EndTurn();
-            Play.EndTurn();
+            int turn = Turn;
             string island = Report.Island();
             string village = Report.Village();
+            Assert.Contains("Building: Dwelling", village);
+            Assert.Contains("Oak Log", village);
             Play.SaveNewGame("My village");
 
             Scenes.Start();
@@ -37,12 +42,17 @@ namespace Jalmeria.Tests
             Assert.Equal(new[] { "My village" }, Names(previews));
             Play.LoadSave(previews[0]);
 
-            Assert.Equal(2, Turn);
+            Assert.Equal(turn, Turn);
             Assert.Equal("1234", GlobalControl.Instance.seed);
             Assert.Equal(island, Report.Island());
             Assert.Equal(village, Report.Village());
+            Village.Villager ada = Village.Village.Instance.Villagers[0];
+            Assert.Equal("Stone Axe(Clone)", ada.EquippedTool.name);
+            // The villagers' skills and modifiers are the game's own, not copies of them.
+            Assert.Same(Content.Skills["Woodcutting"], ada.knownSkills[0].skill);
+            Assert.All(ada.modifiers, m => Assert.Contains(m, Content.Modifiers.Values));
             Play.EndTurn();
-            Assert.Equal(3, Turn);
+            Assert.Equal(turn + 1, Turn);
         }
 
         [Fact]

@@ -22,7 +22,7 @@ namespace UnityEngine
         /// </summary>
         public Transform parent
         {
-            get => parentTransform != null && parentTransform.parentTransform == null && !parentTransform.gameObject.active && parentTransform.gameObject.keptOnLoad ? null : parentTransform;
+            get => parentTransform != null && parentTransform.parentTransform == null && !parentTransform.gameObject.activeSelf && parentTransform.gameObject.keptOnLoad ? null : parentTransform;
             set => SetParent(value, true);
         }
 

@@ -1,0 +1,109 @@
+using System.Linq;
+using Jalmeria.Item;
+using Jalmeria.UI;
+using Jalmeria.UI.Build;
+using Jalmeria.UI.MapUI;
+using Jalmeria.UI.Store;
+using Jalmeria.UI.Tab;
+using Jalmeria.UI.Tab.Content;
+using Jalmeria.UI.VillagerUI;
+using Jalmeria.UI.Window;
+using Jalmeria.Village.Manager;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Jalmeria.Example
+{
+    /// <summary>
+    /// Housing and storage: the house tab with its homeless list and the dwellings' places shown
+    /// on the map, the dwelling details' slots, and the storage window with a button for each
+    /// item group.
+    /// </summary>
+    public static partial class Content
+    {
+        /// <summary>The house tab's item under the tab selector: opens the tab with the house tool.</summary>
+        public static TabItem HouseTabItem;
+        /// <summary>Places a dwelling's UI on the map shows; a dwelling with fewer hides the rest.</summary>
+        public const int DwellingPlacesOnMap = 4;
+
+        /// <summary>
+        /// The level's house tab: an entry for each homeless villager that can be dragged onto a
+        /// place of a dwelling's UI on the map; the tab item that opens it with the house tool. Also
+        /// the building details' dwelling panel, whose slots take a click or a dragged villager,
+        /// and whose villagers can be dragged (the villager bar's buttons too).
+        /// </summary>
+        public static void HouseTab(HouseTabContent tab)
+        {
+            // A list entry's background shows its hover.
+            tab.homelessVillagerListItemPrefab = Scenes.Prefab<HomelessVillagerListItem>("Homeless Villager", i =>
+            {
+                i.gameObject.AddComponent<RectTransform>();
+                i.gameObject.AddComponent<Image>();
+            });
+
+            Scenes.Find<UIOnMapManager>().dwellingUIOnMapPrefab = Scenes.Prefab<UIOnMap>("Dwelling UI On Map", u =>
+            {
+                for (int i = 0; i < DwellingPlacesOnMap; i++)
+                {
+                    GameObject go = new GameObject("Place " + i);
+                    go.transform.SetParent(u.transform, false);
+                    DwellingVillagerSlot slot = go.AddComponent<DwellingVillagerSlot>();
+                    slot.index = i;
+                    slot.portrait = go.AddComponent<SpriteRenderer>();
+                }
+            });
+
+            // The slot and the villager bar's button are themselves what is dragged.
+            DwellingDetails details = UiPart("Dwelling Details", Scenes.Find<BuildingDetails>().transform).AddComponent<DwellingDetails>();
+            details.gameObject.SetActive(false);
+            details.dwellingSlotPrefab = Scenes.Prefab<DwellingSlot>("Dwelling Slot", s =>
+            {
+                s.gameObject.AddComponent<RectTransform>();
+                s.draggableVillager = s.gameObject.AddComponent<DraggableVillager>();
+            });
+            Scenes.Find<BuildingDetails>().dwellingDetails = details;
+            Scenes.Find<UIManager>().dwellingDetails = details;
+            Scenes.Find<VillagerSelector>().villagerButtonPrefab = Scenes.Prefab<VillagerButton>("Villager Button", b =>
+            {
+                b.gameObject.AddComponent<RectTransform>();
+                b.draggableVillager = b.gameObject.AddComponent<DraggableVillager>();
+            });
+
+            TabSelector selector = Scenes.Find<TabSelector>();
+            GameObject item = new GameObject("House Tab");
+            item.transform.SetParent(selector.transform, false);
+            HouseTabItem = item.AddComponent<TabItem>();
+            HouseTabItem.titleKey = "HouseTabTitle";
+            HouseTabItem.content = tab;
+            HouseTabItem.mapInteractionTool = Scenes.Find<HouseTool>();
+        }
+
+        /// <summary>
+        /// The storage window, opened by its key: a button for each item group (all items first,
+        /// the default), one for each number key; tools listed one frame each; the stockpile
+        /// shortcut that opens the build tab on the storage buildings.
+        /// </summary>
+        public static void StorageWindow(StorageWindow window)
+        {
+            window.shortcut = "StorageWindow";
+            ItemGroup[] groups = { null, Items["Oak Log"].group, Items["Berries"].group, Items["Wheat Seeds"].group, Items["Stone Axe"].group };
+            window.storeGroupButtons = groups.Select(g =>
+            {
+                GameObject go = UiPart(g == null ? "All" : g.name, window.transform);
+                go.AddComponent<Button>();
+                go.AddComponent<FMODUnity.StudioEventEmitter>();
+                StoreGroupButton button = go.AddComponent<StoreGroupButton>();
+                button.itemGroup = g;
+                return button;
+            }).ToArray();
+            window.defaultGroupButton = window.storeGroupButtons[0];
+            window.foodGroupButton = window.storeGroupButtons[2];
+            window.toolsItemGroup = Items["Stone Axe"].group;
+            window.storedItemFramePrefab = Scenes.Prefab<StoredItemFrame>("Stored Item Frame", f => f.gameObject.AddComponent<ToolTipDisplayer>());
+            window.unequippedToolFramePrefab = Scenes.Prefab<UnequippedToolItemFrame>("Unequipped Tool Frame", f => f.gameObject.AddComponent<ToolTipDisplayer>());
+            window.buildTabItem = BuildTabItem;
+            BuildTabContent build = (BuildTabContent)BuildTabItem.content;
+            window.warehousesButton = build.buildingGroupButtons.First(b => b.buildingGroupName == "Storage");
+        }
+    }
+}
