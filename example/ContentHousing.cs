@@ -11,6 +11,7 @@ using Jalmeria.UI.Window;
 using Jalmeria.Village.Manager;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace Jalmeria.Example
 {
@@ -34,12 +35,17 @@ namespace Jalmeria.Example
         /// </summary>
         public static void HouseTab(HouseTabContent tab)
         {
-            // A list entry's background shows its hover.
+            // A list entry's background shows its hover; its portrait and tool frame have images of their own.
             tab.homelessVillagerListItemPrefab = Scenes.Prefab<HomelessVillagerListItem>("Homeless Villager", i =>
             {
                 i.gameObject.AddComponent<RectTransform>();
                 i.gameObject.AddComponent<Image>();
+                i.portrait = UiPart("Portrait", i.transform).AddComponent<Image>();
+                i.toolItemFrame = UiPart("Tool", i.transform).AddComponent<BasicItemFrame>();
+                i.toolItemFrame.itemIcon = UiPart("Icon", i.toolItemFrame.transform).AddComponent<Image>();
+                i.toolItemFrame.backgroundImage = UiPart("Background", i.toolItemFrame.transform).AddComponent<Image>();
             });
+            Unset(ref tab.homelessVillagerListItemPrefab.hoveredSlot, tab.homelessVillagerListItemPrefab);
 
             Scenes.Find<UIOnMapManager>().dwellingUIOnMapPrefab = Scenes.Prefab<UIOnMap>("Dwelling UI On Map", u =>
             {
@@ -53,7 +59,8 @@ namespace Jalmeria.Example
                 }
             });
 
-            // The slot and the villager bar's button are themselves what is dragged.
+            // The slot and the villager bar's button are themselves what is dragged; nothing is
+            // dropped on them yet.
             DwellingDetails details = UiPart("Dwelling Details", Scenes.Find<BuildingDetails>().transform).AddComponent<DwellingDetails>();
             details.gameObject.SetActive(false);
             details.dwellingSlotPrefab = Scenes.Prefab<DwellingSlot>("Dwelling Slot", s =>
@@ -61,21 +68,36 @@ namespace Jalmeria.Example
                 s.gameObject.AddComponent<RectTransform>();
                 s.draggableVillager = s.gameObject.AddComponent<DraggableVillager>();
             });
+            Unset(ref details.dwellingSlotPrefab.draggableVillager.destDwellingSlot, details.dwellingSlotPrefab);
             Scenes.Find<BuildingDetails>().dwellingDetails = details;
             Scenes.Find<UIManager>().dwellingDetails = details;
-            Scenes.Find<VillagerSelector>().villagerButtonPrefab = Scenes.Prefab<VillagerButton>("Villager Button", b =>
+            VillagerButton villagerButton = Scenes.Prefab<VillagerButton>("Villager Button", b =>
             {
                 b.gameObject.AddComponent<RectTransform>();
                 b.draggableVillager = b.gameObject.AddComponent<DraggableVillager>();
             });
+            Unset(ref villagerButton.draggableVillager.destDwellingSlot, villagerButton);
+            VillagerSelector selector = Scenes.Find<VillagerSelector>();
+            selector.villagerButtonPrefab = villagerButton;
+            // The bar's buttons are laid out in a UI rectangle, where a drop reorders them.
+            selector.villagerButtonList = UiPart("Villager Buttons", selector.transform).transform;
 
-            TabSelector selector = Scenes.Find<TabSelector>();
             GameObject item = new GameObject("House Tab");
-            item.transform.SetParent(selector.transform, false);
+            item.transform.SetParent(Scenes.Find<TabSelector>().transform, false);
             HouseTabItem = item.AddComponent<TabItem>();
             HouseTabItem.titleKey = "HouseTabTitle";
             HouseTabItem.content = tab;
             HouseTabItem.mapInteractionTool = Scenes.Find<HouseTool>();
+        }
+
+        /// <summary>A reference that the prefab leaves unset: the part made for it is dropped.</summary>
+        private static void Unset<T>(ref T part, Component owner) where T : Component
+        {
+            if (part != null && part.gameObject != owner.gameObject)
+            {
+                Object.DestroyImmediate(part.gameObject);
+            }
+            part = null;
         }
 
         /// <summary>

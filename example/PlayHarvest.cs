@@ -11,6 +11,21 @@ namespace Jalmeria.Example
 {
     public static partial class Play
     {
+        /// <summary>A new survival game as <see cref="NewSurvivalGame(string)"/>, with the team of those villagers.</summary>
+        public static void NewSurvivalGame(string seed, params string[] team)
+        {
+            SurvivalMenu menu = Scenes.Find<SurvivalMenu>();
+            menu.OnDifficultySelected(Jalmeria.UI.TitleScreen.DifficultyButton.DifficultyPreset.Custom);
+            menu.seedInput.text = seed;
+            TeamSelectionPanel panel = Scenes.Find<TeamSelectionPanel>();
+            foreach (string name in team)
+            {
+                panel.ToggleCharacterRecruited(Content.Villagers.First(v => v.name == name));
+            }
+            menu.StartNewGame();
+            WaitForLevel();
+        }
+
         /// <summary>The first entity of that name on the map, nearest the island's centre; null when there is none.</summary>
         public static MapEntity FindOnMap(string name)
         {

@@ -1,4 +1,3 @@
-using System.Linq;
 using Jalmeria.Save;
 using Jalmeria.UI;
 using Jalmeria.UI.SaveLoad;

@@ -42,7 +42,7 @@ namespace Jalmeria.Example
                 Add<LoadingManager>();
                 Add<CampaignManager>(Content.Campaign);
                 Add<RebindableData>();
-                Add<AchievementManager>();
+                Add<AchievementManager>(Content.Achievements);
             }
             AddCommon();
             Add<MainMenuController>();
@@ -129,7 +129,10 @@ namespace Jalmeria.Example
             {
                 v.emptyLevelMapPrefab = Content.LevelMapPrefab;
                 v.skeletonEntity = Content.SkeletonEntity;
+                Content.SteamStats(v);
             });
+            // The developers' cheat codes.
+            Add<CheatCodeManager>(Content.Cheats);
         }
 
         /// <summary>What both scenes hold: the scene's own managers and dialogs.</summary>

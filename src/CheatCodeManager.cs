@@ -119,7 +119,7 @@ namespace Jalmeria
 
         public void PlanTornadoNextTurn()
         {
-            tornado.Execute(null, null);
+            tornado.Execute(() => { }, new System.Collections.Generic.List<Sprite>(), new System.Collections.Generic.List<Building.Building>());
         }
 
         public void SpawnVillagers()

@@ -2,8 +2,8 @@ using System.Linq;
 using Jalmeria.Example;
 using Jalmeria.UI.Tab.Content;
 using Xunit;
-using UnityEngine;
 using Xunit.Abstractions;
+using UnityEngine;
 
 namespace Jalmeria.Tests
 {
@@ -17,24 +17,27 @@ namespace Jalmeria.Tests
         {
             Setup.Survival("1234");
             var v = Village.Village.Instance;
-            var d = Scenes.Find<Jalmeria.UI.BuildingDetails>();
-            var sd = d.buildingSiteDetails;
-            output.WriteLine("awoken " + typeof(Component).GetField("awoken", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(sd) + " details root " + (d.transform.parent == null) + " first " + (d.firstPanel.name) + " site " + sd.name + " parent " + sd.transform.parent?.name + " 5h " + sd.spend5HButton.name + " active " + sd.spend5HButton.gameObject.activeSelf + " subs1 " + (sd.spend1HButton.GetComponentInChildren<Jalmeria.UI.ProgressBarAnim>(true).animationEndedListeners != null) + " subsmax " + (sd.spendMaxTimeButton.GetComponentInChildren<Jalmeria.UI.ProgressBarAnim>(true).animationEndedListeners != null) + " pba " + (sd.spend5HButton.GetComponentInChildren<Jalmeria.UI.ProgressBarAnim>(true) != null));
-            Play.Bring("Oak Log", 10);
-            Play.Bring("Reed Fiber", 10);
-            output.WriteLine("stock: " + string.Join(", ", v.GetItemInstances().GroupBy(i => i.item.name).Select(g => g.Key + " " + g.Sum(i => i.quantity))));
-            System.Console.Error.WriteLine("MARK before place");
-            var pos = Play.FindSite("Dwelling").Value;
-            var site = Play.PlaceSite("Dwelling", pos);
-            output.WriteLine("site " + site + " feedback " + string.Join(",", Play.BuildFeedback()));
-            output.WriteLine("stock: " + string.Join(", ", v.GetItemInstances().GroupBy(i => i.item.name).Select(g => g.Key + " " + g.Sum(i => i.quantity))));
-            if (site != null)
+            Play.Bring("Oak Log", 40);
+            Play.Bring("Reed Fiber", 20);
+            Play.Bring("Granite Stone", 20);
+            foreach (string name in new[] { "Dwelling", "Warehouse", "Workshop", "Farming Building", "Fishing Building", "Mine", "Quarry" })
             {
-                output.WriteLine("spent " + site.spentBuildTime + "/" + site.requiredBuildTime);
-                System.Console.Error.WriteLine("MARK before work");
-                int h = Play.WorkOnSite(site, "Ada");
-                output.WriteLine("worked " + h + " spent " + site.spentBuildTime + "/" + site.requiredBuildTime + " dwellings " + v.Dwellings.Count);
+                var pos = Play.FindSite(name);
+                output.WriteLine(name + " at " + pos);
+                if (pos == null) continue;
+                var site = Play.PlaceSite(name, pos.Value);
+                output.WriteLine(" site " + site + " feedback " + string.Join(",", Play.BuildFeedback()) + " msg " + Scenes.Find<BuildTabContent>().startSiteMessage.text);
+                if (site == null) continue;
+                for (int i = 0; i < 10 && site.IsBeingBuilt(); i++)
+                {
+                    var worker = v.Villagers.FirstOrDefault(x => x.actionTime > 0);
+                    if (worker == null) { Play.EndTurn(); continue; }
+                    int h = Play.WorkOnSite(site, worker.name.Replace("(Clone)", ""));
+                    output.WriteLine(" " + worker.name + " worked " + h + " spent " + site.spentBuildTime + "/" + site.requiredBuildTime);
+                }
             }
+            output.WriteLine("dwellings " + v.Dwellings.Count + " warehouses " + v.Warehouses.Count);
+            output.WriteLine("stock: " + string.Join(", ", v.GetItemInstances().GroupBy(i => i.item.name).Select(g => g.Key + " " + g.Sum(i => i.quantity))));
         }
     }
 }

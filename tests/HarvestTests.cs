@@ -1,63 +1,193 @@
 using System;
+using System.IO;
 using System.Linq;
 using Jalmeria.Example;
+using Jalmeria.Item.Tool;
+using Jalmeria.Localization;
 using Jalmeria.Map;
 using Jalmeria.UI;
+using Jalmeria.UI.VillagerUI;
+using Jalmeria.Village;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Jalmeria.Tests
 {
+    /// <summary>Job 8, the harvest: trees, plants, crates, fish and animals from the map's panels; the producing buildings.</summary>
     public class HarvestTests
     {
-        private readonly ITestOutputHelper output;
-        public HarvestTests(ITestOutputHelper output) { this.output = output; }
-
-        void Try(string name)
+        [Fact]
+        public void AVillagerHarvestsABerryBushFromItsDetailsPanelAndTheStockShowsTheBerries()
         {
-            MapEntity e = Play.FindOnMap(name);
-            if (e == null) { output.WriteLine("no " + name); return; }
-            var v = UI.VillagerUI.VillagerSelector.Instance.SelectedVillager;
-            int t = v.actionTime;
-            var panel = Play.OpenHarvestDetails(e.positionOnMap);
-            output.WriteLine(name + " at " + e.positionOnMap.x + "," + e.positionOnMap.y + " panel " + (panel != null) + " msg " + panel?.messageText.text + " key " + panel?.nameText.Key + " frames " + string.Join(",", panel?.productItemFrames.Where(f => f.gameObject.activeSelf).Select(f => f.quantityText.text) ?? new string[0]));
-            if (panel != null) { panel.HarvestIfPossible(); Engine.PlayFrames(200); }
-            output.WriteLine("  time " + t + " -> " + v.actionTime + " entity alive " + (e != null) + " tool " + v.EquippedTool?.GetComponent<Item.Tool.ToolInstance>()?.remainingUses);
-            output.WriteLine(Report.Village());
+            Setup.Survival("1234");
+            Villager ada = VillagerSelector.Instance.SelectedVillager;
+            MapEntity bush = Play.FindOnMap("Berry Bush");
+            Vector2I position = bush.positionOnMap;
+
+            string errors = Errors(() => Play.HarvestFromPanel(position));
+
+            Assert.Equal("", errors);
+            Assert.Equal(3, Play.Stock("Berries"));
+            Assert.Equal(1, Play.Stock("Berry Bush Seeds"));
+            Assert.Equal(9, ada.actionTime);
+            Assert.True(ada.GetProgress(Content.Skills["Farming"]) > 0);
+            // The bush is picked bare: the bare bush stands in its place, and nothing is left to harvest twice.
+            Assert.True(bush == null);
+            Assert.Contains(Village.Village.Instance.levelMap.EntitiesByPos[position.x][position.y], e => e.name.StartsWith("Bare Berry Bush"));
         }
 
         [Fact]
-        public void Scratch()
+        public void TheTooltipHarvestsWithALeftClickOnlyOnce()
         {
-            var err = new System.IO.StringWriter();
-            var old = Console.Error;
-            Console.SetError(err);
+            Setup.Survival("1234");
+            Vector2I reeds = Play.FindOnMap("Reeds").positionOnMap;
+            Play.Hover(reeds);
+            Engine.PlayFrames(50);
+            Assert.True(UIManager.Instance.harvestTooltip.gameObject.activeSelf);
+
+            Play.ClickCell(reeds, PointerEventData.InputButton.Left);
+            Play.ClickCell(reeds, PointerEventData.InputButton.Left);
+            Engine.PlayFrames(200);
+
+            Assert.Equal(2, Play.Stock("Reed Fiber"));
+            Assert.Equal(9, VillagerSelector.Instance.SelectedVillager.actionTime);
+            Assert.False(UIManager.Instance.harvestTooltip.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ATreeNeedsAnAxeWhichHalvesTheTimeAndWearsOneUse()
+        {
+            Setup.Survival("1234");
+            Villager ada = VillagerSelector.Instance.SelectedVillager;
+            Vector2I tree = Play.FindOnMap("Oak Tree").positionOnMap;
+
+            HarvestDetailsPanel panel = Play.OpenHarvestDetails(tree);
+            Assert.Equal(LocalizationManager.Instance.GetTranslation("RequiredToolMessage"), panel.messageText.text);
+            panel.HarvestIfPossible();
+            Engine.PlayFrames(200);
+            Assert.Equal(0, Play.Stock("Oak Log"));
+            Assert.Equal(10, ada.actionTime);
+
+            ToolInstance axe = Play.GiveTool("Stone Axe");
+            Play.HarvestFromPanel(tree);
+            Assert.Equal(3, Play.Stock("Oak Log"));
+            Assert.Equal(1, Play.Stock("Oak Seeds"));
+            // Four hours, halved by the stone axe.
+            Assert.Equal(8, ada.actionTime);
+            Assert.Equal(19, axe.remainingUses);
+        }
+
+        [Fact]
+        public void AToolUsedUpBreaksAndLeavesTheVillagerEmptyHanded()
+        {
+            Setup.Survival("1234");
+            Villager ada = VillagerSelector.Instance.SelectedVillager;
+            ToolInstance axe = Play.GiveTool("Stone Axe");
+            axe.remainingUses = 1;
+
+            Play.HarvestFromPanel(Play.FindOnMap("Pine Tree").positionOnMap);
+
+            Assert.Equal(3, Play.Stock("Pine Log"));
+            Assert.Null(ada.EquippedTool);
+            Assert.True(axe == null);
+            Assert.Null(VillagerSelector.Instance.selectedVillagerPanel.toolItemFrame.ItemInstance);
+        }
+
+        [Fact]
+        public void AVillagerWithoutEnoughTimeIsRefused()
+        {
+            Setup.Survival("1234");
+            Villager cleo = Play.SelectVillager("Cleo");
+            Vector2I wheat = Play.FindOnMap("Wild Wheat").positionOnMap;
+            while (cleo.actionTime >= 2)
+            {
+                Play.HarvestFromPanel((Play.FindOnMap("Reeds") ?? Play.FindOnMap("Berry Bush")).positionOnMap);
+            }
+            int time = cleo.actionTime;
+
+            HarvestDetailsPanel panel = Play.OpenHarvestDetails(wheat);
+            Assert.Equal(LocalizationManager.Instance.GetTranslation("NotEnoughTimeMessage"), panel.messageText.text);
+            panel.HarvestIfPossible();
+            Engine.PlayFrames(200);
+
+            Assert.Equal(0, Play.Stock("Wheat"));
+            Assert.Equal(time, cleo.actionTime);
+        }
+
+        [Theory]
+        [InlineData("Ada", 2)]
+        [InlineData("Dario", 1)]
+        public void AGoodPickaxeHandHalvesTheMiningTimeRoundingUp(string villager, int hours)
+        {
+            Setup.Title();
+            Play.NewSurvivalGame("1234", "Ada", "Bram", "Dario");
+            Villager miner = Play.SelectVillager(villager);
+            Play.GiveTool("Stone Pickaxe");
+            int time = miner.actionTime;
+
+            Play.HarvestFromPanel(Play.FindOnMap("Granite Rock").positionOnMap);
+
+            Assert.Equal(2, Play.Stock("Granite Stone"));
+            Assert.Equal(hours, time - miner.actionTime);
+        }
+
+        [Theory]
+        [InlineData("Ada", 1)]
+        [InlineData("Cleo", 2)]
+        public void ACrateIsRecycledIntoItsPlanksAndItsSurpriseWhichALuckyVillagerDoubles(string villager, int factor)
+        {
+            Setup.Survival("1234");
+            Play.SelectVillager(villager);
+            Vector2I crate = Play.FindOnMap("Crate").positionOnMap;
+
+            HarvestDetailsPanel panel = Play.OpenHarvestDetails(crate);
+            // Its planks and a surprise frame.
+            Assert.Equal(2, panel.productItemFrames.Count(f => f.gameObject.activeSelf));
+            panel.HarvestIfPossible();
+            Engine.PlayFrames(200);
+
+            Assert.Equal(1, Play.Stock("Pine Log"));
+            Assert.Equal(2 * factor, Play.Stock("Berries"));
+            Assert.Equal(factor, Play.Stock("Stone Knife"));
+        }
+
+        [Fact]
+        public void AShoalIsFishedWithARodAndALizardHunted()
+        {
+            Setup.Survival("1234");
+            HarvestDetailsPanel panel = Play.OpenHarvestDetails(Play.FindOnMap("Fish Shoal").positionOnMap);
+            Assert.Equal(LocalizationManager.Instance.GetTranslation("RequiredToolMessage"), panel.messageText.text);
+
+            ToolInstance rod = Play.GiveTool("Stone Fishing Rod");
+            MapEntity shoal = Play.FindOnMap("Fish Shoal");
+            Play.HarvestFromPanel(shoal.positionOnMap);
+            Assert.Equal(2, Play.Stock("Fish"));
+            Assert.True(shoal == null);
+            Assert.Equal(19, rod.remainingUses);
+
+            Assert.False(Village.Village.Instance.animalsHarvested);
+            Assert.True(Engine.PlayUntil(() => Play.FindOnMap("Lizard") != null, 3000));
+            Play.HarvestFromPanel(Play.FindOnMap("Lizard").positionOnMap);
+            Assert.Equal(1, Play.Stock("Meat"));
+            Assert.True(Village.Village.Instance.animalsHarvested);
+        }
+
+        /// <summary>What the game logged to the error stream while the action ran.</summary>
+        private static string Errors(Action action)
+        {
+            TextWriter old = Console.Error;
+            StringWriter errors = new StringWriter();
+            Console.SetError(errors);
             try
             {
-                Setup.Survival("1234");
-                Try("Oak Tree");
-                Play.GiveTool("Stone Axe");
-                Try("Oak Tree");
-                Try("Crate");
-                Play.SelectVillager("Cleo");
-                Try("Fish Shoal");
-                Play.GiveTool("Stone Fishing Rod");
-                Try("Fish Shoal");
-                output.WriteLine("lizard " + Engine.PlayUntil(() => Play.FindOnMap("Lizard") != null, 5000));
-                Try("Lizard");
-                output.WriteLine("animals " + Village.Village.Instance.animalsHarvested);
-                Try("Fertile Soil");
-                Try("Reeds");
-                var r = Play.FindOnMap("Reeds");
-                Play.Hover(r.positionOnMap);
-                Engine.PlayFrames(50);
-                output.WriteLine("tooltip active " + UIManager.Instance.harvestTooltip.gameObject.activeSelf);
-                Play.ClickCell(r.positionOnMap, UnityEngine.EventSystems.PointerEventData.InputButton.Left);
-                Engine.PlayFrames(200);
-                output.WriteLine("reeds gone " + (r == null) + " " + Report.Village());
+                action();
             }
-            finally { Console.SetError(old); output.WriteLine(err.ToString()); }
+            finally
+            {
+                Console.SetError(old);
+            }
+            return errors.ToString();
         }
     }
 }

@@ -37,6 +37,10 @@ namespace Jalmeria.Tests
             Assert.Equal("1920 x 1080", options.resolutionText.text);
 
             options.SelectNextResolution();
+            // 1600 x 900 leaves room for 0.9 of the largest UI: the scale comes down to it, and no higher.
+            Assert.Equal((9f, 9), (options.uiScaleSlider.value, PlayerPrefs.GetInt("UIScale")));
+            options.uiScaleSlider.value = 10;
+            Assert.Equal(0.9f, UIManager.Instance.constantPixelSizeCanvasScalers[0].scaleFactor, 3);
             options.ToggleFullscreen();
             options.uiScaleSlider.value = 8;
             options.masterVolumeSlider.value = 0.25f;
@@ -98,21 +102,6 @@ namespace Jalmeria.Tests
             PlayerPrefs.SetInt("ResolutionWidth", savedWidth);
             Play.ReturnToTitle();
             Assert.Equal((width, height), (Screen.width, Screen.height));
-        }
-
-        [Fact]
-        public void ASmallerScreenLowersTheUIScaleToItsMaximum()
-        {
-            Setup.Survival();
-            OptionsPanel options = Play.OpenOptions();
-            Assert.Equal(1f, UIManager.Instance.UIScale);
-            // 1280 x 720 leaves room for 0.7 of the largest UI.
-            options.SelectPrevResolution();
-            Assert.Equal((7f, 7f), (options.uiScaleSlider.maxValue, options.uiScaleSlider.value));
-            Assert.Equal(0.7f, UIManager.Instance.constantPixelSizeCanvasScalers[0].scaleFactor, 3);
-            Assert.Equal(7, PlayerPrefs.GetInt("UIScale"));
-            options.uiScaleSlider.value = 9;
-            Assert.Equal(0.7f, UIManager.Instance.UIScale, 3);
         }
 
         [Fact]

@@ -167,9 +167,7 @@ namespace Jalmeria.Tests
             GlobalControl.Instance.demo = demo;
             Play.NewSurvivalGame("1234");
 
-            EscMenu menu = Scenes.Find<EscMenu>();
-            menu.GetComponent<FadingUI>().FadeIn();
-            Engine.PlayFrame();
+            EscMenu menu = Play.OpenEscMenu();
             Assert.Equal(!demo, menu.saveButton.activeSelf);
             Assert.Equal(!demo, menu.loadButton.activeSelf);
         }

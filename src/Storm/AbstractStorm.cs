@@ -15,8 +15,7 @@ namespace Jalmeria.Storm
         public float cratesProbability;
 
         /// <summary>
-        /// Plays the storm, fills both lists, then calls callback. The tornado cheat passes only
-        /// two arguments.
+        /// Plays the storm, fills both lists, then calls callback.
         /// </summary>
         public abstract void Execute(TweenCallback callback, List<Sprite> damagedBuildingIcons, List<Building.Building> destroyedBuildingPrefabs = null);
 

@@ -157,6 +157,7 @@ namespace Jalmeria.Village
 			InteractionManager.Instance.SetAllInteractionsPermitted(false);
 			onVillagerAssigned += AchievementManager.Instance.OnVillagerHoused;
 			onVillagerAssigned += UIManager.Instance.housingPreview.UpdateContent;
+			onVillagerUnassigned += UIManager.Instance.housingPreview.UpdateContent;
 	
 			initCoroutine = StartCoroutine(AsyncInit());
 	
