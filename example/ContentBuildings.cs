@@ -193,6 +193,9 @@ namespace Jalmeria.Example
             site.spend5HButton = SpendButton("Spend Five Hours", site.transform);
             site.spendMaxTimeButton = SpendButton("Spend Most", site.transform);
             site.elementAppearanceDuration = 0.1f;
+
+            details.warehouseDetails = UiPart("Warehouse Details", details.transform).AddComponent<WarehouseDetails>();
+            details.warehouseDetails.storedItemFramePrefab = Scenes.Prefab<UI.Store.StoredItemFrame>("Warehouse Item Frame", f => f.gameObject.AddComponent<ToolTipDisplayer>());
         }
 
         private static Button SpendButton(string name, Transform parent)

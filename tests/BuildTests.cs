@@ -24,6 +24,7 @@ namespace Jalmeria.Tests
             {
                 var pos = Play.FindSite(name);
                 output.WriteLine(name + " at " + pos);
+                if (pos == null) { var b = Content.Buildings[name]; var ok = BuildingUtility.ManageConstraints(b, v.levelMap, new Vector2I(11, 20), false, out var fb); output.WriteLine(" cons " + ok + " " + string.Join(",", fb) + " pm " + b.physicsModel.Width + " c " + b.constraints.Length); }
                 if (pos == null) continue;
                 var site = Play.PlaceSite(name, pos.Value);
                 output.WriteLine(" site " + site + " feedback " + string.Join(",", Play.BuildFeedback()) + " msg " + Scenes.Find<BuildTabContent>().startSiteMessage.text);

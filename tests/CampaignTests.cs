@@ -169,6 +169,7 @@ namespace Jalmeria.Tests
             Building.Building site = Play.PlaceSite("Dwelling", Play.FindSite("Dwelling").Value);
             Assert.Equal(new[] { "ObjectivePlaceDwelling" }, Lines(Window.completedObjectivesList));
             Assert.Equal(new[] { "ObjectiveFinishDwelling", "ObjectiveFinishThatch" }, Lines(Window.activeObjectivesList));
+            var dd = Play.ShowBuildingDetails(site); System.IO.File.WriteAllText("/tmp/scratch/b.txt", "details " + dd.gameObject.activeInHierarchy + " site " + dd.buildingSiteDetails.gameObject.activeInHierarchy + " btn " + dd.buildingSiteDetails.spendMaxTimeButton.gameObject.activeInHierarchy + " ui " + InteractionManager.Instance.UIInteractionPermitted + " map " + InteractionManager.Instance.MapInteractionPermitted + " tool " + Village.Village.Instance.mapInteractionManager.CurrentTool + " siteui " + (site.siteUIOnMap != null) + " pba " + (dd.buildingSiteDetails.spendMaxTimeButton.GetComponentInChildren<ProgressBarAnim>(true) != null));//TMP
             for (int turn = 0; site.IsBeingBuilt() && turn < 3; turn++)
             {
                 foreach (string villager in new[] { "Ada", "Bram", "Cleo" })

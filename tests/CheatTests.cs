@@ -49,7 +49,8 @@ namespace Jalmeria.Tests
             finally { Console.SetError(Console.Out); output.WriteLine(err.ToString()); }
         }
 
-        private static void Type(string code)
+        /// <summary>The code typed on the keyboard, a key press (and a frame) per letter.</summary>
+        public static void Type(string code)
         {
             foreach (char c in code)
             {
