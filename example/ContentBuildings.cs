@@ -85,13 +85,13 @@ namespace Jalmeria.Example
                 d.comfort = 1;
                 d.villagers = new Village.Villager[2];
             });
-            Building.Building warehouse = NewBuilding("Warehouse", "Timber and Stone", new[] { "BB", "BB" }, new[] { "DD", "DD" }, 1f, b =>
+            Building.Building warehouse = NewBuilding("Warehouse", "Timber and Stone", new[] { "BB" }, new[] { "DD" }, 1f, b =>
                 b.gameObject.AddComponent<Warehouse>().storageSlots = Enumerable.Range(0, 8).Select(i => new StorageSlot()).ToArray());
-            Building.Building workshop = NewBuilding("Workshop", "Timber and Stone", new[] { "BB", "BB" }, new[] { "DD", "DD" }, 1.5f, b =>
+            Building.Building workshop = NewBuilding("Workshop", "Timber and Stone", new[] { "B", "B" }, new[] { "D", "D" }, 1.5f, b =>
                 b.gameObject.AddComponent<Workshop>().itemGroup = Items["Stone Axe"].group);
-            Building.Building farm = NewBuilding("Farming Building", "Timber and Thatch", new[] { "BB", "BB" }, new[] { "DD", "DD" }, 1f, b =>
+            Building.Building farm = NewBuilding("Farming Building", "Timber and Thatch", new[] { "BB" }, new[] { "DD" }, 1f, b =>
                 Producer(b.gameObject.AddComponent<Farm>(), "Farming", "FarmingBuildingInactive", "FarmButton"));
-            Building.Building fishing = NewBuilding("Fishing Building", "Timber and Thatch", new[] { "BB", "BB" }, new[] { "DS", "DS" }, 1f, b =>
+            Building.Building fishing = NewBuilding("Fishing Building", "Timber and Thatch", new[] { "BB" }, new[] { "DS" }, 1f, b =>
             {
                 FishingBuilding f = Producer(b.gameObject.AddComponent<FishingBuilding>(), "Fishing", "FishingBuildingInactive", "FishButton");
                 f.areaRadius = 3;
@@ -99,7 +99,7 @@ namespace Jalmeria.Example
                 f.fishQtyInAreaToQtyFishedFactor = 0.5f;
                 f.allowedProducts = new[] { OnMap("Fish") };
             });
-            Building.Building mine = NewBuilding("Mine", "Timber and Stone", new[] { "BB", "BB" }, new[] { "OD", "DD" }, 2f, b =>
+            Building.Building mine = NewBuilding("Mine", "Timber and Stone", new[] { "BB" }, new[] { "OD" }, 2f, b =>
                 Producer(b.gameObject.AddComponent<Mine>(), "Mining", "MineInactive", "MineButton"));
             Building.Building quarry = NewBuilding("Quarry", "Timber and Stone", new[] { "MMMMM", "MMMMM", "MMBMM", "MMMMM", "MMMMM" },
                 new[] { "-----", "-FQQ-", "-QDQ-", "-QQQ-", "-----" }, 4f, b =>
@@ -337,12 +337,16 @@ namespace Jalmeria.Example
             instance.floor = floor;
         }
 
-        /// <summary>An element of one cell; a damageable one has a damaged version of its own; a solid one fills its cell's centre.</summary>
+        /// <summary>
+        /// An element of one cell; a damageable one has a damaged version of its own. Every element
+        /// takes its whole cell from other buildings; a solid one also fills its cell's centre, where
+        /// trees and rocks stand.
+        /// </summary>
         private static BuildingElement Element(string name, ConstructiveProcess process, float first, float second, float hours, bool usedInSite, bool damageable, bool solid = true)
         {
             return Scenes.Prefab<BuildingElement>(name, e =>
             {
-                e.entities = new[] { ElementEntity(name, solid ? Part.Center : 0) };
+                e.entities = new[] { ElementEntity(name, solid ? Part.Center | Part.Overall : Part.Overall) };
                 e.constructiveProcess = process;
                 e.materialQuantities = new[] { first, second };
                 e.otherRequiredItems = new MaterialRequirement[0];
@@ -352,7 +356,7 @@ namespace Jalmeria.Example
                 {
                     e.damagedVersion = Scenes.Prefab<BuildingElement>("Damaged " + name, d =>
                     {
-                        d.entities = new[] { ElementEntity("Damaged " + name, Part.Center) };
+                        d.entities = new[] { ElementEntity("Damaged " + name, Part.Center | Part.Overall) };
                         d.constructiveProcess = process;
                         d.materialQuantities = e.materialQuantities;
                         d.otherRequiredItems = new MaterialRequirement[0];
@@ -375,7 +379,7 @@ namespace Jalmeria.Example
                 e.firstFloor = 1;
                 e.physicsModel = e.gameObject.AddComponent<PhysicsModel>();
                 e.physicsModel.Init(1, 1);
-                e.physicsModel.SetSpacesAt(0, 0, part == 0 ? new PhysicalSpace[0] : new[] { new PhysicalSpace { part = part } });
+                e.physicsModel.SetSpacesAt(0, 0, new[] { new PhysicalSpace { part = part } });
                 e.gameObject.AddComponent<MultiCellRenderer>().graphics = graphics;
             });
         }

@@ -103,7 +103,8 @@ namespace Jalmeria.Example
         /// <summary>
         /// The storage window, opened by its key: a button for each item group (all items first,
         /// the default), one for each number key; tools listed one frame each; the stockpile
-        /// shortcut that opens the build tab on the storage buildings.
+        /// shortcut that opens the build tab on the storage buildings. Also the warehouse's details
+        /// panel, with a frame for each slot.
         /// </summary>
         public static void StorageWindow(StorageWindow window)
         {
@@ -121,11 +122,23 @@ namespace Jalmeria.Example
             window.defaultGroupButton = window.storeGroupButtons[0];
             window.foodGroupButton = window.storeGroupButtons[2];
             window.toolsItemGroup = Items["Stone Axe"].group;
-            window.storedItemFramePrefab = Scenes.Prefab<StoredItemFrame>("Stored Item Frame", f => f.gameObject.AddComponent<ToolTipDisplayer>());
+            // A frame's quantity sits in a box of its own, which an empty frame hides.
+            window.storedItemFramePrefab = Scenes.Prefab<StoredItemFrame>("Stored Item Frame", f =>
+            {
+                f.gameObject.AddComponent<RectTransform>();
+                f.gameObject.AddComponent<ToolTipDisplayer>();
+                f.quantityText = UiPart("Quantity", UiPart("Quantity Box", f.transform).transform).AddComponent<Text>();
+            });
             window.unequippedToolFramePrefab = Scenes.Prefab<UnequippedToolItemFrame>("Unequipped Tool Frame", f => f.gameObject.AddComponent<ToolTipDisplayer>());
             window.buildTabItem = BuildTabItem;
             BuildTabContent build = (BuildTabContent)BuildTabItem.content;
             window.warehousesButton = build.buildingGroupButtons.First(b => b.buildingGroupName == "Storage");
+
+            // A warehouse's details list a frame for each of its slots.
+            BuildingDetails details = Scenes.Find<BuildingDetails>();
+            details.warehouseDetails = UiPart("Warehouse Details", details.transform).AddComponent<WarehouseDetails>();
+            details.warehouseDetails.gameObject.SetActive(false);
+            details.warehouseDetails.storedItemFramePrefab = window.storedItemFramePrefab;
         }
     }
 }

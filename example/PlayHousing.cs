@@ -18,7 +18,8 @@ namespace Jalmeria.Example
     {
         /// <summary>
         /// A finished building of that name where it fits nearest the centre: its site placed in
-        /// god mode, in which the build tab finishes a site at once. Null when none fits.
+        /// god mode, in which the build tab finishes a site at once; then the tab closed. Null
+        /// when none fits.
         /// </summary>
         public static Building.Building FinishedBuilding(string name, System.Func<Vector2I, bool> where = null)
         {

@@ -17,13 +17,17 @@ namespace Jalmeria.Tests
         {
             Setup.Survival("1234");
             var v = Village.Village.Instance;
+            var m = v.levelMap;
+            foreach (var n in Content.Buildings.Keys) { var b = Content.Buildings[n]; var list = Enumerable.Range(0, m.size - b.physicsModel.Width + 1).SelectMany(x => Enumerable.Range(0, m.size - b.physicsModel.Height + 1).Select(y => new Vector2I(x, y))).Where(p => Play.IsFreeSite(b, p)).ToList(); output.WriteLine(n + " " + list.Count + ": " + string.Join(" ", list)); }
             Play.Bring("Oak Log", 40);
             Play.Bring("Reed Fiber", 20);
             Play.Bring("Granite Stone", 20);
             foreach (string name in new[] { "Dwelling", "Warehouse", "Workshop", "Farming Building", "Fishing Building", "Mine", "Quarry" })
             {
                 var pos = Play.FindSite(name);
+                output.WriteLine("stock: " + string.Join(", ", v.GetItemInstances().GroupBy(i => i.item.name).Select(g => g.Key + " " + g.Sum(i => i.quantity))));
                 output.WriteLine(name + " at " + pos);
+                foreach (var it in v.GetItemInstances()) output.WriteLine("   " + it.item.name + " " + it.quantity + " at " + it.GetComponent<Jalmeria.Map.MapEntity>().positionOnMap + " wh " + it.inWarehouse + " id " + it.GetHashCode());
                 if (pos == null) { var b = Content.Buildings[name]; var ok = BuildingUtility.ManageConstraints(b, v.levelMap, new Vector2I(11, 20), false, out var fb); output.WriteLine(" cons " + ok + " " + string.Join(",", fb) + " pm " + b.physicsModel.Width + " c " + b.constraints.Length); }
                 if (pos == null) continue;
                 var site = Play.PlaceSite(name, pos.Value);

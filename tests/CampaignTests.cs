@@ -151,9 +151,9 @@ namespace Jalmeria.Tests
             Assert.True(Play.NewScenario(2));
             Harvest("Ivo", "Reeds");
             Assert.Contains("ObjectiveSkilledFarmers (1/2)", Lines(Window.activeObjectivesList));
-            Harvest("Ada", "Reeds");
+            Harvest("Ada", "Berry Bush");
             Assert.Contains("ObjectiveSkilledFarmers (1/2)", Lines(Window.activeObjectivesList));
-            Harvest("Hana", "Reeds");
+            Harvest("Hana", "Berry Bush");
             Assert.Contains("ObjectiveSkilledFarmers (2/2)", Lines(Window.completedObjectivesList));
         }
 
@@ -169,21 +169,13 @@ namespace Jalmeria.Tests
             Building.Building site = Play.PlaceSite("Dwelling", Play.FindSite("Dwelling").Value);
             Assert.Equal(new[] { "ObjectivePlaceDwelling" }, Lines(Window.completedObjectivesList));
             Assert.Equal(new[] { "ObjectiveFinishDwelling", "ObjectiveFinishThatch" }, Lines(Window.activeObjectivesList));
-            var dd = Play.ShowBuildingDetails(site); System.IO.File.WriteAllText("/tmp/scratch/b.txt", "details " + dd.gameObject.activeInHierarchy + " site " + dd.buildingSiteDetails.gameObject.activeInHierarchy + " btn " + dd.buildingSiteDetails.spendMaxTimeButton.gameObject.activeInHierarchy + " ui " + InteractionManager.Instance.UIInteractionPermitted + " map " + InteractionManager.Instance.MapInteractionPermitted + " tool " + Village.Village.Instance.mapInteractionManager.CurrentTool + " siteui " + (site.siteUIOnMap != null) + " pba " + (dd.buildingSiteDetails.spendMaxTimeButton.GetComponentInChildren<ProgressBarAnim>(true) != null));//TMP
-            for (int turn = 0; site.IsBeingBuilt() && turn < 3; turn++)
+            foreach (string villager in new[] { "Ada", "Bram", "Cleo" }.Where(v => site.IsBeingBuilt()))
             {
-                foreach (string villager in new[] { "Ada", "Bram", "Cleo" })
-                {
-                    Play.WorkOnSite(site, villager);
-                }
-                if (site.IsBeingBuilt())
-                {
-                    Assert.Empty(Lines(Window.activeObjectivesList).Except(new[] { "ObjectiveFinishDwelling", "ObjectiveFinishThatch" }));
-                    Play.Bring("Berries", 10);
-                    Play.EndTurn();
-                }
+                Assert.Equal(new[] { "ObjectiveFinishDwelling", "ObjectiveFinishThatch" }, Lines(Window.activeObjectivesList));
+                Play.WorkOnSite(site, villager);
             }
 
+            Assert.False(site.IsBeingBuilt());
             Assert.Equal(new[] { "ObjectivePlaceDwelling", "ObjectiveFinishDwelling", "ObjectiveFinishThatch" }, Lines(Window.completedObjectivesList));
             Assert.True(Scenes.Find<ScenarioVictoryPanel>().gameObject.activeSelf);
         }

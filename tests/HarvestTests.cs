@@ -5,6 +5,7 @@ using Jalmeria.Example;
 using Jalmeria.Item.Tool;
 using Jalmeria.Localization;
 using Jalmeria.Map;
+using Jalmeria.UI.Tab.Content;
 using Jalmeria.UI;
 using Jalmeria.UI.VillagerUI;
 using Jalmeria.Village;
@@ -168,9 +169,104 @@ namespace Jalmeria.Tests
 
             Assert.False(Village.Village.Instance.animalsHarvested);
             Assert.True(Engine.PlayUntil(() => Play.FindOnMap("Lizard") != null, 3000));
-            Play.HarvestFromPanel(Play.FindOnMap("Lizard").positionOnMap);
+            panel = Play.OpenHarvestDetails(Play.FindOnMap("Lizard").positionOnMap);
+            Assert.Equal("MapEntity_Lizard", panel.nameText.Key);
+            panel.HarvestIfPossible();
+            Engine.PlayFrames(200);
             Assert.Equal(1, Play.Stock("Meat"));
             Assert.True(Village.Village.Instance.animalsHarvested);
+        }
+
+        [Fact]
+        public void AFarmingBuildingGivesAWheatAnHour()
+        {
+            Setup.Survival("1234");
+            Building.Building farm = Play.StandingBuilding("Farming Building");
+            Villager worker = Rested();
+            int time = worker.actionTime;
+
+            string errors = Errors(() => Play.Produce(farm));
+
+            Assert.Equal("", errors);
+            Assert.Equal(1, Play.Stock("Wheat"));
+            Assert.Equal(time - 1, worker.actionTime);
+        }
+
+        [Fact]
+        public void AMineGivesTheOreOfItsVeinUntilTheVeinIsSpent()
+        {
+            Setup.Survival("1234");
+            Play.StandingBuilding("Workshop");
+            Building.Building mine = Play.StandingBuilding("Mine");
+            OreVein vein = Village.Village.Instance.levelMap.GetEntityComponentAtPos<OreVein>(mine.positionOnMap);
+            string ore = vein.oreItem.item.name;
+            int amount = vein.remainingAmount;
+            Rested();
+
+            Play.Produce(mine);
+            Assert.Equal(1, Play.Stock(ore));
+            Assert.Equal(amount - 1, vein.remainingAmount);
+
+            vein.remainingAmount = 1;
+            Play.Produce(mine);
+            Assert.Equal(2, Play.Stock(ore));
+            // The spent vein is bare rock now, and the mine's panel says it is idle.
+            Assert.True(vein == null);
+            Assert.Null(Village.Village.Instance.levelMap.GetEntityComponentAtPos<OreVein>(mine.positionOnMap));
+            Assert.True(Scenes.Find<BuildingDetails>().farmingBuildingDetails.inactiveBuildingPanel.activeSelf);
+            Play.Produce(mine);
+            Assert.Equal(2, Play.Stock(ore));
+        }
+
+        [Fact]
+        public void AQuarryDigsItsCellsInTurnTakingEachTopLayersProducts()
+        {
+            Setup.Survival("1234");
+            Building.Building quarry = Play.StandingBuilding("Quarry");
+            LevelMap map = Village.Village.Instance.levelMap;
+            Vector2I[] cells = quarry.GetComponent<Building.Quarry>().cellsToDigCoords.Take(4).Select(c => quarry.positionOnMap + c).ToArray();
+            MapEntity[] tops = cells.Select(c => MapUtility.GetTopSoilLayer(map, c)?.GetComponent<MapEntity>() ?? map.GetEntityComponentAtPos<Map.Terrain>(c).GetComponent<MapEntity>()).ToArray();
+            var expected = tops.SelectMany(t => t.GetComponent<Recipe.Harvestable>().products).GroupBy(p => p.itemEntity.item.name)
+                .Select(g => (item: g.Key, quantity: Play.Stock(g.Key) + g.Sum(p => p.quantity))).ToArray();
+            Rested();
+
+            foreach (Vector2I cell in cells)
+            {
+                Play.Produce(quarry);
+            }
+
+            Assert.All(expected, e => Assert.Equal(e.quantity, Play.Stock(e.item)));
+            Assert.All(tops.Where(t => t.GetComponent<SoilLayer>() != null), t => Assert.True(t == null));
+        }
+
+        [Fact]
+        public void AFishingBuildingCatchesTheFishItTakesFromTheSpotsAround()
+        {
+            // An island with a fishing spot in reach of a site for the fishing building.
+            Setup.Survival("42");
+            LevelMap map = Village.Village.Instance.levelMap;
+            Building.Building dock = Play.StandingBuilding("Fishing Building", p => Spots(map, p).Any(z => z.CurrentFishQuantity > 0));
+            FishZone[] spots = Spots(map, dock.positionOnMap);
+            int fish = spots.Sum(z => z.CurrentFishQuantity);
+            Rested();
+
+            Play.Produce(dock);
+
+            Assert.InRange(Play.Stock("Fish"), 1, 2);
+            Assert.Equal(fish - Play.Stock("Fish"), spots.Sum(z => z.CurrentFishQuantity));
+        }
+
+        /// <summary>The fishing spots within the fishing building's reach when it stands at the position.</summary>
+        private static FishZone[] Spots(LevelMap map, Vector2I position)
+        {
+            Vector2I centre = position + new Vector2I(1, 1);
+            return map.ListMapEntitiesWithComponent<FishZone>().Where(z => z.CenterPos.DistanceSquare(centre) <= 9).ToArray();
+        }
+
+        /// <summary>The villager with the most time left, selected.</summary>
+        private static Villager Rested()
+        {
+            return Play.SelectVillager(Village.Village.Instance.Villagers.OrderByDescending(v => v.actionTime).First().name.Replace("(Clone)", ""));
         }
 
         /// <summary>What the game logged to the error stream while the action ran.</summary>

@@ -28,12 +28,13 @@ namespace Jalmeria.Tests
             Setup.Survival("1234");
             Play.SelectVillager("Ada");
             Play.GiveTool("Stone Axe");
-            Assert.NotNull(Play.StandingBuilding("Dwelling"));
+            Assert.NotNull(Play.StandingBuilding("Warehouse"));
+            Play.Bring("Berries", 5);
             Play.EndTurn();
             int turn = Turn;
             string island = Report.Island();
             string village = Report.Village();
-            Assert.Contains("Building: Dwelling", village);
+            Assert.Contains("Building: Warehouse", village);
             Assert.Contains("Oak Log", village);
             Play.SaveNewGame("My village");
 
@@ -51,6 +52,10 @@ namespace Jalmeria.Tests
             // The villagers' skills and modifiers are the game's own, not copies of them.
             Assert.Same(Content.Skills["Woodcutting"], ada.knownSkills[0].skill);
             Assert.All(ada.modifiers, m => Assert.Contains(m, Content.Modifiers.Values));
+            // The warehouse holds the loaded stock itself.
+            Building.Warehouse warehouse = Village.Village.Instance.Warehouses.Single();
+            Assert.Equal(Village.Village.Instance.GetItemInstances().Select(i => i.GetComponent<Map.ItemOnMap>()).OrderBy(i => i.name),
+                warehouse.storageSlots.Select(slot => slot.itemOnMap).Where(i => i != null).OrderBy(i => i.name));
             Play.EndTurn();
             Assert.Equal(turn + 1, Turn);
         }

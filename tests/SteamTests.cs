@@ -22,7 +22,7 @@ namespace Jalmeria.Tests
             Assert.Equal(new[] { 1, 1, unspent, 1 }, new[] { Content.CratesOpenedStat, Content.TotalSpentTimeStat, Content.TotalWastedTimeStat, Content.LongestRunStat }.Select(Stat));
             Assert.Equal(new[] { Id.FirstBuilding }, Achievements());
 
-            CheatTests.Type("wipe");
+            Type("wipe");
             Assert.Equal(0, Stat(Content.CratesOpenedStat));
             Assert.Empty(Achievements());
         }
@@ -36,7 +36,7 @@ namespace Jalmeria.Tests
             Play.HarvestFromPanel(Play.FindOnMap("Crate").positionOnMap);
             Play.FinishedBuilding("Dwelling");
             Play.EndTurn();
-            CheatTests.Type("wipe");
+            Type("wipe");
 
             Assert.Equal(new[] { 0, 5, 0, 0 }, new[] { Content.CratesOpenedStat, Content.TotalSpentTimeStat, Content.TotalWastedTimeStat, Content.LongestRunStat }.Select(Stat));
             Assert.Equal(new[] { Id.DieTutorial }, Achievements());
@@ -51,6 +51,15 @@ namespace Jalmeria.Tests
             SteamUserStats.ResetAllStats(true);
             Play.NewSurvivalGame("1234");
             return Village.Village.Instance;
+        }
+
+        /// <summary>The cheat code typed, a key press per letter.</summary>
+        private static void Type(string code)
+        {
+            foreach (char c in code)
+            {
+                Play.PressKey(System.Enum.Parse<UnityEngine.KeyCode>(c.ToString().ToUpperInvariant()));
+            }
         }
 
         private static int Stat(string name)

@@ -1,56 +1,132 @@
 using System;
+using System.IO;
 using System.Linq;
 using Jalmeria.Building;
 using Jalmeria.Example;
+using Jalmeria.Item;
 using Jalmeria.UI;
+using Jalmeria.UI.Build;
+using Jalmeria.UI.Store;
+using Jalmeria.UI.Tab;
+using Jalmeria.UI.Tab.Content;
+using Jalmeria.UI.Window;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Jalmeria.Tests
 {
+    /// <summary>Job 10: items stored in warehouses within their slots, the storage window, the food preview.</summary>
     public class StorageTests
     {
-        private readonly ITestOutputHelper output;
-        public StorageTests(ITestOutputHelper output) { this.output = output; }
-
-        private string S((string item, int q)[] l) => string.Join(",", l.Select(x => x.item + ":" + x.q));
+        private static ItemGroup Foods => Content.Items["Berries"].group;
 
         [Fact]
-        public void Scratch()
+        public void HarvestedItemsFlyIntoTheWarehouseAndTheStorageWindowListsThemByGroup()
         {
-            var err = new System.IO.StringWriter();
-            Console.SetError(err);
             Setup.Survival();
-            output.WriteLine("stock start " + string.Join(",", Village.Village.Instance.GetItemInstances().Select(i => i.item.name + ":" + i.quantity + (i.inWarehouse ? "W" : ""))));
-            var fp = UIManager.Instance.foodStockPreview;
-            output.WriteLine("food " + fp.currentStockText.text + "/" + fp.turnConsumptionText.text + " " + Village.Village.Instance.GetAvailableFoodQuantity());
-            var win = Play.OpenStorageWindow();
-            output.WriteLine("win " + win.gameObject.activeSelf + " " + S(Play.StorageList()));
-            Play.Bring("Berries", 5);
-            output.WriteLine("food " + fp.currentStockText.text + "/" + fp.turnConsumptionText.text + " " + Village.Village.Instance.GetAvailableFoodQuantity());
-            Building.Building b = Play.FinishedBuilding("Warehouse");
-            Warehouse wh = b.GetComponent<Warehouse>();
-            Engine.PlayFrames(300);
-            output.WriteLine("slots " + S(Play.Slots(wh)));
-            Play.Bring("Berries", 5);
-            Play.Bring("Oak Log", 3);
-            output.WriteLine("slots " + S(Play.Slots(wh)));
-            output.WriteLine("stock " + string.Join(",", Village.Village.Instance.GetItemInstances().Select(i => i.item.name + ":" + i.quantity + (i.inWarehouse ? "W" : ""))));
-            win = Play.ClickStoreGroup(Content.Items["Berries"].group);
-            output.WriteLine("win " + win.gameObject.activeSelf + " " + S(Play.StorageList()) + " title " + win.itemGroupTitleText.Key);
-            win = Play.ClickStoreGroup(null);
-            output.WriteLine("win all " + S(Play.StorageList()));
-            win = Play.ClickStoreGroup(Content.Items["Stone Axe"].group);
-            output.WriteLine("win tools " + S(Play.StorageList()));
-            output.WriteLine("food " + fp.currentStockText.text + "/" + fp.turnConsumptionText.text + " " + fp.toolTipText.text);
-            win.StockpileShortcutClicked();
-            Engine.PlayFrames(2);
-            var bt = Scenes.Find<Jalmeria.UI.Tab.Content.BuildTabContent>();
-            output.WriteLine("shortcut " + (Scenes.Find<Jalmeria.UI.Tab.TabSelector>().SelectedTabItem == Content.BuildTabItem) + " " + bt.buildingListContainer.GetComponentsInChildren<Jalmeria.UI.Build.BuildingButton>().Select(x=>x.building.name).FirstOrDefault() + " win " + win.gameObject.activeSelf);
-            Play.PressKey(KeyCode.S);
-            output.WriteLine("win after S " + win.gameObject.activeSelf);
-            output.WriteLine(err.ToString());
+            StringWriter errors = new StringWriter();
+            TextWriter stderr = Console.Error;
+            Console.SetError(errors);
+            try
+            {
+                Warehouse warehouse = Play.FinishedBuilding("Warehouse").GetComponent<Warehouse>();
+                Play.HarvestFromPanel(Play.FindOnMap("Berry Bush").positionOnMap);
+                Assert.Equal(new[] { ("Berries", 3), ("Berry Bush Seeds", 1) }, Play.Slots(warehouse).Take(2));
+                Assert.Equal(6, warehouse.EmptySlotCount);
+                Assert.All(Village.Village.Instance.GetItemInstances(), i => Assert.True(i.inWarehouse));
+
+                // Opened by its key on all items, then a group's button, then a group's number key.
+                StorageWindow window = Play.OpenStorageWindow();
+                Assert.True(window.gameObject.activeSelf);
+                Assert.Equal(new[] { ("Berries", 3), ("Berry Bush Seeds", 1) }, Play.StorageList());
+                Play.ClickStoreGroup(Foods);
+                Assert.Equal(new[] { ("Berries", 3) }, Play.StorageList());
+                Assert.Equal("ItemGroup_Foods", window.itemGroupTitleText.Key);
+                Assert.False(window.storeGroupButtons.First(b => b.itemGroup == Foods).GetComponent<Button>().interactable);
+                Play.PressKey(KeyCode.Alpha4);
+                Assert.Equal(new[] { ("Berry Bush Seeds", 1) }, Play.StorageList());
+                Assert.True(window.storeGroupButtons.First(b => b.itemGroup == Foods).GetComponent<Button>().interactable);
+
+                // The warehouse's details show its slots.
+                WarehouseDetails details = Play.ShowBuildingDetails(warehouse.GetComponent<Building.Building>()).warehouseDetails;
+                StoredItemFrame[] frames = details.storedItemListContainer.GetComponentsInChildren<StoredItemFrame>();
+                Assert.Equal(new[] { "3", "1" }, frames.Where(f => f.icon.gameObject.activeSelf).Select(f => f.quantityText.text));
+                Assert.Equal(6, frames.Count(f => !f.quantityText.transform.parent.gameObject.activeSelf));
+
+                // The stockpile shortcut opens the build tab on the storage buildings.
+                window.StockpileShortcutClicked();
+                Engine.PlayFrames(2);
+                Assert.Equal(Content.BuildTabItem, Scenes.Find<TabSelector>().SelectedTabItem);
+                Assert.Equal(new[] { "Warehouse" }, Scenes.Find<BuildTabContent>().buildingListContainer.GetComponentsInChildren<BuildingButton>().Select(b => b.building.name));
+                Play.PressKey(KeyCode.S);
+                Assert.False(window.gameObject.activeSelf);
+            }
+            finally
+            {
+                Console.SetError(stderr);
+            }
+            Assert.Equal("", errors.ToString());
+        }
+
+        [Fact]
+        public void AWarehouseTakesTheNearestItemsInItsSlotsAndAFullOneLeavesNewKindsOutside()
+        {
+            Setup.Survival();
+            string[] kinds = { "Oak Log", "Pine Log", "Granite Stone", "Shale Stone", "Malachite Ore", "Cassiterite Ore", "Magnetite Ore", "Clay", "Reed Fiber" };
+            foreach (string kind in kinds)
+            {
+                Play.Bring(kind, 2);
+            }
+            // Built among nine kinds lying about, it pulls in the eight nearest.
+            Warehouse warehouse = Play.FinishedBuilding("Warehouse").GetComponent<Warehouse>();
+            Engine.PlayFrames(400);
+            Assert.Equal(0, warehouse.EmptySlotCount);
+            Assert.True(Scenes.Find<Village.Manager.StockManager>().IsStorageFull());
+            ItemInstance[] outside = Village.Village.Instance.GetItemInstances(false).ToArray();
+            string left = Assert.Single(outside).item.name;
+            Assert.Equal(kinds.Except(new[] { left }).OrderBy(k => k), Play.Slots(warehouse).Select(s => s.item).OrderBy(k => k));
+
+            // More of a stored kind joins its slot; more of the one outside joins its stack there.
+            string stored = Play.Slots(warehouse)[0].item;
+            Play.Bring(stored, 3);
+            Play.Bring(left, 3);
+            Play.Bring("Wheat", 1);
+            Assert.Equal((stored, 5), Play.Slots(warehouse)[0]);
+            Assert.Equal(new[] { ("Wheat", 1), (left, 5) }, Village.Village.Instance.GetItemInstances(false).Select(i => (i.item.name, i.quantity)).OrderBy(i => i.Item2));
+            Assert.Equal(kinds.Length + 1, Play.ClickStoreGroup(null).itemListContainer.GetComponentsInChildren<StoredItemFrame>().Length);
+        }
+
+        [Fact]
+        public void ToolsNeverShareASlot()
+        {
+            Setup.Survival();
+            Warehouse warehouse = Play.FinishedBuilding("Warehouse").GetComponent<Warehouse>();
+            Play.Bring("Stone Axe", 1);
+            Play.Bring("Stone Axe", 1);
+            Assert.Equal(new[] { ("Stone Axe", 1), ("Stone Axe", 1) }, Play.Slots(warehouse).Where(s => s.item != null));
+            // The storage window lists each tool on its own.
+            Play.ClickStoreGroup(Content.Items["Stone Axe"].group);
+            Assert.Equal(new[] { ("Stone Axe", 1), ("Stone Axe", 1) }, Play.StorageList());
+        }
+
+        [Fact]
+        public void TheFoodPreviewCountsFoodInAndOutOfWarehousesAgainstTheTurnsMeals()
+        {
+            Setup.Survival();
+            FoodStockPreview preview = UIManager.Instance.foodStockPreview;
+            Assert.Equal(("0", "3"), (preview.currentStockText.text, preview.turnConsumptionText.text));
+            Assert.Equal(preview.colorKO, preview.currentStockText.color);
+
+            // Berries lying outside, then seeds and berries in a warehouse: only food counts.
+            Play.HarvestFromPanel(Play.FindOnMap("Berry Bush").positionOnMap);
+            Assert.Equal("3", preview.currentStockText.text);
+            Play.FinishedBuilding("Warehouse");
+            Play.HarvestFromPanel(Play.FindOnMap("Berry Bush").positionOnMap);
+            Assert.Equal(6, Village.Village.Instance.GetItemInstances().Where(i => i.inWarehouse && i.item.name == "Berries").Sum(i => i.quantity));
+            Assert.Equal("6", preview.currentStockText.text);
+            Assert.Equal(preview.colorOK, preview.currentStockText.color);
+            Assert.Equal("Food in stock: 6\nFull meals for everyone: 3\nMinimum, one each: 3", preview.toolTipText.text);
         }
     }
 }

@@ -76,6 +76,7 @@ public class CrittersManager : MonoBehaviour
 			Vector2I selectedPosition = critterData.PotentialPositions[rdmIndex];
 
 			var crittersEntity = Instantiate(critterData.mapEntityPrefab);
+			crittersEntity.name = critterData.mapEntityPrefab.name;
 			// About half of the critters are mirrored.
 			if (Random.Range(0, 2) == 0)
 			{
