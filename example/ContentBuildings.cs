@@ -120,7 +120,7 @@ namespace Jalmeria.Example
         /// <summary>
         /// The level's build tab: a group button for each building group (housing first, the
         /// default), the structure and warmth attributes, the build tool's cell markers, and a tab
-        /// item under the tab selector that opens the tab with the build tool.
+        /// item under the tab selector that opens the tab.
         /// </summary>
         public static void BuildTab(BuildTabContent tab)
         {
@@ -163,7 +163,8 @@ namespace Jalmeria.Example
             BuildTabItem = item.AddComponent<TabItem>();
             BuildTabItem.titleKey = "BuildTabTitle";
             BuildTabItem.content = tab;
-            BuildTabItem.mapInteractionTool = tool;
+            // The tab opens on the default tool: the build tool is taken by the build button, once the materials are there.
+            BuildTabItem.mapInteractionTool = Scenes.Find<DefaultTool>();
         }
 
         /// <summary>

@@ -56,6 +56,7 @@ namespace Jalmeria.Example
             BuildPlantRecipes();
             BuildTips();
             BuildScenarios();
+            BuildSelection();
         }
 
         static partial void BuildBuildings();
@@ -63,6 +64,7 @@ namespace Jalmeria.Example
         static partial void BuildPlantRecipes();
         static partial void BuildTips();
         static partial void BuildScenarios();
+        static partial void BuildSelection();
 
         public static void TipsManager(TipsManager tips)
         {

@@ -54,6 +54,13 @@ namespace Jalmeria.Example
             panel.harvestButtonKey = "HarvestButton";
             panel.recycleButtonKey = "RecycleButton";
             panel.harvestActionSprite = panel.recycleActionSprite = Blank;
+            // A plant's next stages, each line's image with the tooltip that names the stage.
+            panel.plantDetails = Scenes.Parts<PlantDetails>(panel, 1)[0];
+            panel.plantDetails.plantDetailsLinePrefab = Scenes.Prefab<PlantDetailsLine>("Plant Details Line", l =>
+            {
+                l.nextStageImage = Scenes.Parts<Image>(l, 1)[0];
+                l.nextStageImage.gameObject.AddComponent<ToolTipDisplayer>();
+            });
         }
 
         /// <summary>

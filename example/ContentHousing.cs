@@ -90,6 +90,21 @@ namespace Jalmeria.Example
             HouseTabItem.mapInteractionTool = Scenes.Find<HouseTool>();
         }
 
+        /// <summary>The housing preview: green while every villager has a home, red otherwise.</summary>
+        public static void HousingPreview(HousingPreview preview)
+        {
+            preview.colorOK = Color.green;
+            preview.colorKO = Color.red;
+        }
+
+        /// <summary>The food preview: green when the stock fills everyone, yellow when it gives one each, red below.</summary>
+        public static void FoodStockPreview(FoodStockPreview preview)
+        {
+            preview.colorOK = Color.green;
+            preview.colorNeutral = new Color(1f, 0.8f, 0f, 1f);
+            preview.colorKO = Color.red;
+        }
+
         /// <summary>A reference that the prefab leaves unset: the part made for it is dropped.</summary>
         private static void Unset<T>(ref T part, Component owner) where T : Component
         {

@@ -27,14 +27,18 @@ namespace Jalmeria.Example
         }
 
         /// <summary>
-        /// The build tab opened, the group button of the building clicked, then the building's
-        /// button in the group's list, unless already selected; false when the list has no button
-        /// for it.
+        /// The build tab opened, then, unless the building is already selected, its group's button
+        /// clicked and the building's button in the group's list; false when the list has no
+        /// button for it.
         /// </summary>
         public static bool SelectBuilding(string name)
         {
             BuildTabContent tab = OpenBuildTab();
             Building.Building building = Content.Buildings[name];
+            if (tab.SelectedBuilding == building)
+            {
+                return true;
+            }
             BuildingGroup group = Content.BuildingList.groups.First(g => g.buildings.Contains(building));
             tab.GetBuildingGroupButton(group).Click();
             Engine.PlayFrame();
@@ -43,11 +47,8 @@ namespace Jalmeria.Example
             {
                 return false;
             }
-            if (tab.SelectedBuilding != building)
-            {
-                button.Click();
-                Engine.PlayFrame();
-            }
+            button.Click();
+            Engine.PlayFrame();
             return true;
         }
 
@@ -116,7 +117,8 @@ namespace Jalmeria.Example
         /// <summary>
         /// The site's details opened, as selecting it shows them, and the site panel's button that
         /// spends the most the villager can (or the one-hour button); frames until the elements
-        /// have appeared and the panel is free again. The hours the villager spent.
+        /// have appeared, the panel is free again and what a finished building sets flying has
+        /// landed. The hours the villager spent.
         /// </summary>
         public static int WorkOnSite(Building.Building site, string villager, bool oneHour = false)
         {
@@ -133,7 +135,8 @@ namespace Jalmeria.Example
                 panel.UseSpendMaxTimeButton();
             }
             Engine.PlayUntil(() => InteractionManager.Instance.UIInteractionPermitted, 5000);
-            Engine.PlayFrames(10);
+            // A finished warehouse takes in the loose items nearby: they fly there.
+            Engine.PlayFrames(300);
             return time - worker.actionTime;
         }
 
@@ -210,7 +213,12 @@ namespace Jalmeria.Example
         public static bool IsFreeSite(Building.Building prefab, Vector2I position)
         {
             LevelMap map = Village.Village.Instance.levelMap;
-            if (!BuildingUtility.ManageConstraints(prefab, map, position, false, out List<string> feedback))
+            // The check sets the renderer's altitude for a ghost; the prefab's is put back.
+            Map.Renderer.BuildingRenderer renderer = prefab.GetComponent<Map.Renderer.BuildingRenderer>();
+            (bool forced, int altitude) = (renderer.useForcedAltitude, renderer.forcedAltitude);
+            bool valid = BuildingUtility.ManageConstraints(prefab, map, position, false, out List<string> feedback);
+            (renderer.useForcedAltitude, renderer.forcedAltitude) = (forced, altitude);
+            if (!valid)
             {
                 return false;
             }

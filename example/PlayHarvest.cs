@@ -58,11 +58,14 @@ namespace Jalmeria.Example
         }
 
         /// <summary>
-        /// A right click on what can be harvested or recycled at the cell opens its details
-        /// panel; the panel, or null when the click opened none.
+        /// The open tab closed (the map's default tool back), then a right click on what can be
+        /// harvested or recycled at the cell opens its details panel; the panel, or null when the
+        /// click opened none.
         /// </summary>
         public static HarvestDetailsPanel OpenHarvestDetails(Vector2I position)
         {
+            Scenes.Find<Jalmeria.UI.Tab.TabSelector>().SelectedTabItem = null;
+            Engine.PlayFrame();
             ClickCell(position, PointerEventData.InputButton.Right);
             HarvestDetailsPanel panel = UIManager.Instance.harvestTooltip.harvestDetailsPanel;
             return panel.gameObject.activeInHierarchy ? panel : null;

@@ -71,7 +71,7 @@ namespace Jalmeria.Example
             AddCommon();
             Add<LevelController>(Content.Levels);
             Add<MainCamera>();
-            Add<CameraLimits>();
+            Add<CameraLimits>(Content.CameraLimits);
             Add<Calendar>();
             foreach (Type type in new[]
             {
@@ -90,17 +90,23 @@ namespace Jalmeria.Example
             // The building details' site panel subscribes to its buttons' bars on waking.
             woken.Add(Add<BuildingDetails>(Content.BuildingDetails).gameObject);
             Content.FarmingBuildingPanel(Find<BuildingDetails>());
+            // Its site and warehouse panels, woken with it, then close: a building of their kind opens one.
+            woken.Add(Find<BuildingDetails>().buildingSiteDetails.gameObject);
+            woken.Add(Find<BuildingDetails>().warehouseDetails.gameObject);
             Add<UI.Tab.Content.CraftTabContent>(Content.CraftTab);
             Add<UI.Tab.Content.HouseTabContent>(Content.HouseTab);
             // The HUD's previews of housing and food; the storage window opens on its key.
-            Add<HousingPreview>();
-            Add<FoodStockPreview>();
+            Add<HousingPreview>(Content.HousingPreview);
+            Add<FoodStockPreview>(Content.FoodStockPreview);
             closed.Add(Add<StorageWindow>(Content.StorageWindow).gameObject);
             Content.VillagerPanel(Find<VillagerSelector>());
             closed.Add(Add<CharacterWindow>(Content.CharacterWindow).gameObject);
             // The escape menu's save and load buttons open the save list.
             Add<SaveListPanel>();
             Add<HarvestDetailsPanel>(Content.HarvestPanel);
+            // The panels a click on a hand-sown seed or a special action entity opens.
+            Add<UI.Tab.Content.HandSownSeedDetails>(Content.SeedDetails);
+            Add<UI.Tab.Content.SpecialActionEntityDetails>();
             // The harvest tooltip shows when the pointer rests on what can be harvested.
             closed.Add(Add<HarvestTooltip>(Content.HarvestTooltip).gameObject);
             Add<ObjectivesWindow>(Content.ObjectivesWindow);

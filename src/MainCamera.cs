@@ -2,6 +2,7 @@ using System;
 using DG.Tweening;
 using Jalmeria.Audio;
 using Jalmeria.Map;
+using Jalmeria.Map.Renderer;
 using Jalmeria.Save;
 using UnityEngine;
 
@@ -63,9 +64,20 @@ namespace Jalmeria
             currentZoomLevelGoal = Mathf.Clamp(cam.orthographicSize, minZoomLevel, maxZoomLevel);
         }
 
+        /// <summary>
+        /// The entity's own object stays at the map's origin: the first sprite of its middle cell
+        /// element stands where it shows (a moving entity's sprites carry its cell's position).
+        /// </summary>
         public static Transform GetEntityTransform(MapEntity mapEntity)
         {
-            return mapEntity.transform;
+            MapEntityRenderer renderer = mapEntity.GetComponent<MapEntityRenderer>();
+            CellElement[][] elements = renderer == null ? null : renderer.GetCellElements(Village.Village.Instance.levelMap);
+            if (elements == null)
+            {
+                return mapEntity.transform;
+            }
+            Transform element = elements[(elements.Length - 1) / 2][(elements[0].Length - 1) / 2].transform;
+            return element.childCount > 0 ? element.GetChild(0) : element;
         }
 
         public void Center(Transform target)

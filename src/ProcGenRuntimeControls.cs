@@ -64,8 +64,9 @@ public class ProcGenRuntimeControls : MonoBehaviour
     }
 
     /// <summary>
-    /// The map is hidden while it is cleared and rebuilt. The yields let destroyed children go away
-    /// before Init and Generate run.
+    /// The map is hidden while it is cleared and its cells rebuilt, and shown again for Generate,
+    /// which finds the cells' elements only on active cells. The yields let destroyed children go
+    /// away before Init and Generate run.
     /// </summary>
     private IEnumerator Froutch(int size, bool newSeed = true)
     {
@@ -83,8 +84,8 @@ public class ProcGenRuntimeControls : MonoBehaviour
             mapGenerator.globalSmoothFactor = 64f / size;
         }
         Debug.Log("Size and seed: " + size + ", " + mapGenerator.seed);
+        mapGenerator.levelMap.gameObject.SetActive(true);
         yield return StartCoroutine(mapGenerator.Generate());
         Debug.Log("bleigh");
-        mapGenerator.levelMap.gameObject.SetActive(true);
     }
 }

@@ -1,48 +1,205 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Jalmeria.Building;
 using Jalmeria.Example;
+using Jalmeria.Map;
+using Jalmeria.Save;
 using Jalmeria.UI.Tab.Content;
-using Xunit;
-using Xunit.Abstractions;
 using UnityEngine;
+using Xunit;
 
 namespace Jalmeria.Tests
 {
+    /// <summary>Job 5: a building placed from the build tab and built with the villagers' time.</summary>
     public class BuildTests
     {
-        private readonly ITestOutputHelper output;
-        public BuildTests(ITestOutputHelper output) { this.output = output; }
+        private static readonly string[] Kinds = { "Dwelling", "Warehouse", "Workshop", "Farming Building", "Fishing Building", "Mine", "Quarry" };
 
         [Fact]
-        public void Probe()
+        public void EachKindIsPlacedBuiltWithVillagersTimeAndCountedByTheVillage()
         {
             Setup.Survival("1234");
-            var v = Village.Village.Instance;
-            var m = v.levelMap;
-            foreach (var n in Content.Buildings.Keys) { var b = Content.Buildings[n]; var list = Enumerable.Range(0, m.size - b.physicsModel.Width + 1).SelectMany(x => Enumerable.Range(0, m.size - b.physicsModel.Height + 1).Select(y => new Vector2I(x, y))).Where(p => Play.IsFreeSite(b, p)).ToList(); output.WriteLine(n + " " + list.Count + ": " + string.Join(" ", list)); }
-            Play.Bring("Oak Log", 40);
-            Play.Bring("Reed Fiber", 20);
-            Play.Bring("Granite Stone", 20);
-            foreach (string name in new[] { "Dwelling", "Warehouse", "Workshop", "Farming Building", "Fishing Building", "Mine", "Quarry" })
+            Village.Village village = Village.Village.Instance;
+            Play.Bring("Oak Log", 20);
+            Play.Bring("Reed Fiber", 10);
+            Play.Bring("Granite Stone", 10);
+            Assert.False(village.unlocksManager.IsUnlocked(Content.Buildings["Mine"]));
+
+            string[] errors = Errors(() =>
             {
-                var pos = Play.FindSite(name);
-                output.WriteLine("stock: " + string.Join(", ", v.GetItemInstances().GroupBy(i => i.item.name).Select(g => g.Key + " " + g.Sum(i => i.quantity))));
-                output.WriteLine(name + " at " + pos);
-                foreach (var it in v.GetItemInstances()) output.WriteLine("   " + it.item.name + " " + it.quantity + " at " + it.GetComponent<Jalmeria.Map.MapEntity>().positionOnMap + " wh " + it.inWarehouse + " id " + it.GetHashCode());
-                if (pos == null) { var b = Content.Buildings[name]; var ok = BuildingUtility.ManageConstraints(b, v.levelMap, new Vector2I(11, 20), false, out var fb); output.WriteLine(" cons " + ok + " " + string.Join(",", fb) + " pm " + b.physicsModel.Width + " c " + b.constraints.Length); }
-                if (pos == null) continue;
-                var site = Play.PlaceSite(name, pos.Value);
-                output.WriteLine(" site " + site + " feedback " + string.Join(",", Play.BuildFeedback()) + " msg " + Scenes.Find<BuildTabContent>().startSiteMessage.text);
-                if (site == null) continue;
-                for (int i = 0; i < 10 && site.IsBeingBuilt(); i++)
+                foreach (string kind in Kinds)
                 {
-                    var worker = v.Villagers.FirstOrDefault(x => x.actionTime > 0);
-                    if (worker == null) { Play.EndTurn(); continue; }
-                    int h = Play.WorkOnSite(site, worker.name.Replace("(Clone)", ""));
-                    output.WriteLine(" " + worker.name + " worked " + h + " spent " + site.spentBuildTime + "/" + site.requiredBuildTime);
+                    Building.Building site = Play.PlaceSite(kind, Play.FindSite(kind).Value);
+                    Assert.True(site.IsBeingBuilt(), kind);
+                    for (int turns = 0; site.IsBeingBuilt() && turns < 5;)
+                    {
+                        Village.Villager worker = village.Villagers.FirstOrDefault(v => v.actionTime > 0);
+                        if (worker == null)
+                        {
+                            Play.EndTurn();
+                            turns++;
+                            continue;
+                        }
+                        Play.WorkOnSite(site, Name(worker));
+                    }
                 }
+            });
+
+            Assert.Empty(errors);
+            Assert.All(Kinds, kind => Assert.False(Assert.Single(Play.Buildings(kind)).IsBeingBuilt()));
+            Assert.Equal(new[] { 1, 1, 1 }, new[] { village.Dwellings.Count, village.Warehouses.Count, Play.Buildings("Workshop").Count(b => village.HasWorkshop(b.prefab.GetComponent<Workshop>())) });
+            // The workshop has unlocked the mine.
+            Assert.True(village.unlocksManager.IsUnlocked(Content.Buildings["Mine"]));
+        }
+
+        /// <summary>Cells the build tool refuses, found on the island by what lies there; the tool says why.</summary>
+        [Theory]
+        [InlineData("Dwelling", "water", "NoWaterRequired")]
+        [InlineData("Dwelling", "slope", "FlatTerrainRequired")]
+        [InlineData("Dwelling", "occupied", "BlockingObject")]
+        [InlineData("Mine", "no ore", "OreVeinRequired")]
+        [InlineData("Fishing Building", "dry", "SeaRequired")]
+        [InlineData("Quarry", "wet dig", "NoWaterRequired")]
+        public void TheBuildToolRefusesACellThatBreaksAConstraint(string kind, string ground, string feedback)
+        {
+            Setup.Survival("1234");
+            Play.Bring("Oak Log", 20);
+            Play.Bring("Reed Fiber", 10);
+            Play.Bring("Granite Stone", 10);
+            Play.FinishedBuilding("Workshop");
+            LevelMap map = Village.Village.Instance.levelMap;
+            PhysicsModelSize(kind, out int width, out int height);
+            Func<Vector2I, IEnumerable<Vector2I>> cells = p => Enumerable.Range(0, width).SelectMany(i => Enumerable.Range(0, height).Select(j => new Vector2I(p.x + i, p.y + j)));
+            Func<Vector2I, bool> wet = c => MapUtility.GetWaterHeight(c, map) > 0;
+            Func<Vector2I, bool> dry = p => !cells(p).Any(wet);
+            Vector2I position = ground switch
+            {
+                "water" => Positions(kind).First(p => cells(p).Count(wet) == 1),
+                "slope" => Positions(kind).First(p => dry(p) && cells(p).Max(c => map.GetCell(c).Altitude) - cells(p).Min(c => map.GetCell(c).Altitude) > GameConstants.Instance.maxAltitudeDiffToBuild),
+                "occupied" => Play.PlaceSite("Dwelling", Play.FindSite("Dwelling").Value).positionOnMap,
+                "no ore" => Play.FindSite("Farming Building", p => !cells(p).Any(c => map.GetEntityComponentAtPos<OreVein>(c) != null)).Value,
+                "dry" => Play.FindSite("Farming Building").Value,
+                _ => Positions(kind).First(p => wet(new Vector2I(p.x + 1, p.y + 1)) && !wet(new Vector2I(p.x + 2, p.y + 2))),
+            };
+            int[] stock = Stock();
+
+            Assert.Null(Play.PlaceSite(kind, position));
+            Assert.Contains(feedback, Play.BuildFeedback());
+            Assert.Equal(stock, Stock());
+        }
+
+        [Fact]
+        public void TheSiteTakesEachPartsQuantityOfTheMaterialChosenAndIsRefusedWhenOneIsShort()
+        {
+            Setup.Survival("1234");
+            Play.Bring("Oak Log", 10);
+            Play.Bring("Pine Log", 10);
+            Play.Bring("Reed Fiber", 7);
+            Assert.True(Play.SelectBuilding("Dwelling"));
+            Assert.True(Play.ChooseMaterial(0, "Pine Log"));
+            Building.Building dwelling = Play.PlaceSite("Dwelling", Play.FindSite("Dwelling").Value);
+
+            // Four walls of one log each, four roofs of one fibre each.
+            Assert.Equal(new[] { 10, 6, 3 }, new[] { Play.Stock("Oak Log"), Play.Stock("Pine Log"), Play.Stock("Reed Fiber") });
+            Assert.Equal(new[] { "Pine", "Reed" }, dwelling.buildingChosenEssences.Select(e => e.name));
+            // Structure: 1 and the pine's solidity 1 for the frame, the reed's 1 for the roof.
+            Assert.Equal((3, 3), (dwelling.maxStructure, dwelling.CurrentStructure));
+
+            Assert.Null(Play.PlaceSite("Dwelling", Play.FindSite("Dwelling").Value));
+            Assert.Contains("Reed Fiber", Scenes.Find<BuildTabContent>().startSiteMessage.text);
+            Assert.Equal(3, Play.Stock("Reed Fiber"));
+        }
+
+        [Fact]
+        public void TheSiteGrowsWithTheHoursSpentTwiceForABuilderAndKeepsThemOverTheTurn()
+        {
+            Setup.Survival("1234");
+            Play.Bring("Oak Log", 4);
+            Play.Bring("Reed Fiber", 4);
+            Building.Building site = Play.PlaceSite("Dwelling", Play.FindSite("Dwelling").Value);
+            Assert.Equal((0, 6), (site.spentBuildTime, site.requiredBuildTime));
+            // Only the four bases show on a new site.
+            Assert.Equal(4, site.GetElementInstances().Count);
+
+            Assert.Equal(1, Play.WorkOnSite(site, "Bram", true));
+            Assert.Equal(1, site.spentBuildTime);
+            Assert.Equal(4 + 8 * 1 / 6, site.GetElementInstances().Count);
+            Assert.Equal(1, Play.WorkOnSite(site, "Ada", true));
+            Assert.Equal(3, site.spentBuildTime);
+
+            Play.EndTurn();
+            Assert.True(site.IsBeingBuilt());
+            Assert.Equal(3, site.spentBuildTime);
+            Assert.Empty(Village.Village.Instance.Dwellings.Where(d => !d.GetComponent<Building.Building>().IsBeingBuilt()));
+            // Cleo spends what is left, three hours, and the building is finished with all its elements.
+            Assert.Equal(3, Play.WorkOnSite(site, "Cleo"));
+            Assert.False(site.IsBeingBuilt());
+            Assert.Equal(12, site.GetElementInstances().Count);
+            Assert.Contains(site.GetComponent<Dwelling>(), Village.Village.Instance.Dwellings);
+        }
+
+        [Fact]
+        public void InGodModeTheSiteIsFinishedAtOnceAndTakesNoMaterials()
+        {
+            Setup.Survival("1234");
+            Play.Bring("Oak Log", 4);
+            Play.Bring("Reed Fiber", 4);
+            foreach (char c in "immune")
+            {
+                Play.PressKey(Enum.Parse<KeyCode>(c.ToString().ToUpperInvariant()));
             }
-            output.WriteLine("dwellings " + v.Dwellings.Count + " warehouses " + v.Warehouses.Count);
-            output.WriteLine("stock: " + string.Join(", ", v.GetItemInstances().GroupBy(i => i.item.name).Select(g => g.Key + " " + g.Sum(i => i.quantity))));
+            Assert.True(GlobalControl.Instance.godMode);
+
+            Building.Building dwelling = Play.PlaceSite("Dwelling", Play.FindSite("Dwelling").Value);
+
+            Assert.Equal(dwelling.requiredBuildTime, dwelling.spentBuildTime);
+            Assert.Contains(dwelling.GetComponent<Dwelling>(), Village.Village.Instance.Dwellings);
+            Assert.Equal(new[] { 4, 4 }, new[] { Play.Stock("Oak Log"), Play.Stock("Reed Fiber") });
+        }
+
+        /// <summary>Every position on the island where the building's footprint fits, nearest the centre first.</summary>
+        private static IEnumerable<Vector2I> Positions(string kind)
+        {
+            LevelMap map = Village.Village.Instance.levelMap;
+            PhysicsModelSize(kind, out int width, out int height);
+            Vector2I centre = new Vector2I(map.size / 2, map.size / 2);
+            return Enumerable.Range(0, map.size - width + 1).SelectMany(x => Enumerable.Range(0, map.size - height + 1).Select(y => new Vector2I(x, y)))
+                .OrderBy(p => p.DistanceSquare(centre));
+        }
+
+        private static void PhysicsModelSize(string kind, out int width, out int height)
+        {
+            width = Content.Buildings[kind].physicsModel.Width;
+            height = Content.Buildings[kind].physicsModel.Height;
+        }
+
+        private static int[] Stock()
+        {
+            return new[] { "Oak Log", "Reed Fiber", "Granite Stone" }.Select(Play.Stock).ToArray();
+        }
+
+        private static string Name(Village.Villager villager)
+        {
+            return villager.name.Replace("(Clone)", "");
+        }
+
+        /// <summary>The exceptions that the engine logged while the action ran.</summary>
+        private static string[] Errors(Action action)
+        {
+            TextWriter old = Console.Error;
+            StringWriter err = new StringWriter();
+            Console.SetError(err);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetError(old);
+            }
+            return err.ToString().Split('\n').Where(l => l.StartsWith("Exception")).ToArray();
         }
     }
 }

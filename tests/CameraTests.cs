@@ -1,57 +1,115 @@
-using System;
-using System.IO;
 using System.Linq;
 using Jalmeria.Example;
-using Jalmeria.Map;
-using Jalmeria.UI;
-using Jalmeria.UI.Tab;
-using Jalmeria.UI.Tab.Content;
+using Jalmeria.Objectives;
+using Jalmeria.UI.VillagerUI;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Jalmeria.Tests
 {
+    /// <summary>Job 3, move and zoom the map: the map keys and the mouse wheel, inside the camera's limits.</summary>
     public class CameraTests
     {
-        private readonly ITestOutputHelper output;
-        public CameraTests(ITestOutputHelper output) { this.output = output; }
+        private static MainCamera Main => MainCamera.Instance;
+
+        private static float Zoom => Main.GetComponent<UnityEngine.Camera>().orthographicSize;
 
         [Fact]
-        public void Probe()
+        public void TheArrowKeysMoveTheMapAndTheWheelZoomsOutAsTheLevelsGoalsAsk()
         {
-            var err = new StringWriter();
-            var old = Console.Error;
-            Console.SetError(err);
-            try
-            {
             Setup.Survival("1234");
-            TabSelector sel = Scenes.Find<TabSelector>();
-            Play.Bring("Wheat Seeds", 3);
-            Play.OpenPlantTab();
-            Play.SelectPlantRecipe("Wheat Seeds");
-            var map = Village.Village.Instance.levelMap;
-            Vector2I cell = default;
-            for (int i = 1; i < map.size - 1 && cell.x == 0; i++) for (int j = 1; j < map.size - 1; j++) { var p = new Vector2I(i, j); if (Jalmeria.Map.Plant.PlantUtil.IsFertilizable(p, map) && MapUtility.GetWaterHeight(p, map) == 0 && MapUtility.GetTopSoilLayer(map, p) != null && MapUtility.GetEntityOccupyingCenter(map, p) == null) { cell = p; break; } }
-            Play.PlantAt(cell);
-            sel.SelectedTabItem = null;
-            Engine.PlayFrame();
-            output.WriteLine("seed at " + cell.x + "," + cell.y + " : " + string.Join(",", map.EntitiesByPos[cell.x][cell.y].Select(e => e.name)));
-            Play.ClickCell(cell, PointerEventData.InputButton.Left);
-            Engine.PlayFrames(2);
-            output.WriteLine($"seed left: alt={sel.AlternativeContent?.GetType().Name}");
-            var hs = Scenes.Find<HandSownSeedDetails>();
-            output.WriteLine($"seed: {hs?.titleText.Key} {hs?.plantedOnText.text}");
+            // The level's objectives: move the map, which reveals zoom out.
+            ObjectiveManager goals = Village.Village.Instance.objectiveManager;
+            goals.Init(Content.CameraGoals);
+            Vector3 start = Main.transform.position;
 
-            // SelectionTool direct
-            var b = Play.FinishedBuilding("Dwelling");
-            var st = Scenes.Find<Jalmeria.Village.Manager.SelectionTool>();
-            var c = map.GetCell(MapUtility.GetCenterPosition(b));
-            try { st.MouseEnterCell(c); st.MouseDownOnCell(c, PointerEventData.InputButton.Left); Engine.PlayFrames(3); output.WriteLine("sel ok " + sel.SelectedTabItem?.name); }
-            catch (Exception e) { output.WriteLine("sel: " + e); }
+            Play.HoldKey(KeyCode.RightArrow, 10);
+            Play.HoldKey(KeyCode.DownArrow, 5);
+
+            // Each frame moves two fifths of a screen height per second: 2 x 200 x 0.02 s.
+            Assert.Equal(start.x + 80, Main.transform.position.x, 2);
+            Assert.Equal(start.y - 40, Main.transform.position.y, 2);
+            Assert.True(goals.IsCompleted(Content.MoveMapGoal));
+            Assert.False(goals.IsCompleted(Content.ZoomOutGoal));
+
+            Play.Wheel(-0.1f);
+
+            Assert.Equal(250, Main.currentZoomLevelGoal);
+            Assert.Equal(250, Zoom, 1);
+            Assert.True(goals.IsCompleted(Content.ZoomOutGoal));
+        }
+
+        [Fact]
+        public void TheCameraStaysInsideItsLimits()
+        {
+            Setup.Survival("1234");
+            CameraLimits limits = CameraLimits.Instance;
+            Assert.Equal((-1408, -1386, 1408, 22), (limits.X0, limits.Y0, limits.X1, limits.Y1));
+
+            // Zoomed out, a key held for two seconds crosses the whole island.
+            Play.Wheel(-0.1f);
+            Play.Wheel(-0.1f);
+            Play.Wheel(-0.1f);
+            Play.HoldKey(KeyCode.LeftArrow, 100);
+            Play.HoldKey(KeyCode.UpArrow, 100);
+            Assert.Equal(new Vector3(limits.X0, limits.Y1, 0), Main.transform.position);
+
+            Play.HoldKey(KeyCode.RightArrow, 100);
+            Play.HoldKey(KeyCode.DownArrow, 100);
+            Assert.Equal(new Vector3(limits.X1, limits.Y0, 0), Main.transform.position);
+
+            // A jump to a place outside stops at the border too.
+            Main.Center(new Vector3(5000, -300, 0), 0);
+            Assert.Equal(new Vector3(limits.X1, -300, 0), Main.transform.position);
+        }
+
+        [Theory]
+        [InlineData(1, 200, 0)]
+        [InlineData(-1, 250, 1)]
+        [InlineData(-2, 312.5f, 2)]
+        [InlineData(-10, 1200, 9)]
+        public void EachWheelStepZoomsByAQuarterWithinTheBoundsAndOnlyAChangeIsHeard(int steps, float zoom, int heard)
+        {
+            Setup.Survival("1234");
+            int zooms = 0;
+            Main.onZoom += () => zooms++;
+
+            for (int i = 0; i < System.Math.Abs(steps); i++)
+            {
+                Play.Wheel(System.Math.Sign(steps) * 0.1f);
             }
-            finally { Console.SetError(old); output.WriteLine(err.ToString()); }
+
+            Assert.Equal(zoom, Main.currentZoomLevelGoal, 2);
+            Assert.Equal(zoom, Zoom, 0);
+            Assert.Equal(heard, zooms);
+            // Back in, step by step, down to the closest view.
+            for (int i = 0; i < 12; i++)
+            {
+                Play.Wheel(0.1f);
+            }
+            Assert.Equal(200, Main.currentZoomLevelGoal);
+        }
+
+        [Fact]
+        public void TheWheelWithCtrlSelectsTheNextVillagerAndTheNightLocksTheMap()
+        {
+            Setup.Survival("1234");
+            Village.Villager first = VillagerSelector.Instance.SelectedVillager;
+            Play.Wheel(-0.1f, ctrl: true);
+            Assert.Equal(200, Main.currentZoomLevelGoal);
+            Assert.NotEqual(first, VillagerSelector.Instance.SelectedVillager);
+            Assert.Equal(Village.Village.Instance.Villagers[1], VillagerSelector.Instance.SelectedVillager);
+
+            // The night: the end-turn button locks the map until dawn.
+            Vector3 position = Main.transform.position;
+            Play.Bring("Berries", 10);
+            Scenes.Find<EndTurnButton>().TryEndTurn();
+            Play.Confirm();
+            Engine.PlayFrames(5);
+            Play.HoldKey(KeyCode.RightArrow, 10);
+            Play.Wheel(-0.1f);
+            Assert.Equal(position, Main.transform.position);
+            Assert.Equal(200, Main.currentZoomLevelGoal);
         }
     }
 }

@@ -60,14 +60,14 @@ namespace Jalmeria.Tests
             Assert.Equal(24, Village.Village.Instance.levelMap.size);
             Assert.Equal(new[] { "Ada", "Bram", "Cleo" }, Village.Village.Instance.Villagers.Select(v => v.name).ToArray());
             Assert.True(Window.gameObject.activeSelf);
-            Assert.Equal(new[] { "ObjectiveEndDay" }, Lines(Window.activeObjectivesList));
+            Assert.Equal(new[] { "End the first day" }, Lines(Window.activeObjectivesList));
 
             Play.EndTurn();
 
             ScenarioVictoryPanel panel = Scenes.Find<ScenarioVictoryPanel>();
             Assert.True(panel.gameObject.activeSelf);
             Assert.Equal("UnlockedCharacter", panel.unlockedCharacterTitle.Key);
-            Assert.Equal(new[] { "ObjectiveEndDay" }, Lines(Window.completedObjectivesList));
+            Assert.Equal(new[] { "End the first day" }, Lines(Window.completedObjectivesList));
             Assert.True(SaveController.LoadCampaignSaveData().GetScenarioData("First Landing").cleared);
             Assert.False(SaveController.LoadCampaignSaveData().GetScenarioData("Settlers").cleared);
             // This scenario keeps its objectives in sight.
@@ -113,18 +113,18 @@ namespace Jalmeria.Tests
         {
             Setup.Title();
             Assert.True(Play.NewScenario(2));
-            Assert.Equal(new[] { "ObjectiveStoreFood (0/6)", "ObjectiveStoreSeeds (0/2)", "ObjectiveStoreFiber (0/3)", "ObjectiveSkilledFarmers (0/2)" },
+            Assert.Equal(new[] { "Store food (0/6)", "Store berry bush seeds (0/2)", "Store fiber (0/3)", "Train farmers (0/2)" },
                 Lines(Window.activeObjectivesList));
             // Reached when revealed: completed at once.
-            Assert.Equal(new[] { "ObjectiveKeepTrees (3/3)" }, Lines(Window.completedObjectivesList));
+            Assert.Equal(new[] { "Keep big trees standing (3/3)" }, Lines(Window.completedObjectivesList));
 
             Window.CloseWindow();
             Harvest("Ada", "Berry Bush");
-            Assert.Contains("ObjectiveStoreFood (3/6)", Lines(Window.activeObjectivesList));
+            Assert.Contains("Store food (3/6)", Lines(Window.activeObjectivesList));
             Harvest("Ada", "Berry Bush");
 
-            Assert.Equal(new[] { "ObjectiveKeepTrees (3/3)", "ObjectiveStoreFood (6/6)", "ObjectiveStoreSeeds (2/2)" }, Lines(Window.completedObjectivesList));
-            Assert.Equal(new[] { "ObjectiveStoreFiber (0/3)", "ObjectiveSkilledFarmers (0/2)", "ObjectiveHealthLost" }, Lines(Window.activeObjectivesList));
+            Assert.Equal(new[] { "Keep big trees standing (3/3)", "Store food (6/6)", "Store berry bush seeds (2/2)" }, Lines(Window.completedObjectivesList));
+            Assert.Equal(new[] { "Store fiber (0/3)", "Train farmers (0/2)", "A villager loses health" }, Lines(Window.activeObjectivesList));
             Assert.Equal("1", Window.newObjectivesNumber.numberText.text);
             Window.OpenWindow();
             Assert.False(Window.newObjectivesNumber.gameObject.activeSelf);
@@ -140,7 +140,7 @@ namespace Jalmeria.Tests
             Harvest("Ada", "Berry Bush");
             Harvest("Ada", "Reeds");
 
-            Assert.Equal(new[] { "ObjectiveStoreFood (3/6)", "ObjectiveStoreSeeds (1/2)", "ObjectiveStoreFiber (2/3)", "ObjectiveSkilledFarmers (0/2)" },
+            Assert.Equal(new[] { "Store food (3/6)", "Store berry bush seeds (1/2)", "Store fiber (2/3)", "Train farmers (0/2)" },
                 Lines(Window.activeObjectivesList));
         }
 
@@ -150,11 +150,11 @@ namespace Jalmeria.Tests
             Setup.Title();
             Assert.True(Play.NewScenario(2));
             Harvest("Ivo", "Reeds");
-            Assert.Contains("ObjectiveSkilledFarmers (1/2)", Lines(Window.activeObjectivesList));
+            Assert.Contains("Train farmers (1/2)", Lines(Window.activeObjectivesList));
             Harvest("Ada", "Berry Bush");
-            Assert.Contains("ObjectiveSkilledFarmers (1/2)", Lines(Window.activeObjectivesList));
+            Assert.Contains("Train farmers (1/2)", Lines(Window.activeObjectivesList));
             Harvest("Hana", "Berry Bush");
-            Assert.Contains("ObjectiveSkilledFarmers (2/2)", Lines(Window.completedObjectivesList));
+            Assert.Contains("Train farmers (2/2)", Lines(Window.completedObjectivesList));
         }
 
         [Fact]
@@ -162,21 +162,21 @@ namespace Jalmeria.Tests
         {
             Setup.Title();
             Assert.True(Play.NewScenario(4));
-            Assert.Equal(new[] { "ObjectivePlaceDwelling" }, Lines(Window.activeObjectivesList));
+            Assert.Equal(new[] { "Place a dwelling" }, Lines(Window.activeObjectivesList));
             Play.Bring("Oak Log", 20);
             Play.Bring("Reed Fiber", 20);
 
             Building.Building site = Play.PlaceSite("Dwelling", Play.FindSite("Dwelling").Value);
-            Assert.Equal(new[] { "ObjectivePlaceDwelling" }, Lines(Window.completedObjectivesList));
-            Assert.Equal(new[] { "ObjectiveFinishDwelling", "ObjectiveFinishThatch" }, Lines(Window.activeObjectivesList));
+            Assert.Equal(new[] { "Place a dwelling" }, Lines(Window.completedObjectivesList));
+            Assert.Equal(new[] { "Finish a dwelling", "Finish a building of timber and thatch" }, Lines(Window.activeObjectivesList));
             foreach (string villager in new[] { "Ada", "Bram", "Cleo" }.Where(v => site.IsBeingBuilt()))
             {
-                Assert.Equal(new[] { "ObjectiveFinishDwelling", "ObjectiveFinishThatch" }, Lines(Window.activeObjectivesList));
+                Assert.Equal(new[] { "Finish a dwelling", "Finish a building of timber and thatch" }, Lines(Window.activeObjectivesList));
                 Play.WorkOnSite(site, villager);
             }
 
             Assert.False(site.IsBeingBuilt());
-            Assert.Equal(new[] { "ObjectivePlaceDwelling", "ObjectiveFinishDwelling", "ObjectiveFinishThatch" }, Lines(Window.completedObjectivesList));
+            Assert.Equal(new[] { "Place a dwelling", "Finish a dwelling", "Finish a building of timber and thatch" }, Lines(Window.completedObjectivesList));
             Assert.True(Scenes.Find<ScenarioVictoryPanel>().gameObject.activeSelf);
         }
 
@@ -189,8 +189,8 @@ namespace Jalmeria.Tests
 
             GameOver gameOver = Scenes.Find<GameOver>();
             Assert.True(gameOver.gameObject.activeSelf);
-            Assert.Equal("GameLostVillagerDied", gameOver.messageText.text);
-            Assert.Equal(new[] { "ObjectiveNobodyDies" }, Lines(Window.completedObjectivesList));
+            Assert.Equal("A villager died.", gameOver.messageText.text);
+            Assert.Equal(new[] { "Nobody dies" }, Lines(Window.completedObjectivesList));
             Assert.False(CampaignManager.Instance.GetScenarioData(Content.Castaways).cleared);
         }
 

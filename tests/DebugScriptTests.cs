@@ -21,10 +21,10 @@ namespace Jalmeria.Tests
             Setup.Survival("1234");
             Camera camera = new GameObject("Debug Camera").AddComponent<Camera>();
             ProcGenRuntimeControls controls = new GameObject("ProcGen Controls").AddComponent<ProcGenRuntimeControls>();
-            controls.newMapKeyCodes = Enumerable.Range(0, 7).Select(i => KeyCode.Keypad0 + i).ToArray();
-            controls.moveKeyCodes = new[] { KeyCode.Keypad8 };
+            controls.newMapKeyCodes = Enumerable.Range(0, 7).Select(i => KeyCode.Alpha0 + i).ToArray();
+            controls.moveKeyCodes = new[] { KeyCode.I };
             controls.moveDirections = new[] { new Vector2I(0, 1) };
-            controls.zoomKeyCodes = new[] { KeyCode.KeypadPlus };
+            controls.zoomKeyCodes = new[] { KeyCode.P };
             controls.zoomAmounts = new[] { 0.5f };
             controls.moveAmount = 0.1f;
             controls.mapGenerator = Content.MapGenerator;
@@ -35,17 +35,20 @@ namespace Jalmeria.Tests
 
             Assert.Empty(Errors(() =>
             {
-                Play.PressKey(KeyCode.Keypad4);
-                Assert.True(Engine.PlayUntil(() => map.gameObject.activeSelf, 20000));
+                Play.PressKey(KeyCode.Alpha4);
+                Engine.PlayFrames(40);
             }));
             Assert.Equal(16, map.size);
+            Assert.True(map.gameObject.activeSelf);
             Assert.Equal(16 * 16, map.Cells.GetComponentsInChildren<MapCell>().Length);
+            Assert.Contains(map.GetEntities(), e => e.GetComponent<Map.Terrain>() != null);
+            Assert.All(map.GetEntities(), e => Assert.True(map.IsValidPosition(e.positionOnMap)));
             Assert.NotEqual(seed, Content.MapGenerator.seed);
             Assert.Equal((100, 4f), (Content.MapGenerator.altitudeAmplitude, Content.MapGenerator.globalSmoothFactor));
             Assert.Equal(Content.MapGenerator.state, controls.stateText.text);
 
-            Play.PressKey(KeyCode.Keypad8);
-            Play.PressKey(KeyCode.KeypadPlus);
+            Play.PressKey(KeyCode.I);
+            Play.PressKey(KeyCode.P);
             Assert.Equal((0f, 0.5f, 2.5f), (camera.transform.position.x, camera.transform.position.y, camera.orthographicSize));
         }
 
@@ -93,7 +96,7 @@ namespace Jalmeria.Tests
         public void KeyActionsRunOnceWhenTheirKeyGoesDownAndOnceWhenItComesUp()
         {
             Setup.Survival("1234");
-            GameObject hud = Scenes.Find<UI.TabSelector>().gameObject;
+            GameObject hud = Scenes.Find<UI.Tab.TabSelector>().gameObject;
             GameObject keys = new GameObject("Hold To Hide The HUD");
             ActionOnKeyPress press = keys.AddComponent<ActionOnKeyPress>();
             ActionOnKeyRelease release = keys.AddComponent<ActionOnKeyRelease>();

@@ -34,6 +34,7 @@ namespace Jalmeria.Tests
                 Assert.Equal(new[] { null, "Bram" }, Residents(dwelling));
                 Assert.Equal(new[] { "Ada", "Cleo" }, Play.HomelessList());
                 Assert.Equal("1 / 3", preview.housedVillagerCountText.text + " / " + preview.totalVillagerCountText.text);
+                Assert.Equal(preview.colorKO, preview.housedVillagerCountText.color);
 
                 // The dwelling's details: a click on the empty slot, then Ada in the list.
                 Play.ShowDwelling(building);

@@ -30,8 +30,9 @@ namespace Jalmeria.Tests
             Console.SetError(errors);
             try
             {
-                Warehouse warehouse = Play.FinishedBuilding("Warehouse").GetComponent<Warehouse>();
-                Play.HarvestFromPanel(Play.FindOnMap("Berry Bush").positionOnMap);
+                Vector2I bush = Play.FindOnMap("Berry Bush").positionOnMap;
+                Warehouse warehouse = Play.FinishedBuilding("Warehouse", p => p.DistanceSquare(bush) > 16).GetComponent<Warehouse>();
+                Play.HarvestFromPanel(bush);
                 Assert.Equal(new[] { ("Berries", 3), ("Berry Bush Seeds", 1) }, Play.Slots(warehouse).Take(2));
                 Assert.Equal(6, warehouse.EmptySlotCount);
                 Assert.All(Village.Village.Instance.GetItemInstances(), i => Assert.True(i.inWarehouse));
@@ -118,15 +119,19 @@ namespace Jalmeria.Tests
             Assert.Equal(("0", "3"), (preview.currentStockText.text, preview.turnConsumptionText.text));
             Assert.Equal(preview.colorKO, preview.currentStockText.color);
 
-            // Berries lying outside, then seeds and berries in a warehouse: only food counts.
+            // Berries lying outside, then in a warehouse with more harvested: only food counts, and
+            // berries that joined a slot's stack count once while they fade away.
             Play.HarvestFromPanel(Play.FindOnMap("Berry Bush").positionOnMap);
+            Assert.Equal(1, Play.Stock("Berry Bush Seeds"));
             Assert.Equal("3", preview.currentStockText.text);
             Play.FinishedBuilding("Warehouse");
             Play.HarvestFromPanel(Play.FindOnMap("Berry Bush").positionOnMap);
-            Assert.Equal(6, Village.Village.Instance.GetItemInstances().Where(i => i.inWarehouse && i.item.name == "Berries").Sum(i => i.quantity));
-            Assert.Equal("6", preview.currentStockText.text);
+            int berries = Play.Stock("Berries");
+            Assert.Equal(6, berries);
+            Assert.All(Village.Village.Instance.GetItemInstances(), i => Assert.True(i.inWarehouse));
+            Assert.Equal(berries.ToString(), preview.currentStockText.text);
             Assert.Equal(preview.colorOK, preview.currentStockText.color);
-            Assert.Equal("Food in stock: 6\nFull meals for everyone: 3\nMinimum, one each: 3", preview.toolTipText.text);
+            Assert.Equal("Food in stock: " + berries + "\nFull meals for everyone: 3\nMinimum, one each: 3", preview.toolTipText.text);
         }
     }
 }

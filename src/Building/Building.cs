@@ -343,8 +343,8 @@ namespace Jalmeria.Building
                 return usedInSiteElementCount + GetElementInstances(true).Count - usedInSiteElementCount;
             // The site elements are always shown, and the rest grow in proportion to build time
             // using integer division. Example: 2 site elements and 10 others at time 3 of 4 gives
-            // 2+30/4=9.
-            return usedInSiteElementCount + (GetElementInstances(true).Count - usedInSiteElementCount) * buildTime / requiredBuildTime;
+            // 2+30/4=9. A builder's doubled hours can pass the required time: all are then built.
+            return usedInSiteElementCount + (GetElementInstances(true).Count - usedInSiteElementCount) * Mathf.Min(buildTime, requiredBuildTime) / requiredBuildTime;
         }
 
         int destroyIndex;

@@ -69,7 +69,7 @@ namespace Jalmeria.UI
 
         public void UpdateContent()
         {
-            PlantDetailsLine[] pdls = GetComponentsInChildren<PlantDetailsLine>();
+            PlantDetailsLine[] pdls = GetComponentsInChildren<PlantDetailsLine>(true);
             foreach (PlantDetailsLine pdl in pdls)
             {
                 pdl.UpdateContent();

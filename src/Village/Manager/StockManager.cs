@@ -140,6 +140,7 @@ namespace Jalmeria.Village.Manager
             else
             {
                 slotInfo.slot.itemOnMap.quantity += itemOnMap.quantity;
+                itemOnMap.quantity = 0;
                 MapUtility.RemoveMapEntityWithFadeOut(itemOnMap.GetComponent<MapEntity>(), Village.Instance.levelMap, true, 1.5f);
             }
             Village.Instance.tabSelector.UpdateDisplayedContent();
