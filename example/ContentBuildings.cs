@@ -106,7 +106,6 @@ namespace Jalmeria.Example
                 Producer(b.gameObject.AddComponent<Quarry>(), "Mining", "QuarryInactive", "QuarryButton"));
             // A mine is dug with what a workshop makes: it is unlocked once a workshop stands.
             mine.unlockWorkshopReqs = new[] { new WorkshopRequirement { workshopPrefab = workshop.GetComponent<Workshop>() } };
-            quarry.unlockSkillReq = new SkillRequirement { skill = Skills["Construction"], minLevel = 0 };
 
             BuildingList.groups = new[]
             {
@@ -169,7 +168,7 @@ namespace Jalmeria.Example
 
         /// <summary>
         /// The building details panel: the first panel with the building's image, its structure
-        /// and warmth stars, the repair button whose tooltip repairs and the recycle tooltip; the
+        /// and warmth stars, the repair and recycle buttons with their tooltips; the
         /// site panel with its three buttons, each filling a bar under a growing mask while the
         /// villager works.
         /// </summary>
@@ -181,12 +180,12 @@ namespace Jalmeria.Example
             first.buildingImage.gameObject.AddComponent<OptimalSizeImage>();
             first.structureIndicator = Stars("Structure", first.transform, 10);
             first.thermicIndicator = Stars("Warmth", first.transform, 10);
-            first.repairButton = UiPart("Repair Button", first.transform).AddComponent<Button>();
             first.repairTooltip = UiPart("Repair Tooltip", first.transform).AddComponent<UI.Tab.Content.Selection.RepairTooltip>();
-            first.repairButton.gameObject.AddComponent<ToolTipDisplayer>().toolTipContent = first.repairTooltip.gameObject;
             first.repairTooltip.requiredMaterialPrefab = Scenes.Prefab<UI.Material.RequiredMaterialFrame>("Repair Material Frame", f => f.gameObject.AddComponent<Image>());
-            first.recycleTooltip = UiPart("Recycle Tooltip", first.transform).AddComponent<UI.Tab.Content.Selection.RecycleTooltip>();
             first.repairTooltip.notEnoughMaterialBackgroundColor = Color.red;
+            first.repairButton = ActionButton("Repair Button", first.transform, first.repairTooltip);
+            first.recycleTooltip = UiPart("Recycle Tooltip", first.transform).AddComponent<UI.Tab.Content.Selection.RecycleTooltip>();
+            ActionButton("Recycle Button", first.transform, first.recycleTooltip);
 
             BuildingSiteDetails site = UiPart("Building Site Details", details.transform).AddComponent<BuildingSiteDetails>();
             details.buildingSiteDetails = site;
@@ -197,6 +196,16 @@ namespace Jalmeria.Example
 
             details.warehouseDetails = UiPart("Warehouse Details", details.transform).AddComponent<WarehouseDetails>();
             details.warehouseDetails.storedItemFramePrefab = Scenes.Prefab<UI.Store.StoredItemFrame>("Warehouse Item Frame", f => f.gameObject.AddComponent<ToolTipDisplayer>());
+        }
+
+        /// <summary>A button whose tooltip, shown while the pointer rests on it, tells the action's cost; a click does it.</summary>
+        private static Button ActionButton(string name, Transform parent, UI.Tab.Content.Selection.RepairRecycleCommon action)
+        {
+            Button button = UiPart(name, parent).AddComponent<Button>();
+            button.gameObject.AddComponent<ToolTipDisplayer>().toolTipContent = action.gameObject;
+            action.gameObject.SetActive(false);
+            button.onClick.AddListener(() => action.DoAction(true));
+            return button;
         }
 
         private static Button SpendButton(string name, Transform parent)

@@ -154,15 +154,20 @@ namespace Jalmeria.Example
         }
 
         /// <summary>
-        /// The building's details shown, then the recycle (or repair) button, whose tooltip does the
-        /// action with the selected villager; frames until the products have flown.
+        /// The building's details shown, the pointer rested on the recycle (or repair) button
+        /// until its tooltip tells the cost, then a click on it with the selected villager, and
+        /// the pointer taken away; frames until the products have flown.
         /// </summary>
         public static void RecycleOrRepair(Building.Building building, string villager, bool repair)
         {
             SelectVillager(villager);
             BuildingDetailsFirstPanel panel = ShowBuildingDetails(building).firstPanel;
             RepairRecycleCommon action = repair ? (RepairRecycleCommon)panel.repairTooltip : panel.recycleTooltip;
-            action.DoAction(true);
+            ToolTipDisplayer displayer = panel.GetComponentsInChildren<ToolTipDisplayer>(true).First(d => d.toolTipContent == action.gameObject);
+            displayer.OnPointerEnter(new PointerEventData(null));
+            Engine.PlayFrames(30);
+            displayer.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            displayer.OnPointerExit(new PointerEventData(null));
             Engine.PlayFrames(200);
         }
 

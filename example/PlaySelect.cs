@@ -44,13 +44,13 @@ namespace Jalmeria.Example
             return selector.AlternativeContent;
         }
 
-        /// <summary>The dry cell nearest the island's centre with nothing on its centre.</summary>
-        public static Vector2I FreeCell()
+        /// <summary>The dry cell nearest the island's centre with nothing on its centre (and, if given, where that holds).</summary>
+        public static Vector2I FreeCell(System.Func<Vector2I, bool> where = null)
         {
             LevelMap map = Village.Village.Instance.levelMap;
             Vector2I centre = new Vector2I(map.size / 2, map.size / 2);
             return Enumerable.Range(0, map.size * map.size).Select(i => new Vector2I(i / map.size, i % map.size))
-                .Where(p => MapUtility.GetWaterHeight(p, map) == 0 && MapUtility.GetEntityOccupyingCenter(map, p) == null && !map.GetCell(p).IsHoldForInteraction)
+                .Where(p => MapUtility.GetWaterHeight(p, map) == 0 && MapUtility.GetEntityOccupyingCenter(map, p) == null && !map.GetCell(p).IsHoldForInteraction && (where == null || where(p)))
                 .OrderBy(p => p.DistanceSquare(centre)).First();
         }
 

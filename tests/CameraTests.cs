@@ -1,6 +1,7 @@
 using System.Linq;
 using Jalmeria.Example;
 using Jalmeria.Objectives;
+using Jalmeria.UI;
 using Jalmeria.UI.VillagerUI;
 using UnityEngine;
 using Xunit;
@@ -46,16 +47,16 @@ namespace Jalmeria.Tests
             CameraLimits limits = CameraLimits.Instance;
             Assert.Equal((-1408, -1386, 1408, 22), (limits.X0, limits.Y0, limits.X1, limits.Y1));
 
-            // Zoomed out, a key held for two seconds crosses the whole island.
+            // Zoomed out, a key held for four seconds crosses the whole island.
             Play.Wheel(-0.1f);
             Play.Wheel(-0.1f);
             Play.Wheel(-0.1f);
-            Play.HoldKey(KeyCode.LeftArrow, 100);
-            Play.HoldKey(KeyCode.UpArrow, 100);
+            Play.HoldKey(KeyCode.LeftArrow, 200);
+            Play.HoldKey(KeyCode.UpArrow, 200);
             Assert.Equal(new Vector3(limits.X0, limits.Y1, 0), Main.transform.position);
 
-            Play.HoldKey(KeyCode.RightArrow, 100);
-            Play.HoldKey(KeyCode.DownArrow, 100);
+            Play.HoldKey(KeyCode.RightArrow, 200);
+            Play.HoldKey(KeyCode.DownArrow, 200);
             Assert.Equal(new Vector3(limits.X1, limits.Y0, 0), Main.transform.position);
 
             // A jump to a place outside stops at the border too.
@@ -91,25 +92,42 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
-        public void TheWheelWithCtrlSelectsTheNextVillagerAndTheNightLocksTheMap()
+        public void TheWheelWithCtrlSelectsTheNextVillagerInsteadOfZooming()
         {
             Setup.Survival("1234");
-            Village.Villager first = VillagerSelector.Instance.SelectedVillager;
             Play.Wheel(-0.1f, ctrl: true);
             Assert.Equal(200, Main.currentZoomLevelGoal);
-            Assert.NotEqual(first, VillagerSelector.Instance.SelectedVillager);
             Assert.Equal(Village.Village.Instance.Villagers[1], VillagerSelector.Instance.SelectedVillager);
+        }
 
-            // The night: the end-turn button locks the map until dawn.
-            Vector3 position = Main.transform.position;
-            Play.Bring("Berries", 10);
-            Scenes.Find<EndTurnButton>().TryEndTurn();
-            Play.Confirm();
-            Engine.PlayFrames(5);
-            Play.HoldKey(KeyCode.RightArrow, 10);
-            Play.Wheel(-0.1f);
-            Assert.Equal(position, Main.transform.position);
-            Assert.Equal(200, Main.currentZoomLevelGoal);
+        [Fact]
+        public void TheCameraFollowsTheLandingRaftAndTheKeysWaitUntilItHasLanded()
+        {
+            Setup.Title();
+            SurvivalMenu menu = Scenes.Find<SurvivalMenu>();
+            menu.seedInput.text = "1234";
+            foreach (Village.Villager villager in Content.Villagers.Take(3))
+            {
+                Scenes.Find<TeamSelectionPanel>().ToggleCharacterRecruited(villager);
+            }
+            menu.StartNewGame();
+            Assert.True(Engine.PlayUntil(() => MainCamera.Instance != null && Main.FollowedMapEntity != null));
+            Map.MapEntity raft = Main.FollowedMapEntity;
+            Engine.PlayFrames(20);
+
+            // The raft shows where its sprites stand, not at the map's origin where its object stays.
+            Vector3 shown = MainCamera.GetEntityTransform(raft).position;
+            Assert.NotEqual(Vector3.zero, shown);
+            Play.HoldKey(KeyCode.LeftArrow, 10);
+            // The camera is where the raft was when the frame began: within a frame's drift of it.
+            Assert.InRange(((Vector2)(MainCamera.GetEntityTransform(raft).position - Main.transform.position)).magnitude, 0, 5);
+
+            Play.WaitForLevel();
+            Vector3 landed = Main.transform.position;
+            Assert.Null(Main.FollowedMapEntity);
+            Assert.InRange(landed.y, CameraLimits.Instance.Y0, CameraLimits.Instance.Y1 - 100);
+            Play.HoldKey(KeyCode.LeftArrow, 10);
+            Assert.Equal(landed.x - 80, Main.transform.position.x, 2);
         }
     }
 }

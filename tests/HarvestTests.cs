@@ -186,12 +186,7 @@ namespace Jalmeria.Tests
         public void AMineGivesTheOreOfItsVeinUntilTheVeinIsSpent()
         {
             Setup.Survival("1234");
-            Building.Building workshop = Play.StandingBuilding("Workshop");
-            System.Console.WriteLine("WS " + (workshop == null ? "null" : workshop.IsBeingBuilt() + " " + workshop.spentBuildTime + "/" + workshop.requiredBuildTime + " " + Village.Village.Instance.unlocksManager.IsUnlocked(Content.Buildings["Mine"])));
-            Play.Bring("Oak Log", 20);
-            System.Console.WriteLine("WS2 " + Village.Village.Instance.unlocksManager.IsUnlocked(Content.Buildings["Mine"]));
-            Play.OpenBuildTab();
-            System.Console.WriteLine("WS3 " + Village.Village.Instance.unlocksManager.IsUnlocked(Content.Buildings["Mine"]));
+            Play.StandingBuilding("Workshop");
             Building.Building mine = Play.StandingBuilding("Mine");
             OreVein vein = Village.Village.Instance.levelMap.GetEntityComponentAtPos<OreVein>(mine.positionOnMap);
             string ore = vein.oreItem.item.name;

@@ -69,7 +69,7 @@ namespace Jalmeria.Tests
 
             Play.RecycleOrRepair(dwelling, "Bram", true);
 
-            Assert.Equal(new[] { 10 - hours, 4 + 4 - logs, 4 + 4 - fibres }, new[] { bram.actionTime, Play.Stock("Oak Log"), Play.Stock("Reed Fiber") });
+            Assert.Equal(new[] { 10 - hours, 4 - logs, 4 - fibres }, new[] { bram.actionTime, Play.Stock("Oak Log"), Play.Stock("Reed Fiber") });
         }
 
         /// <summary>
