@@ -54,7 +54,7 @@ namespace Jalmeria.Example
             limits.height = LimitsHeight;
         }
 
-        /// <summary>The hand-sown seed's panel: its preview in a laid-out frame, and its own plant details.</summary>
+        /// <summary>The hand-sown seed's panel: its preview in a laid-out frame, and its own plant details whose lines' images name the next stage.</summary>
         public static void SeedDetails(HandSownSeedDetails details)
         {
             details.gameObject.AddComponent<RectTransform>();
@@ -64,6 +64,11 @@ namespace Jalmeria.Example
             preview.AddComponent<LayoutElement>();
             details.image = Scenes.Parts<Image>(preview.transform, 1)[0];
             details.plantDetails = Scenes.Parts<PlantDetails>(details, 1)[0];
+            details.plantDetails.plantDetailsLinePrefab = Scenes.Prefab<PlantDetailsLine>("Seed Details Line", l =>
+            {
+                l.nextStageImage = Scenes.Parts<Image>(l, 1)[0];
+                l.nextStageImage.gameObject.AddComponent<ToolTipDisplayer>();
+            });
         }
     }
 }
