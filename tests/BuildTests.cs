@@ -27,7 +27,7 @@ namespace Jalmeria.Tests
             Play.Bring("Granite Stone", 10);
             Assert.False(village.unlocksManager.IsUnlocked(Content.Buildings["Mine"]));
 
-            string[] errors = Errors(() =>
+            string[] errors = Setup.Errors(() =>
             {
                 foreach (string kind in Kinds)
                 {
@@ -185,21 +185,5 @@ namespace Jalmeria.Tests
             return villager.name.Replace("(Clone)", "");
         }
 
-        /// <summary>The exceptions that the engine logged while the action ran.</summary>
-        private static string[] Errors(Action action)
-        {
-            TextWriter old = Console.Error;
-            StringWriter err = new StringWriter();
-            Console.SetError(err);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetError(old);
-            }
-            return err.ToString().Split('\n').Where(l => l.StartsWith("Exception")).ToArray();
-        }
     }
 }

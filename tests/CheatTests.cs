@@ -17,7 +17,7 @@ namespace Jalmeria.Tests
         {
             Setup.Survival("1234");
             Village.Village village = Village.Village.Instance;
-            Assert.Empty(Errors(() => Type("immune")));
+            Assert.Empty(Setup.Errors(() => Type("immune")));
 
             Assert.True(GlobalControl.Instance.godMode && GlobalControl.Instance.unlockAll);
             Assert.All(village.Villagers, v => Assert.Equal((GameConstants.Instance.villagerMaxActionTimePerTurn, v.maxHealth), (v.actionTime, v.currentHealth)));
@@ -34,7 +34,7 @@ namespace Jalmeria.Tests
             Setup.Survival("1234");
             Village.Village village = Village.Village.Instance;
             int food = village.GetAvailableFoodQuantity();
-            Assert.Empty(Errors(() =>
+            Assert.Empty(Setup.Errors(() =>
             {
                 Type("feed");
                 Type("family");
@@ -52,7 +52,7 @@ namespace Jalmeria.Tests
             int structure = dwelling.CurrentStructure;
 
             // The tornado's wind 5 against the dwelling's resistance 3.
-            Assert.Empty(Errors(() =>
+            Assert.Empty(Setup.Errors(() =>
             {
                 Type("funnel");
                 Engine.PlayFrames(20);
@@ -77,7 +77,7 @@ namespace Jalmeria.Tests
             Vector2I position = Play.FinishedBuilding("Dwelling").positionOnMap;
             Play.FinishedBuilding("Warehouse");
 
-            Assert.Empty(Errors(() => Type("flatten")));
+            Assert.Empty(Setup.Errors(() => Type("flatten")));
             Assert.Empty(village.levelMap.ListMapEntitiesWithComponent<Building.Building>());
             Assert.Empty(village.Dwellings);
             Assert.Contains(village.levelMap.GetEntities(), e => e != null && e.positionOnMap.Equals(position) && e.name.Contains("Rubble"));
@@ -124,21 +124,5 @@ namespace Jalmeria.Tests
             }
         }
 
-        /// <summary>The exceptions that the engine logged while the action ran.</summary>
-        private static string[] Errors(Action action)
-        {
-            TextWriter old = Console.Error;
-            StringWriter err = new StringWriter();
-            Console.SetError(err);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetError(old);
-            }
-            return err.ToString().Split('\n').Where(l => l.StartsWith("Exception:")).ToArray();
-        }
     }
 }

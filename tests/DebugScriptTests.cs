@@ -33,7 +33,7 @@ namespace Jalmeria.Tests
             LevelMap map = Village.Village.Instance.levelMap;
             string seed = Content.MapGenerator.seed;
 
-            Assert.Empty(Errors(() =>
+            Assert.Empty(Setup.Errors(() =>
             {
                 Play.PressKey(KeyCode.Alpha4);
                 Engine.PlayFrames(40);
@@ -120,21 +120,5 @@ namespace Jalmeria.Tests
             Assert.Equal((expected.x, expected.y, expected.z), (MathF.Round(actual.x, 3), MathF.Round(actual.y, 3), MathF.Round(actual.z, 3)));
         }
 
-        /// <summary>The exceptions that the engine logged while the action ran.</summary>
-        private static string[] Errors(Action action)
-        {
-            TextWriter old = Console.Error;
-            StringWriter err = new StringWriter();
-            Console.SetError(err);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetError(old);
-            }
-            return err.ToString().Split('\n').Where(l => l.StartsWith("Exception:")).ToArray();
-        }
     }
 }

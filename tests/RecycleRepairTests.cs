@@ -17,7 +17,7 @@ namespace Jalmeria.Tests
             Building.Building dwelling = FinishedDwelling();
             Village.Villager bram = Play.SelectVillager("Bram");
 
-            Assert.Empty(Errors(() => Play.RecycleOrRepair(dwelling, "Bram", false)));
+            Assert.Empty(Setup.Errors(() => Play.RecycleOrRepair(dwelling, "Bram", false)));
 
             Assert.Empty(Play.Buildings("Dwelling"));
             Assert.Empty(Village.Village.Instance.Dwellings);
@@ -43,7 +43,7 @@ namespace Jalmeria.Tests
 
             Village.Villager bram = Play.SelectVillager("Bram");
 
-            Assert.Empty(Errors(() => Play.RecycleOrRepair(dwelling, "Bram", true)));
+            Assert.Empty(Setup.Errors(() => Play.RecycleOrRepair(dwelling, "Bram", true)));
 
             Assert.Equal((4, 10 - 4), (dwelling.CurrentStructure, bram.actionTime));
             Assert.Empty(dwelling.GetElementInstances().Where(e => e.damaged));
@@ -146,21 +146,5 @@ namespace Jalmeria.Tests
             return dwelling;
         }
 
-        /// <summary>The exceptions that the engine logged while the action ran.</summary>
-        private static string[] Errors(Action action)
-        {
-            TextWriter old = Console.Error;
-            StringWriter err = new StringWriter();
-            Console.SetError(err);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetError(old);
-            }
-            return err.ToString().Split('\n').Where(l => l.StartsWith("Exception")).ToArray();
-        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 // The stand-in engine is one static world: tests run one at a time.
@@ -33,6 +34,23 @@ namespace Jalmeria.Tests
                 }
             }
             Example.Scenes.Start();
+        }
+
+        /// <summary>The exceptions that the engine logged while the action ran.</summary>
+        public static string[] Errors(Action action)
+        {
+            TextWriter old = Console.Error;
+            StringWriter err = new StringWriter();
+            Console.SetError(err);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetError(old);
+            }
+            return err.ToString().Split('\n').Where(l => l.StartsWith("Exception")).ToArray();
         }
 
         /// <summary>A new survival game started from the title menu, running its first turn.</summary>
