@@ -44,7 +44,7 @@ namespace Jalmeria.Example
             Villagers.AddRange(new[] { Gus, Hana, Ivo, Jon, Kai });
 
             EndDay = Goal<EndTurnObjective>("End the First Day", "ObjectiveEndDay", o => o.requiredToWin = true);
-            FirstLanding = NewScenario("First Landing", "landing", 5, Gus, true, new[] { EndDay }, s =>
+            FirstLanding = NewScenario("First Landing", "101", 5, Gus, true, new[] { EndDay }, s =>
             {
                 s.fixedTeam = Villagers.Take(3).ToArray();
                 s.allowCloseObjectives = false;
@@ -55,7 +55,7 @@ namespace Jalmeria.Example
                 o.gameLostIfCompleted = true;
                 o.gameLostMessageKey = "GameLostVillagerDied";
             });
-            HardTimes = NewScenario("Hard Times", "hard", 3, Hana, true, new[] { NobodyDies }, s => s.requirements = new[] { FirstLanding });
+            HardTimes = NewScenario("Hard Times", "102", 3, Hana, true, new[] { NobodyDies }, s => s.requirements = new[] { FirstLanding });
 
             StoreFood = Goal<FoodInStockObjective>("Store Food", "ObjectiveStoreFood", o => o.goalValue = 6);
             StoreSeeds = Goal<ExactItemInStockObjective>("Store Seeds", "ObjectiveStoreSeeds", o =>
@@ -81,10 +81,10 @@ namespace Jalmeria.Example
             {
                 goal.requiredToWin = true;
             }
-            Settlers = NewScenario("Settlers", "settlers", 3, Ivo, false, settlersGoals.Concat(new[] { ThreeTrees, HealthLost }).ToArray(),
+            Settlers = NewScenario("Settlers", "103", 3, Ivo, false, settlersGoals.Concat(new[] { ThreeTrees, HealthLost }).ToArray(),
                 s => s.fixedTeam = new[] { Ivo, Hana, Villagers[0] });
 
-            Castaways = NewScenario("Castaways", "castaways", 5, Jon, false, new[] { NobodyDies }, s => s.fixedTeam = new[] { Gus, Villagers[1], Villagers[2] });
+            Castaways = NewScenario("Castaways", "104", 5, Jon, false, new[] { NobodyDies }, s => s.fixedTeam = new[] { Gus, Villagers[1], Villagers[2] });
 
             PlaceDwelling = Goal<BuildingPlacedObjective>("Place a Dwelling", "ObjectivePlaceDwelling", o => o.buildingPrefab = Buildings["Dwelling"]);
             FinishDwelling = Goal<BuildingFinishedObjective>("Finish a Dwelling", "ObjectiveFinishDwelling", o =>
@@ -99,7 +99,7 @@ namespace Jalmeria.Example
                 o.constProc = Processes["Timber and Thatch"];
                 o.requirements = new[] { PlaceDwelling };
             });
-            Builders = NewScenario("Builders", "builders", 5, Kai, true, new[] { PlaceDwelling, FinishDwelling, FinishThatch }, null);
+            Builders = NewScenario("Builders", "1234", 5, Kai, true, new[] { PlaceDwelling, FinishDwelling, FinishThatch }, null);
 
             Scenarios = new[] { FirstLanding, HardTimes, Settlers, Castaways, Builders };
         }

@@ -235,7 +235,7 @@ namespace Jalmeria.Example
             {
                 if (type == typeof(GameObject))
                 {
-                    return NewPrefab(typeof(RectTransform), f.Name).gameObject;
+                    return NewPrefab(typeof(Image), f.Name).gameObject;
                 }
                 if (!prefabs.TryGetValue(type, out Component prefab))
                 {

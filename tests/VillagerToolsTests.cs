@@ -51,14 +51,16 @@ namespace Jalmeria.Tests
             Villager ada = VillagerSelector.Instance.SelectedVillager;
             Play.Bring("Reed Fiber", 2);
             Play.SelectCraftRecipe("Rope");
-            Play.Craft();
+            Assert.Empty(Setup.Errors(Play.Craft));
 
             Assert.Equal(1.01f, ada.GetProgress(Content.Skills["Crafting"]), 4);
             SkillUpAlert alert = Scenes.Find<EventReportManager>().alertContainer.GetComponentsInChildren<SkillUpAlert>(true).Single();
             Assert.Same(ada, alert.report.villager);
             Assert.Equal(LocalizationManager.Instance.GetTranslation("ReachedLevel").Replace("%level%", LocalizationManager.Instance.GetTranslation("SkillLevel1")), alert.reachedLevelText.text);
-            // A beginner crafter unlocks the pickaxe.
+            // A beginner crafter unlocks the pickaxe, and an alert says so.
             Assert.True(Village.Village.Instance.unlocksManager.IsUnlocked(Content.CraftRecipes["Stone Pickaxe"]));
+            NewCraftRecipesAlert unlocked = Scenes.Find<EventReportManager>().alertContainer.GetComponentsInChildren<NewCraftRecipesAlert>(true).Single();
+            Assert.Equal(new[] { Content.CraftRecipes["Stone Pickaxe"] }, unlocked.report.newRecipes);
 
             SkillsWindow skills = UIManager.Instance.skillsWindow;
             skills.OpenWindow();

@@ -1105,6 +1105,10 @@ namespace Jalmeria.Village
 			List<CraftRecipe> newUnlockedRecipes = new List<CraftRecipe>();
 			List<Building> newUnlockedBuildings = new List<Building>();
 			unlocksManager.UpdateLists(true, newUnlockedRecipes, newUnlockedBuildings);
+			if (newUnlockedRecipes.Count > 0)
+				eventReportManager.NewCraftRecipes(newUnlockedRecipes);
+			if (newUnlockedBuildings.Count > 0)
+				eventReportManager.NewBuildings(newUnlockedBuildings);
 		}
 	
 		/// <summary>
