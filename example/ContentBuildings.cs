@@ -149,6 +149,10 @@ namespace Jalmeria.Example
             tab.mainStructureBar = Stars("Structure", tab.transform, 10);
             tab.mainThermalBar = Stars("Warmth", tab.transform, 10);
             tab.requiredElementMaterialPrefab = Scenes.Prefab<BuildingMaterialSelector>("Building Material Selector", m => m.gameObject.AddComponent<Image>());
+            // A locked building shows the skill and the workshop that unlock it, in a section of their own.
+            tab.unlockRequirementsSection = UiObject("Unlock Requirements", tab.transform);
+            tab.unlockRequirementsContainer = UiObject("Requirements", tab.unlockRequirementsSection.transform).transform;
+            tab.buildingRequirementPrefab = Scenes.Prefab<BuildingIcon>("Building Requirement Icon", i => i.gameObject.AddComponent<ToolTipDisplayer>());
 
             BuildTool tool = Scenes.Find<BuildTool>();
             tool.buildTabContent = tab;

@@ -150,6 +150,10 @@ namespace Jalmeria.Example
             dialog.transform.SetParent(menu.transform, false);
             dialog.SetActive(false);
             menu.playFullVersionDialog = dialog.AddComponent<FadingUI>();
+            // The team panel that the menu slides to, with its own character details; its start button starts the scenario.
+            menu.teamSelectionPanel = Scenes.Parts<TeamSelectionPanel>(menu, 1)[0];
+            menu.teamSelectionPanel.selectedCharacterDetails = Scenes.Parts<CharacterDetails>(menu.teamSelectionPanel, 1)[0];
+            TeamPanel(menu.teamSelectionPanel, menu.StartNewGame);
         }
 
         /// <summary>The objectives window's two lists, active objectives and completed ones, each its own child.</summary>
@@ -163,6 +167,7 @@ namespace Jalmeria.Example
             }
             window.activeObjectivesList = window.transform.GetChild(0);
             window.completedObjectivesList = window.transform.GetChild(1);
+            window.shortcut = "ObjectivesWindow";
         }
     }
 }

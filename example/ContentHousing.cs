@@ -71,16 +71,20 @@ namespace Jalmeria.Example
             Unset(ref details.dwellingSlotPrefab.draggableVillager.destDwellingSlot, details.dwellingSlotPrefab);
             Scenes.Find<BuildingDetails>().dwellingDetails = details;
             Scenes.Find<UIManager>().dwellingDetails = details;
+            // A villager's button, 64 wide, selects its villager on a click.
             VillagerButton villagerButton = Scenes.Prefab<VillagerButton>("Villager Button", b =>
             {
-                b.gameObject.AddComponent<RectTransform>();
+                b.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(64, 64);
                 b.draggableVillager = b.gameObject.AddComponent<DraggableVillager>();
+                b.button = b.gameObject.AddComponent<Button>();
+                b.button.onClick.AddListener(b.OnClick);
             });
             Unset(ref villagerButton.draggableVillager.destDwellingSlot, villagerButton);
             VillagerSelector selector = Scenes.Find<VillagerSelector>();
             selector.villagerButtonPrefab = villagerButton;
             // The bar's buttons are laid out in a UI rectangle, where a drop reorders them.
             selector.villagerButtonList = UiPart("Villager Buttons", selector.transform).transform;
+            ((RectTransform)selector.villagerButtonList).sizeDelta = new Vector2(640, 64);
 
             GameObject item = new GameObject("House Tab");
             item.transform.SetParent(Scenes.Find<TabSelector>().transform, false);

@@ -36,6 +36,25 @@ namespace Jalmeria.Example
                 NewSurvivalGameParameters.ResourceDistribution.Fair, NewSurvivalGameParameters.ResourceDistribution.Random);
         }
 
+        private static CharacterListItem characterListItemPrefab;
+
+        /// <summary>
+        /// A team panel: its three slots, the list's entries, each taking a click (a locked
+        /// villager's is refused), and its start button, which calls the menu's start.
+        /// </summary>
+        public static void TeamPanel(TeamSelectionPanel panel, UnityAction start)
+        {
+            if (characterListItemPrefab == null)
+            {
+                characterListItemPrefab = Scenes.Prefab<CharacterListItem>("Character List Item", i => i.gameObject.AddComponent<CharacterListItemButton>());
+            }
+            panel.characterListItemPrefab = characterListItemPrefab;
+            panel.teamSlots = Scenes.Parts<TeamSlot>(panel, 3);
+            Array.ForEach(panel.teamSlots, slot => slot.teamSelectionPanel = panel);
+            panel.startGameButton = Scenes.Parts<Button>(panel, 1)[0];
+            panel.startGameButton.onClick.AddListener(start);
+        }
+
         /// <summary>A toggle group of one button a value, the first value's button selected, calling the handler on each click.</summary>
         private static void Group<TButton, TValue>(Transform parent, Action<ToggleButtonGroup> handler, Action<TButton, TValue> set, TValue selected, params TValue[] values)
             where TButton : NewSurvivalGamePanelButton

@@ -1,7 +1,9 @@
 using Jalmeria.UI;
 using Jalmeria.UI.Options;
+using Jalmeria.UI.SaveLoad;
 using Jalmeria.UI.TitleScreen;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Jalmeria.Example
@@ -38,6 +40,19 @@ namespace Jalmeria.Example
                 });
             }
             menu.optionsPanelPrefab = optionsPanelPrefab;
+            // Its save and load buttons open the save list in its place, and Cancel there brings it back.
+            FadingUI fader = menu.GetComponent<FadingUI>();
+            SaveListPanel list = Scenes.Find<SaveListPanel>();
+            list.reopenOnCancel = fader;
+            UnityAction open = () =>
+            {
+                fader.FadeOut();
+                list.GetComponent<FadingUI>().FadeIn();
+            };
+            menu.saveButton = UiObject("Save Button", menu.transform);
+            menu.saveButton.AddComponent<Button>().onClick.AddListener(open);
+            menu.loadButton = UiObject("Load Button", menu.transform);
+            menu.loadButton.AddComponent<Button>().onClick.AddListener(open);
         }
 
         /// <summary>The wheel button that opens the escape menu, on a click or the Menu key.</summary>

@@ -3,13 +3,14 @@ using Jalmeria.UI;
 using Jalmeria.UI.Dialog;
 using Jalmeria.UI.TitleScreen;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Jalmeria.Example
 {
     /// <summary>What a player's clicks and keys do, through the game's own handlers, with frames played between.</summary>
     public static partial class Play
     {
-        /// <summary>A new survival game from the title menu: custom settings (the menu's defaults), the seed, the first three villagers.</summary>
+        /// <summary>A new survival game from the title menu: custom settings (the menu's defaults), the seed, the first three villagers, then the team panel's start button.</summary>
         public static void NewSurvivalGame(string seed)
         {
             SurvivalMenu menu = Scenes.Find<SurvivalMenu>();
@@ -20,7 +21,7 @@ namespace Jalmeria.Example
             {
                 team.ToggleCharacterRecruited(villager);
             }
-            menu.StartNewGame();
+            team.startGameButton.OnPointerClick(new PointerEventData(null));
             WaitForLevel();
         }
 

@@ -10,7 +10,7 @@ namespace Jalmeria.Example
         /// <summary>
         /// A campaign scenario from the title: the campaign menu opens, the scenario's list item is
         /// clicked, then the details button; without a fixed team the menu slides to the team
-        /// panel, the first unlocked villagers are recruited and the game starts. False when the
+        /// panel, the first unlocked villagers are recruited and its start button clicked. False when the
         /// menu refuses (a locked scenario, or one not playable in the demo).
         /// </summary>
         public static bool NewScenario(int index)
@@ -34,12 +34,12 @@ namespace Jalmeria.Example
             if (item.Scenario.fixedTeam.Length == 0)
             {
                 Engine.PlayUntil(() => menu.content.anchoredPosition.x == menu.pos2, 1000);
-                TeamSelectionPanel team = Scenes.Find<TeamSelectionPanel>();
+                TeamSelectionPanel team = menu.teamSelectionPanel;
                 foreach (Village.Villager villager in CampaignManager.Instance.GetUnlockedVillagers().Take(team.teamSlots.Length))
                 {
                     team.ToggleCharacterRecruited(villager);
                 }
-                menu.StartNewGame();
+                team.startGameButton.OnPointerClick(new PointerEventData(null));
             }
             WaitForLevel();
             return true;

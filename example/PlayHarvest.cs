@@ -86,11 +86,12 @@ namespace Jalmeria.Example
             Engine.PlayFrames(200);
         }
 
-        /// <summary>The villager panel's selection of that villager.</summary>
+        /// <summary>A click on that villager's button in the villager bar, which selects the villager.</summary>
         public static Village.Villager SelectVillager(string name)
         {
             Village.Villager villager = Village.Village.Instance.Villagers.First(v => v.name.Replace("(Clone)", "") == name);
-            VillagerSelector.Instance.SetSelectedVillager(villager);
+            VillagerSelector.Instance.villagerButtonList.GetComponentsInChildren<VillagerButton>().First(b => b.GetVillager() == villager)
+                .button.OnPointerClick(new PointerEventData(null) { clickCount = 1 });
             return villager;
         }
 

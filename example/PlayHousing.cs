@@ -129,15 +129,24 @@ namespace Jalmeria.Example
         /// <summary>The villager's button of the villager bar dragged and dropped on the shown dwelling's slot.</summary>
         public static void DragButtonToSlot(string villager, int slot)
         {
-            VillagerButton button = VillagerSelector.Instance.villagerButtonList.GetComponentsInChildren<VillagerButton>()
-                .First(b => NameOf(b.GetVillager()) == villager);
-            Drag(button.draggableVillager, UIManager.Instance.dwellingDetails.GetDwellingSlot(slot));
+            Drag(BarButton(villager).draggableVillager, UIManager.Instance.dwellingDetails.GetDwellingSlot(slot));
         }
 
-        private static void Drag(DraggableVillager dragged, DwellingSlot target)
+        /// <summary>The villager's button of the villager bar dragged along the bar and dropped that many buttons' widths (64) from its start.</summary>
+        public static void DragButtonAlongBar(string villager, int widths)
         {
-            // Dropped well away from the list the dragged object stands in, so no reordering.
-            PointerEventData drag = new PointerEventData(null) { position = new Vector2(400, 300) };
+            Drag(BarButton(villager).draggableVillager, null, (Vector2)VillagerSelector.Instance.villagerButtonList.position + new Vector2(64 * widths, 10));
+        }
+
+        private static VillagerButton BarButton(string villager)
+        {
+            return VillagerSelector.Instance.villagerButtonList.GetComponentsInChildren<VillagerButton>().First(b => NameOf(b.GetVillager()) == villager);
+        }
+
+        /// <summary>A drag of the villager's object onto the target, dropped at the position, else well away from the list it stands in, so with no reordering.</summary>
+        private static void Drag(DraggableVillager dragged, DwellingSlot target, Vector2? drop = null)
+        {
+            PointerEventData drag = new PointerEventData(null) { position = drop ?? new Vector2(400, 300) };
             dragged.OnPointerDown(new PointerEventData(null));
             dragged.OnBeginDrag(drag);
             dragged.OnDrag(drag);

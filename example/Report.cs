@@ -64,7 +64,14 @@ namespace Jalmeria.Example
         public static string Journal()
         {
             return "Journal:\n" + string.Join("\n", UIManager.Instance.journalWindow.GetComponentsInChildren<Text>()
-                .Where(t => !string.IsNullOrEmpty(t.text)).Select(t => "  " + t.text));
+                .Where(t => !string.IsNullOrEmpty(t.text)).Select(t => "  " + t.text + Health(t)));
+        }
+
+        /// <summary>The health bar beside a villager's name in the journal.</summary>
+        private static string Health(Text name)
+        {
+            UI.Journal.VillagerReportPanel panel = name.GetComponentInParent<UI.Journal.VillagerReportPanel>();
+            return panel != null && panel.villagerName == name ? ", health " + panel.healthBar.value + "/" + panel.healthBar.maxValue : "";
         }
     }
 }

@@ -51,7 +51,7 @@ namespace Jalmeria.Example
                 Content.SurvivalMenu(m);
                 Content.SurvivalMenuButtons(m);
             });
-            Add<TeamSelectionPanel>(p => p.teamSlots = Parts<TeamSlot>(p, 3));
+            Add<TeamSelectionPanel>(p => Content.TeamPanel(p, Find<SurvivalMenu>().StartNewGame));
             Add<CampaignNewGameMenu>(Content.CampaignMenu);
             Add<SaveListPanel>();
             // The credits and the manual open from their title buttons.
@@ -101,6 +101,9 @@ namespace Jalmeria.Example
             closed.Add(Add<StorageWindow>(Content.StorageWindow).gameObject);
             Content.VillagerPanel(Find<VillagerSelector>());
             closed.Add(Add<CharacterWindow>(Content.CharacterWindow).gameObject);
+            // The skills and journal windows close on the key that opens them.
+            closed.Add(Add<SkillsWindow>(w => w.shortcut = "SkillsWindow").gameObject);
+            Add<UI.Journal.JournalWindow>(w => w.shortcut = "JournalWindow");
             // The escape menu's save and load buttons open the save list.
             Add<SaveListPanel>();
             Add<HarvestDetailsPanel>(Content.HarvestPanel);
@@ -133,6 +136,10 @@ namespace Jalmeria.Example
             Add<VillagerDeathPanel>(Content.DeathPanel);
             Add<Village.Village>(v =>
             {
+                // The HUD's objectives button, the village's and the UI's, toggles the objectives window.
+                UnityEngine.UI.Button objectives = Parts<UnityEngine.UI.Button>(ui, 1)[0];
+                objectives.onClick.AddListener(Find<ObjectivesWindow>().ToggleWindow);
+                v.toggleObjectivesWindowButton = ui.toggleObjectivesWindowButton = objectives.gameObject;
                 v.emptyLevelMapPrefab = Content.LevelMapPrefab;
                 v.skeletonEntity = Content.SkeletonEntity;
                 Content.SteamStats(v);

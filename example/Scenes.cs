@@ -31,6 +31,8 @@ namespace Jalmeria.Example
         /// <summary>Closed panels that the scene's data holds open at load: they wake there (Awake), then close.</summary>
         private static readonly HashSet<GameObject> woken = new HashSet<GameObject>();
         private static Transform prefabRoot;
+        /// <summary>Whether the scene being built is the level, whose UI manager holds the interaction blocker.</summary>
+        private static bool inLevel;
         private static readonly Dictionary<string, GameObject> ids = new Dictionary<string, GameObject>();
 
         /// <summary>Starts from nothing: the engine is reset and the title scene is built.</summary>
@@ -49,6 +51,7 @@ namespace Jalmeria.Example
         private static void Build(int index)
         {
             shared.RemoveAll(c => c == null);
+            inLevel = index == 1;
             if (index == 0)
             {
                 BuildTitle();
@@ -195,6 +198,10 @@ namespace Jalmeria.Example
         private static object ValueFor(FieldInfo f, Component owner, bool inPrefab)
         {
             Type type = f.FieldType;
+            if (Array.IndexOf(setByScene, f.Name) >= 0)
+            {
+                return null;
+            }
             // Unity loads a serialized array that the scene leaves unset as an empty one, never null.
             if (type.IsArray)
             {
@@ -212,9 +219,9 @@ namespace Jalmeria.Example
                 }
             }
             bool ui = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && IsUi(type);
-            // A transform field is a container of the owner's own (never the owner itself, which
-            // the owner would empty when it refills the container).
-            if (ui && type != typeof(GameObject))
+            // A transform field is a container of the owner's own, a new child: never the owner's
+            // own transform or a parent's, which the owner would empty when it refills the container.
+            if (ui && type != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(type))
             {
                 // A part that points back at a whole it belongs to, or at a neighbour on its own
                 // object, points at it.
@@ -270,6 +277,12 @@ namespace Jalmeria.Example
         }
 
         /// <summary>
+        /// References that the scene sets itself where it has them: the screen to reopen on cancel
+        /// is the one that opened the panel; a special blocker replaces the UI's default one.
+        /// </summary>
+        private static readonly string[] setByScene = { "reopenOnCancel", "specialInteractionBlocker" };
+
+        /// <summary>
         /// Adds the component with what stands beside it on the same object: a text under its
         /// translation, a fader under a panel that fades in and out (such a panel starts closed).
         /// </summary>
@@ -283,6 +296,16 @@ namespace Jalmeria.Example
             {
                 go.SetActive(false);
                 go.AddComponent<FadingUI>();
+                // A modal panel of the level blocks the map and the HUD's keys while it shows.
+                if (inLevel && type != typeof(JournalWindow) && !typeof(TabContent).IsAssignableFrom(type))
+                {
+                    go.AddComponent<UseInteractionBlocker>();
+                }
+            }
+            // An alert shows on an image of its own.
+            if (typeof(UI.Alert.AbstractAlert).IsAssignableFrom(type))
+            {
+                go.AddComponent<Image>();
             }
             return go.AddComponent(type);
         }

@@ -54,6 +54,24 @@ namespace Jalmeria.Tests
             Assert.True(village.unlocksManager.IsUnlocked(Content.Buildings["Mine"]));
         }
 
+        [Fact]
+        public void ALockedBuildingShowsTheWorkshopThatUnlocksItAndTheTabStaysWhole()
+        {
+            Setup.Survival("1234");
+            BuildTabContent tab = Play.OpenBuildTab();
+            int parts = tab.transform.childCount;
+
+            string[] errors = Setup.Errors(() => Play.SelectBuilding("Mine"));
+
+            Assert.Empty(errors);
+            Assert.True(tab.unlockRequirementsSection.activeSelf);
+            Assert.Same(Content.Buildings["Workshop"], tab.unlockRequirementsContainer.GetComponentsInChildren<UI.Build.BuildingIcon>().Single().building);
+            Assert.Equal(parts, tab.transform.childCount);
+            Assert.True(Play.SelectBuilding("Dwelling"));
+            Assert.Same(Content.Buildings["Dwelling"], tab.SelectedBuilding);
+            Assert.False(tab.unlockRequirementsSection.activeSelf);
+        }
+
         /// <summary>Cells the build tool refuses, found on the island by what lies there; the tool says why.</summary>
         [Theory]
         [InlineData("Dwelling", "water", "NoWaterRequired")]

@@ -41,6 +41,23 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
+        public void WhileTheEscapeMenuIsOpenTheMapKeysAndTheEndTurnKeyDoNothing()
+        {
+            Setup.Survival("1234");
+            Vector3 start = Main.transform.position;
+            int turn = Village.Village.Instance.levelMap.calendar.turn;
+            Play.OpenEscMenu();
+
+            Play.HoldKey(KeyCode.RightArrow, 10);
+            Play.PressKey(KeyCode.Space);
+            Engine.PlayFrames(300);
+
+            Assert.Equal(start, Main.transform.position);
+            Assert.False(UI.Dialog.DialogManager.Instance.confirmDialog.gameObject.activeSelf);
+            Assert.Equal(turn, Village.Village.Instance.levelMap.calendar.turn);
+        }
+
+        [Fact]
         public void TheCameraStaysInsideItsLimits()
         {
             Setup.Survival("1234");

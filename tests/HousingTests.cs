@@ -100,6 +100,10 @@ namespace Jalmeria.Tests
             Play.DragButtonToSlot("Cleo", 1);
             Assert.Equal(new string[] { null, null }, Residents(dwelling));
             Assert.Equal(new[] { null, "Cleo" }, Residents(other));
+
+            // Dropped two buttons' widths along the villager bar, a button moves there.
+            Play.DragButtonAlongBar("Ada", 2);
+            Assert.Equal(new[] { "Bram", "Ada", "Cleo" }, Village.Village.Instance.Villagers.Select(Name));
         }
 
         [Theory]

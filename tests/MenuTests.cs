@@ -105,6 +105,25 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
+        public void ReturningToTheTitleWhileItemsFlyLogsTheirLandingErrorAndTheTitleRuns()
+        {
+            Setup.Survival();
+            HarvestDetailsPanel panel = Play.OpenHarvestDetails(Play.FindOnMap("Berry Bush").positionOnMap);
+            panel.HarvestIfPossible();
+            Engine.PlayFrames(2);
+
+            string[] errors = Setup.Errors(() =>
+            {
+                LevelController.Instance.ReturnToMainMenu(false);
+                Assert.True(Engine.PlayUntil(() => MainMenuController.Instance != null, 1000));
+                Engine.PlayFrames(200);
+            });
+
+            Assert.NotEmpty(errors);
+            Assert.NotNull(Scenes.Find<SurvivalMenu>());
+        }
+
+        [Fact]
         public void ManualPagesStayWithinTheBook()
         {
             Setup.Title();

@@ -127,6 +127,11 @@ namespace Jalmeria.Tests
         {
             Setup.Title();
             TeamSelectionPanel team = Scenes.Find<TeamSelectionPanel>();
+            // A click on an entry selects its villager; on a locked villager's, it is refused.
+            CharacterListItem[] items = team.characterList.GetComponentsInChildren<CharacterListItem>();
+            Click(items[1].gameObject);
+            Click(items.First(i => i.Villager == Content.Gus).gameObject);
+            Assert.True(items[1].arrow.gameObject.activeSelf);
             Recruit(2);
             Assert.False(team.startGameButton.interactable);
             Assert.Equal("Recruited 2 / 3", team.startGameButtonText.text);
@@ -183,8 +188,6 @@ namespace Jalmeria.Tests
         {
             Scenes.Find<SurvivalMenu>().seedInput.text = seed;
             TeamSelectionPanel team = Scenes.Find<TeamSelectionPanel>();
-            team.startGameButton.onClick.RemoveAllListeners();
-            team.startGameButton.onClick.AddListener(Scenes.Find<SurvivalMenu>().StartNewGame);
             Click(team.startGameButton.gameObject);
         }
 

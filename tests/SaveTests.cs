@@ -23,6 +23,24 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
+        public void TheEscapeMenusLoadButtonOpensTheSaveListAndCancelThereReturnsToTheMenu()
+        {
+            Setup.Survival();
+            EscMenu menu = Play.OpenEscMenu();
+            menu.loadButton.GetComponent<UnityEngine.UI.Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+            Engine.PlayFrames(20);
+            GameObject list = Scenes.Find<SaveListPanel>().gameObject;
+            Assert.True(list.activeSelf);
+            Assert.False(menu.gameObject.activeSelf);
+
+            Play.PressKey(KeyCode.Escape);
+            Engine.PlayFrames(20);
+
+            Assert.False(list.activeSelf);
+            Assert.True(menu.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void ASavedGameLoadsBackTheSameFromTheLoadPanel()
         {
             Setup.Survival("1234");

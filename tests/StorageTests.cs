@@ -112,6 +112,26 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
+        public void EachWindowKeyOpensAndClosesItsWindowOnEveryPress()
+        {
+            Setup.Survival();
+            UIManager ui = UIManager.Instance;
+            foreach ((KeyCode key, GameObject window) in new[] { (KeyCode.S, ui.storageWindow.gameObject), (KeyCode.K, ui.skillsWindow.gameObject), (KeyCode.J, ui.journalWindow.gameObject) })
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    Play.PressKey(key);
+                    Assert.True(window.activeSelf);
+                    Play.PressKey(key);
+                    Assert.False(window.activeSelf, key + " " + i);
+                }
+            }
+            // In survival the objectives button stays hidden, and its key opens nothing.
+            Play.PressKey(KeyCode.O);
+            Assert.False(ui.objectivesWindow.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void TheFoodPreviewCountsFoodInAndOutOfWarehousesAgainstTheTurnsMeals()
         {
             Setup.Survival();

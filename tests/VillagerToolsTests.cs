@@ -61,6 +61,9 @@ namespace Jalmeria.Tests
             Assert.True(Village.Village.Instance.unlocksManager.IsUnlocked(Content.CraftRecipes["Stone Pickaxe"]));
             NewCraftRecipesAlert unlocked = Scenes.Find<EventReportManager>().alertContainer.GetComponentsInChildren<NewCraftRecipesAlert>(true).Single();
             Assert.Equal(new[] { Content.CraftRecipes["Stone Pickaxe"] }, unlocked.report.newRecipes);
+            // Hovered, an alert shows in the default material.
+            Assert.Empty(Setup.Errors(() => alert.OnPointerEnter(null)));
+            Assert.Same(UIManager.Instance.defaultSpriteMaterial, alert.GetComponent<UnityEngine.UI.Image>().material);
 
             SkillsWindow skills = UIManager.Instance.skillsWindow;
             skills.OpenWindow();

@@ -65,9 +65,18 @@ namespace DG.Tweening
             DropIfReset();
             foreach (Tween tween in tweens.ToArray())
             {
-                if (tween.active)
+                if (!tween.active)
+                {
+                    continue;
+                }
+                // An exception in a tween's callback is logged, as the frame player logs a behaviour's, and the frame goes on.
+                try
                 {
                     tween.Update(deltaTime);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
                 }
             }
         }

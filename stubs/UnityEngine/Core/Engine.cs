@@ -317,11 +317,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Calls the step on the components enabled when the pass begins: one enabled during it waits for the next frame.</summary>
         private static void CallAll(int step)
         {
-            foreach (Component c in updated.ToArray())
+            foreach (Component c in updated.FindAll(c => c.started && c.enableCalled && !c.destroyed))
             {
-                if (c.started && c.enableCalled && !c.destroyed)
+                if (c.enableCalled && !c.destroyed)
                 {
                     Call(c, step);
                 }
