@@ -726,7 +726,8 @@ namespace Jalmeria {
         /// <summary>
         /// Moves the passengers into the village, then swaps the moving raft for its empty-raft
         /// entity at the same spot. The first arrival also reveals the level-start entities and
-        /// starts the stock manager. Later arrivals finish the pending turn.
+        /// starts the stock manager. Later arrivals raise the newcomers' alert and finish the
+        /// pending turn.
         /// </summary>
         public void OnArrivingRaftDestinationReached()
         {
@@ -768,6 +769,7 @@ namespace Jalmeria {
             }
             else 
             {
+                Village.Village.Instance.eventReportManager.Newcomers(new List<Villager>(raftInstance.villagers));
                 Village.Village.Instance.FinishNewTurnProcess();
             }
         }

@@ -4,7 +4,9 @@ using Jalmeria.Example;
 using Jalmeria.Map;
 using Jalmeria.Save;
 using Jalmeria.UI;
+using Jalmeria.UI.Alert;
 using Jalmeria.Village;
+using Jalmeria.Village.Manager;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -111,6 +113,7 @@ namespace Jalmeria.Tests
             Assert.Equal(new[] { "Ada", "Bram", "Cleo" }, village.DeadVillagers.Select(v => v.name.Replace("(Clone)", "")));
             Assert.Equal(3, UIManager.Instance.journalWindow.villagerReportList.GetComponentsInChildren<UI.Journal.VillagerReportPanel>()
                 .Count(p => p.deadIcon.activeSelf));
+            Assert.Equal(village.DeadVillagers, Alerts<DeadVillagersAlert>().Single().report.villagers);
             Assert.Equal(lost, village.gameOverPanel.gameObject.activeSelf);
             if (lost)
             {
@@ -141,6 +144,7 @@ namespace Jalmeria.Tests
             Assert.Equal(newcomers.Length > 0, newcomers.Contains(count));
             Assert.Equal(count, UIManager.Instance.journalWindow.newcomersPanel.GetComponentsInChildren<UI.Journal.NewcomerReportImage>().Length);
             Assert.Equal(rafts + (count > 0 ? 1 : 0), Rafts());
+            Assert.Equal(count, Alerts<NewcomersAlert>().Sum(a => a.report.villagers.Count));
             // The countdown starts again either way.
             Assert.InRange(LevelController.Instance.nextRaftDistance, 3, 5);
         }
@@ -168,6 +172,9 @@ namespace Jalmeria.Tests
             Play.EndTurn();
             GlobalControl.Instance.forceStorm = null;
             Assert.Contains("Destroyed buildings: 1", Texts());
+            // Each night's storm raises its alert, and the night the dwelling falls, one for it.
+            Assert.Equal(new[] { 0, 1, 1 }, Alerts<StormAlert>().Select(a => a.report.damagedBuildingCount));
+            Assert.Single(Alerts<DestroyedBuildingsAlert>().Single().report.destroyedBuildingIcons);
             Assert.Empty(village.Dwellings);
             Assert.Empty(Play.Buildings("Dwelling"));
             Assert.Equal(5, warehouse.CurrentStructure);
@@ -270,6 +277,8 @@ namespace Jalmeria.Tests
             Play.SelectPlantRecipe(item);
             Play.PlantAt(cell);
         }
+
+        private static T[] Alerts<T>() => Scenes.Find<EventReportManager>().alertContainer.GetComponentsInChildren<T>(true);
 
         private static int Trees() => Village.Village.Instance.levelMap.GetEntities().Count(e => e != null && e.name.EndsWith(" Tree"));
 

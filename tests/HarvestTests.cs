@@ -230,7 +230,7 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
-        public void AFishingBuildingCatchesTheFishItTakesFromTheSpotsAround()
+        public void AFishingBuildingCatchesTheFishItTakesFromTheSpotsAroundWhichRefillAtNight()
         {
             // An island with a fishing spot in reach of a site for the fishing building.
             Setup.Survival("42");
@@ -244,6 +244,8 @@ namespace Jalmeria.Tests
 
             Assert.InRange(Play.Stock("Fish"), 1, 2);
             Assert.Equal(fish - Play.Stock("Fish"), spots.Sum(z => z.CurrentFishQuantity));
+            Play.EndTurn();
+            Assert.Equal(fish, spots.Sum(z => z.CurrentFishQuantity));
         }
 
         /// <summary>The fishing spots within the fishing building's reach when it stands at the position.</summary>

@@ -46,7 +46,8 @@ namespace Jalmeria.Tests
         public void TheTypedSeedAndItsNumericFormGiveTheSameIsland()
         {
             string island = NewGame("abc");
-            long numeric = MapGenerator.GetLongSeed("abc");
+            // The same number in every run.
+            long numeric = 2147580002;
             Assert.Equal("Seed: " + numeric + " (abc)", Village.Village.Instance.seedInfoText.text);
             Assert.Equal(island, NewGame("abc"));
 

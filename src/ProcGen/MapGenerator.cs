@@ -127,7 +127,10 @@ namespace Jalmeria.ProcGen
             }
             else
             {
-                intSeed = seed.GetHashCode();
+                // string.GetHashCode differs from one run to the next, so the text is hashed here.
+                intSeed = 0;
+                foreach (char c in seed)
+                    intSeed = unchecked(intSeed * 31 + c);
             }
 
             return intSeed;

@@ -300,6 +300,7 @@ namespace Jalmeria.Village
 		private void InitUI()
 		{
 			this.onVillagerDeath += UIManager.Instance.foodStockPreview.UpdateContent;
+			this.onVillagerDeath += UIManager.Instance.housingPreview.UpdateContent;
 	
 			bool objectiveListNotEmpty = LevelController.Instance.currentLevelData.objectiveList != null;
 			toggleObjectivesWindowButton.SetActive(objectiveListNotEmpty);
@@ -564,6 +565,7 @@ namespace Jalmeria.Village
 					if (lastNightDeaths.Count > 0)
 					{
 						VillagerSelector.Instance.OnVillagersChanged();
+						eventReportManager.DeadVillagers(lastNightDeaths);
 					}
 				}
 				catch (Exception e)
@@ -594,6 +596,10 @@ namespace Jalmeria.Village
 				try
 				{
 					TurnComponent.Instance.UpdateStormIndicators();
+					if (lastNightStorm != null)
+						eventReportManager.Storm(lastNightStorm, damagedBuildingIcons.Count);
+					if (destroyedBuildingPrefabs.Count > 0)
+						eventReportManager.DestroyedBuildings(destroyedBuildingPrefabs.ConvertAll(b => b.icon));
 				}
 				catch (Exception e)
 				{

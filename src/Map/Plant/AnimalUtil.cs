@@ -7,7 +7,7 @@ namespace Jalmeria.Map.Plant
     {
         /// <summary>
         /// Lets every entity with a reproduction behaviour try to reproduce. Works on a snapshot, so
-        /// newborns wait for the next turn.
+        /// newborns wait for the next turn. Every fishing spot is then replenished.
         /// </summary>
         public static void ProcessNewTurn(LevelMap levelMap, int turn)
         {
@@ -17,6 +17,10 @@ namespace Jalmeria.Map.Plant
                 {
                     individual.ReproduceIfPossible(levelMap);
                 }
+            }
+            foreach (FishZone fishZone in levelMap.ListMapEntitiesWithComponent<FishZone>())
+            {
+                fishZone.Replenish(levelMap);
             }
         }
     }
