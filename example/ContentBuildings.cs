@@ -28,7 +28,7 @@ namespace Jalmeria.Example
     /// </summary>
     public static partial class Content
     {
-        /// <summary>The buildings by name: Dwelling, Warehouse, Workshop, Farming Building, Fishing Building, Mine, Quarry.</summary>
+        /// <summary>The buildings by name: Dwelling, Warehouse, Workshop, Fishing Building, Mine, Quarry.</summary>
         public static Dictionary<string, Building.Building> Buildings;
         /// <summary>The construction processes by name; their requirements are material categories.</summary>
         public static Dictionary<string, ConstructiveProcess> Processes;
@@ -89,8 +89,6 @@ namespace Jalmeria.Example
                 b.gameObject.AddComponent<Warehouse>().storageSlots = Enumerable.Range(0, 8).Select(i => new StorageSlot()).ToArray());
             Building.Building workshop = NewBuilding("Workshop", "Timber and Stone", new[] { "B", "B" }, new[] { "D", "D" }, 1.5f, b =>
                 b.gameObject.AddComponent<Workshop>().itemGroup = Items["Stone Axe"].group);
-            Building.Building farm = NewBuilding("Farming Building", "Timber and Thatch", new[] { "BB" }, new[] { "DD" }, 1f, b =>
-                Producer(b.gameObject.AddComponent<Farm>(), "Farming", "FarmingBuildingInactive", "FarmButton"));
             Building.Building fishing = NewBuilding("Fishing Building", "Timber and Thatch", new[] { "BB" }, new[] { "DS" }, 1f, b =>
             {
                 FishingBuilding f = Producer(b.gameObject.AddComponent<FishingBuilding>(), "Fishing", "FishingBuildingInactive", "FishButton");
@@ -112,7 +110,7 @@ namespace Jalmeria.Example
                 new BuildingGroup { name = "Housing", buildings = new[] { dwelling } },
                 new BuildingGroup { name = "Storage", buildings = new[] { warehouse } },
                 new BuildingGroup { name = "Crafting", buildings = new[] { workshop } },
-                new BuildingGroup { name = "Production", buildings = new[] { farm, fishing, mine, quarry } },
+                new BuildingGroup { name = "Production", buildings = new[] { fishing, mine, quarry } },
             };
         }
 
@@ -400,32 +398,6 @@ namespace Jalmeria.Example
             producer.inactiveMessageKey = inactiveKey;
             producer.actionButtonKey = actionKey;
             return producer;
-        }
-    }
-
-    /// <summary>
-    /// The farming building of the start's content: each hour of work there gives one of wheat,
-    /// as long as it stands.
-    /// </summary>
-    public class Farm : FarmingBuilding
-    {
-        /// <summary>Wheat, as it lies on the map.</summary>
-        public override ItemOnMap[] GetProducts()
-        {
-            return new[] { Content.Items["Wheat"].mapEntity.GetComponent<ItemOnMap>() };
-        }
-
-        /// <summary>One wheat, from the building's centre.</summary>
-        public override int[] GetIterationQuantities(out Vector2I sourcePosition)
-        {
-            sourcePosition = MapUtility.GetCenterPosition(GetComponent<MapEntity>());
-            return new[] { 1 };
-        }
-
-        /// <summary>Always.</summary>
-        public override bool IsActive()
-        {
-            return true;
         }
     }
 }

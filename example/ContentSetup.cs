@@ -1,5 +1,6 @@
 using System.Linq;
 using Jalmeria.Building;
+using Jalmeria.Objectives;
 using Jalmeria.Recipe;
 using Jalmeria.Storm;
 using Jalmeria.UI;
@@ -19,7 +20,7 @@ namespace Jalmeria.Example
         public static WindStorm Tornado;
         public static NewSurvivalGameParameters Peaceful, Normal, Merciless;
 
-        /// <summary>The levels: the survival level data with its generated storms and arrivals.</summary>
+        /// <summary>The levels: the survival level data with its generated storms and arrivals, and its goal.</summary>
         public static void BuildLevels()
         {
             Storm = Scenes.Prefab<WindStorm>("Storm", s =>
@@ -32,6 +33,14 @@ namespace Jalmeria.Example
                 s.windDamage = 5;
                 s.windSpeedMultiplier = 2f;
             });
+            // The survival level's one objective, required to win: ten of one ore in stock, dug from a mine.
+            Objective storeOre = Goal<ItemOfCategInStockObjective>("Store Ore", "ObjectiveStoreOre", o =>
+            {
+                o.materialCategory = categories["Ore"];
+                o.goalValue = 10;
+                o.requiredToWin = true;
+            });
+            ObjectiveList goals = Scenes.Prefab<ObjectiveList>("Survival Objectives", l => l.objectives = new[] { storeOre });
             Survival = Scenes.Prefab<LevelData>("Survival", l =>
             {
                 l.mapGenerator = MapGenerator;
@@ -49,7 +58,7 @@ namespace Jalmeria.Example
                 {
                     new LevelData.GeneratedStormsData.StormData { storm = Storm, seasons = new[] { Climate.Season.FALL, Climate.Season.WINTER } },
                 };
-                l.objectiveList = null;
+                l.objectiveList = goals;
             });
             Peaceful = Parameters("Peaceful", NewSurvivalGameParameters.StormFrequency.None);
             Normal = Parameters("Normal", NewSurvivalGameParameters.StormFrequency.Normal);

@@ -27,11 +27,12 @@ namespace Jalmeria.Example
             return text.ToString();
         }
 
-        /// <summary>One letter a cell: water ~, and else the first letter of what stands on it.</summary>
+        /// <summary>One letter a cell: water ~, and else the first letter of what stands highest on it, its soil and rock layers left out.</summary>
         private static char Symbol(LevelMap map, int i, int j)
         {
             MapCell cell = map.GetCell(i, j);
-            string top = map.EntitiesByPos[i][j].Select(e => e.name).LastOrDefault() ?? "";
+            string top = map.EntitiesByPos[i][j].Where(e => e.GetComponent<Terrain>() == null && e.GetComponent<SoilLayer>() == null)
+                .OrderBy(e => e.firstFloor).Select(e => e.name).LastOrDefault() ?? "";
             if (cell.Altitude < 0)
             {
                 return '~';

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Jalmeria.Audio;
 using Jalmeria.Journal;
 using Jalmeria.Localization;
@@ -18,6 +19,7 @@ using Jalmeria.UI.VillagerUI;
 using Jalmeria.UI.Window;
 using Jalmeria.Village.Manager;
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace Jalmeria.Example
 {
@@ -63,6 +65,8 @@ namespace Jalmeria.Example
             }).gameObject);
             Add<UI.TitleScreen.UsefulKeysPanel>(Content.UsefulKeys);
             Add<URLOpener>();
+            // The check for a newer version, asked as the title shows.
+            Add<NewItchioVersionDetection>();
         }
 
         /// <summary>The level scene: the village and its managers, the level's UI and panels.</summary>
@@ -141,7 +145,64 @@ namespace Jalmeria.Example
             Add<CheatCodeManager>(Content.Cheats);
         }
 
-        /// <summary>What both scenes hold: the scene's own managers and dialogs.</summary>
+        /// <summary>
+        /// The debug scene: the developers' test scripts on their keys, over a flat map of 16 cells a
+        /// side and a copy of the map generator (seed 1234). Alpha0 to Alpha6 generate a new map of
+        /// side 1 to 64, Space the same map again and the camera's travelling; the arrows move the
+        /// camera, Z and X zoom it in and out. A walks a sprite across the cells and flies another
+        /// along a path, B puts the flown one back; the generator's state is hidden while H is held.
+        /// </summary>
+        private static void BuildDebug()
+        {
+            AddCommon();
+            LevelMap map = UnityEngine.Object.Instantiate(Content.LevelMapPrefab);
+            map.Init(16);
+            MapGenerator generator = UnityEngine.Object.Instantiate(Content.MapGenerator);
+            generator.levelMap = map;
+            generator.seed = "1234";
+            Camera camera = Add<Camera>(c => c.gameObject.AddComponent<Animator>());
+            camera.gameObject.AddComponent<CameraTravelling>();
+            ProcGenRuntimeControls controls = Add<ProcGenRuntimeControls>(c =>
+            {
+                c.newMapKeyCodes = Enumerable.Range(0, 7).Select(i => KeyCode.Alpha0 + i).ToArray();
+                c.moveKeyCodes = new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow };
+                c.moveDirections = new[] { new Vector2I(0, 1), new Vector2I(0, -1), new Vector2I(-1, 0), new Vector2I(1, 0) };
+                c.zoomKeyCodes = new[] { KeyCode.Z, KeyCode.X };
+                c.zoomAmounts = new[] { 0.5f, 2f };
+                c.moveAmount = 0.1f;
+                c.mapGenerator = generator;
+                c.mainCamera = camera;
+            });
+            Add<TestAnimMove>(m =>
+            {
+                m.gameObject.AddComponent<SpriteRenderer>();
+                m.levelMap = map;
+                m.startCellCoords = new Vector2I(8, 8);
+                m.directionInCell = new Vector2I(1, 0);
+                m.speed = 0.5f;
+                m.distBeforeCellChange = 5f;
+            });
+            Add<TestDOTween>(t =>
+            {
+                t.transform.position = new Vector3(1f, 2f, 0f);
+                t.gameObject.AddComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
+                t.dest = new Vector2(11f, 2f);
+                t.dy = 4f;
+                t.duration = 0.2f;
+            });
+            Add<TestWind>(w => w.levelMap = map);
+            Add<ActionOnKeyPress>(press =>
+            {
+                ActionOnKeyRelease release = press.gameObject.AddComponent<ActionOnKeyRelease>();
+                press.key = release.key = KeyCode.H;
+                press.action = new UnityEvent();
+                press.action.AddListener(() => controls.stateText.gameObject.SetActive(false));
+                release.action = new UnityEvent();
+                release.action.AddListener(() => controls.stateText.gameObject.SetActive(true));
+            });
+        }
+
+        /// <summary>What every scene holds: the scene's own managers and dialogs.</summary>
         private static void AddCommon()
         {
             Add<GameConstants>(Content.Constants);

@@ -17,8 +17,8 @@ using Object = UnityEngine.Object;
 namespace Jalmeria.Example
 {
     /// <summary>
-    /// Does the engine's part of loading a scene: builds the title scene (0) or the level scene (1)
-    /// from the game's real classes, and the prefabs they instantiate.
+    /// Does the engine's part of loading a scene: builds the title scene (0), the level scene (1) or
+    /// the debug scene (2) from the game's real classes, and the prefabs they instantiate.
     /// </summary>
     public static partial class Scenes
     {
@@ -53,9 +53,13 @@ namespace Jalmeria.Example
             {
                 BuildTitle();
             }
-            else
+            else if (index == 1)
             {
                 BuildLevel();
+            }
+            else
+            {
+                BuildDebug();
             }
             foreach (GameObject go in pending)
             {

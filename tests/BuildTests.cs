@@ -15,7 +15,7 @@ namespace Jalmeria.Tests
     /// <summary>Job 5: a building placed from the build tab and built with the villagers' time.</summary>
     public class BuildTests
     {
-        private static readonly string[] Kinds = { "Dwelling", "Warehouse", "Workshop", "Farming Building", "Fishing Building", "Mine", "Quarry" };
+        private static readonly string[] Kinds = { "Dwelling", "Warehouse", "Workshop", "Fishing Building", "Mine", "Quarry" };
 
         [Fact]
         public void EachKindIsPlacedBuiltWithVillagersTimeAndCountedByTheVillage()
@@ -79,8 +79,8 @@ namespace Jalmeria.Tests
                 "water" => Positions(kind).First(p => cells(p).Count(wet) == 1),
                 "slope" => Positions(kind).First(p => dry(p) && cells(p).Max(c => map.GetCell(c).Altitude) - cells(p).Min(c => map.GetCell(c).Altitude) > GameConstants.Instance.maxAltitudeDiffToBuild),
                 "occupied" => Play.PlaceSite("Dwelling", Play.FindSite("Dwelling").Value).positionOnMap,
-                "no ore" => Play.FindSite("Farming Building", p => !cells(p).Any(c => map.GetEntityComponentAtPos<OreVein>(c) != null)).Value,
-                "dry" => Play.FindSite("Farming Building").Value,
+                "no ore" => Play.FindSite("Warehouse", p => !cells(p).Any(c => map.GetEntityComponentAtPos<OreVein>(c) != null)).Value,
+                "dry" => Play.FindSite("Warehouse").Value,
                 _ => Positions(kind).First(p => wet(new Vector2I(p.x + 1, p.y + 1)) && !wet(new Vector2I(p.x + 2, p.y + 2))),
             };
             int[] stock = Stock();

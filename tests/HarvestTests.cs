@@ -169,20 +169,6 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
-        public void AFarmingBuildingGivesAWheatAnHour()
-        {
-            Setup.Survival("1234");
-            Building.Building farm = Play.StandingBuilding("Farming Building");
-            Villager worker = Rested();
-            int time = worker.actionTime;
-
-            Play.Produce(farm);
-
-            Assert.Equal(1, Play.Stock("Wheat"));
-            Assert.Equal(time - 1, worker.actionTime);
-        }
-
-        [Fact]
         public void AMineGivesTheOreOfItsVeinUntilTheVeinIsSpent()
         {
             Setup.Survival("1234");

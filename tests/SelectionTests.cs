@@ -39,7 +39,6 @@ namespace Jalmeria.Tests
         [Theory]
         [InlineData("Warehouse", "slots: 8")]
         [InlineData("Workshop", "recipes: 1")]
-        [InlineData("Farming Building", "FarmButton")]
         [InlineData("Fishing Building", "FishButton")]
         [InlineData("Mine", "MineButton")]
         [InlineData("Quarry", "QuarryButton")]

@@ -42,6 +42,22 @@ namespace Jalmeria.Tests
             Assert.Equal(new[] { Id.DieTutorial }, Achievements());
         }
 
+        [Fact]
+        public void ASurvivalGameWhoseWinObjectiveIsReachedShowsTheVictoryPanelAndUnlocksItsAchievements()
+        {
+            Village.Village village = SurvivalOnSteam(true);
+            Play.StandingBuilding("Workshop");
+            Building.Building mine = Play.StandingBuilding("Mine");
+            // Nine of the vein's ore in stock; the mine digs the tenth.
+            Play.Bring(village.levelMap.GetEntityComponentAtPos<Map.OreVein>(mine.positionOnMap).oreItem.item.name, 9);
+            Play.SelectVillager(village.Villagers.OrderByDescending(v => v.actionTime).First().name.Replace("(Clone)", ""));
+            Id[] before = Achievements();
+            Play.Produce(mine);
+
+            Assert.True(Scenes.Find<UI.SurvivalVictoryPanel>().gameObject.activeSelf);
+            Assert.Equal(new[] { Id.SurvivalShipWin, Id.AnimalCare }, Achievements().Except(before));
+        }
+
         /// <summary>A new survival game on a Steam build (with the Steam client running) or another build; Steam's store starts empty.</summary>
         private static Village.Village SurvivalOnSteam(bool steam)
         {

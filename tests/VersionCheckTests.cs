@@ -13,7 +13,7 @@ using Xunit;
 namespace Jalmeria.Tests
 {
     /// <summary>
-    /// Job 19: the check for a new version on the title screen. The version server is a local
+    /// Job 19: the title scene's check for a new version. The version server is a local
     /// HTTP server: the WWW stand-in's JALMERIA_WWW_BASE points the game's request at it.
     /// </summary>
     public class VersionCheckTests
@@ -48,13 +48,12 @@ namespace Jalmeria.Tests
         }
 
         /// <summary>
-        /// The title scene (game version 1.0) with the version check started in it, its request
-        /// answered by a local server with the status and body (status 0: the connection is cut);
-        /// frames played until the answer is read. The scene's confirm dialog, and the exceptions logged.
+        /// The title scene (game version 1.0), whose version check asks at its start a local server
+        /// that answers with the status and body (status 0: the connection is cut); frames played
+        /// until the answer is read. The scene's confirm dialog, and the exceptions logged.
         /// </summary>
         private static (ConfirmDialog dialog, string[] errors) Check(int status, string body)
         {
-            Setup.Title();
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -86,7 +85,7 @@ namespace Jalmeria.Tests
             Environment.SetEnvironmentVariable("JALMERIA_WWW_BASE", "http://127.0.0.1:" + port);
             try
             {
-                new GameObject("Version Check").AddComponent<NewItchioVersionDetection>();
+                Setup.Title();
                 // The answer, then frames for the coroutine to read it and the dialog to fade in.
                 for (int i = 0; i < 1000 && served == 0; i++)
                 {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW (UnityEngine): a real HTTP GET; JALMERIA_WWW_BASE points it at a local address.
+// Stand-in for Unity's WWW (UnityEngine): a real HTTP GET, sent to this machine (JALMERIA_WWW_BASE, else a local port).
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -6,11 +6,14 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
     /// <summary>
-    /// Starts a GET at once; a coroutine that yields it waits until it is done. When the env var
-    /// JALMERIA_WWW_BASE is set (e.g. http://127.0.0.1:5000), it replaces the URL's scheme, host and port.
+    /// Starts a GET at once; a coroutine that yields it waits until it is done. The URL's scheme,
+    /// host and port are replaced by the env var JALMERIA_WWW_BASE (e.g. http://127.0.0.1:5000),
+    /// else by <see cref="LocalBase"/>: no request leaves this machine.
     /// </summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
+        /// <summary>Where a request goes when JALMERIA_WWW_BASE is not set: a port of this machine.</summary>
+        private const string LocalBase = "http://127.0.0.1:8765";
         private static readonly HttpClient client = new HttpClient();
         private readonly Task<(byte[] bytes, string error)> request;
 
@@ -18,11 +21,7 @@ namespace UnityEngine
         {
             this.url = url;
             string local = Environment.GetEnvironmentVariable("JALMERIA_WWW_BASE");
-            if (!string.IsNullOrEmpty(local))
-            {
-                url = local.TrimEnd('/') + new Uri(url).PathAndQuery;
-            }
-            request = Get(url);
+            request = Get((string.IsNullOrEmpty(local) ? LocalBase : local).TrimEnd('/') + new Uri(url).PathAndQuery);
         }
 
         public string url { get; }

@@ -28,6 +28,12 @@ namespace UnityEngine
             triggers.Add(name);
         }
 
+        /// <summary>A bool parameter's value; a trigger reads true once set (no transition consumes it here).</summary>
+        public bool GetBool(string name)
+        {
+            return triggers.Contains(name);
+        }
+
         /// <summary>Enters the state with that hash at the given normalized time, on any layer.</summary>
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
