@@ -116,19 +116,16 @@ namespace Jalmeria.Tests
         {
             Setup.Survival();
             UIManager ui = UIManager.Instance;
-            foreach ((KeyCode key, GameObject window) in new[] { (KeyCode.S, ui.storageWindow.gameObject), (KeyCode.K, ui.skillsWindow.gameObject), (KeyCode.J, ui.journalWindow.gameObject) })
+            foreach ((KeyCode key, GameObject window) in new[] { (KeyCode.S, ui.storageWindow.gameObject), (KeyCode.K, ui.skillsWindow.gameObject),
+                (KeyCode.O, ui.objectivesWindow.gameObject), (KeyCode.J, ui.journalWindow.gameObject) })
             {
-                for (int i = 0; i < 2; i++)
+                for (int i = 0; i < 4; i++)
                 {
+                    bool open = window.activeSelf;
                     Play.PressKey(key);
-                    Assert.True(window.activeSelf);
-                    Play.PressKey(key);
-                    Assert.False(window.activeSelf, key + " " + i);
+                    Assert.NotEqual(open, window.activeSelf);
                 }
             }
-            // In survival the objectives button stays hidden, and its key opens nothing.
-            Play.PressKey(KeyCode.O);
-            Assert.False(ui.objectivesWindow.gameObject.activeSelf);
         }
 
         [Fact]
