@@ -176,34 +176,34 @@ namespace Jalmeria.Example
         /// </summary>
         public static void BuildingDetails(UI.BuildingDetails details)
         {
-            BuildingDetailsFirstPanel first = UiPart("First Panel", details.transform).AddComponent<BuildingDetailsFirstPanel>();
+            BuildingDetailsFirstPanel first = UiObject("First Panel", details.transform).AddComponent<BuildingDetailsFirstPanel>();
             details.firstPanel = first;
-            first.buildingImage = UiPart("Building Image", first.transform).AddComponent<Image>();
+            first.buildingImage = UiObject("Building Image", first.transform).AddComponent<Image>();
             first.buildingImage.gameObject.AddComponent<OptimalSizeImage>();
             first.structureIndicator = Stars("Structure", first.transform, 10);
             first.thermicIndicator = Stars("Warmth", first.transform, 10);
-            first.repairTooltip = UiPart("Repair Tooltip", first.transform).AddComponent<UI.Tab.Content.Selection.RepairTooltip>();
+            first.repairTooltip = UiObject("Repair Tooltip", first.transform).AddComponent<UI.Tab.Content.Selection.RepairTooltip>();
             first.repairTooltip.requiredMaterialPrefab = Scenes.Prefab<UI.Material.RequiredMaterialFrame>("Repair Material Frame", f => f.gameObject.AddComponent<Image>());
             first.repairTooltip.notEnoughMaterialBackgroundColor = Color.red;
             first.repairButton = ActionButton("Repair Button", first.transform, first.repairTooltip);
-            first.recycleTooltip = UiPart("Recycle Tooltip", first.transform).AddComponent<UI.Tab.Content.Selection.RecycleTooltip>();
+            first.recycleTooltip = UiObject("Recycle Tooltip", first.transform).AddComponent<UI.Tab.Content.Selection.RecycleTooltip>();
             ActionButton("Recycle Button", first.transform, first.recycleTooltip);
 
-            BuildingSiteDetails site = UiPart("Building Site Details", details.transform).AddComponent<BuildingSiteDetails>();
+            BuildingSiteDetails site = UiObject("Building Site Details", details.transform).AddComponent<BuildingSiteDetails>();
             details.buildingSiteDetails = site;
             site.spend1HButton = SpendButton("Spend One Hour", site.transform);
             site.spend5HButton = SpendButton("Spend Five Hours", site.transform);
             site.spendMaxTimeButton = SpendButton("Spend Most", site.transform);
             site.elementAppearanceDuration = 0.1f;
 
-            details.warehouseDetails = UiPart("Warehouse Details", details.transform).AddComponent<WarehouseDetails>();
+            details.warehouseDetails = UiObject("Warehouse Details", details.transform).AddComponent<WarehouseDetails>();
             details.warehouseDetails.storedItemFramePrefab = Scenes.Prefab<UI.Store.StoredItemFrame>("Warehouse Item Frame", f => f.gameObject.AddComponent<ToolTipDisplayer>());
         }
 
         /// <summary>A button whose tooltip, shown while the pointer rests on it, tells the action's cost; a click does it.</summary>
         private static Button ActionButton(string name, Transform parent, UI.Tab.Content.Selection.RepairRecycleCommon action)
         {
-            Button button = UiPart(name, parent).AddComponent<Button>();
+            Button button = UiObject(name, parent).AddComponent<Button>();
             button.gameObject.AddComponent<ToolTipDisplayer>().toolTipContent = action.gameObject;
             action.gameObject.SetActive(false);
             button.onClick.AddListener(() => action.DoAction(true));
@@ -212,28 +212,20 @@ namespace Jalmeria.Example
 
         private static Button SpendButton(string name, Transform parent)
         {
-            GameObject button = UiPart(name, parent);
-            GameObject fill = UiPart(name + " Fill", button.transform);
+            GameObject button = UiObject(name, parent);
+            GameObject fill = UiObject(name + " Fill", button.transform);
             fill.AddComponent<Mask>();
             fill.AddComponent<ProgressBarAnim>();
-            UiPart("Fill", fill.transform).AddComponent<Image>();
+            UiObject("Fill", fill.transform).AddComponent<Image>();
             return button.AddComponent<Button>();
         }
 
         /// <summary>A star bar of that many stars, each worth two.</summary>
         private static BuildingStarBar Stars(string name, Transform parent, int stars)
         {
-            BuildingStarBar bar = UiPart(name, parent).AddComponent<BuildingStarBar>();
+            BuildingStarBar bar = UiObject(name, parent).AddComponent<BuildingStarBar>();
             Scenes.Parts<Image>(bar, stars);
             return bar;
-        }
-
-        private static GameObject UiPart(string name, Transform parent)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            go.AddComponent<RectTransform>();
-            return go;
         }
 
         private static GameObject Constraint(string name, params Type[] kinds)

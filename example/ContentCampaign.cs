@@ -159,14 +159,8 @@ namespace Jalmeria.Example
         /// <summary>The objectives window's two lists, active objectives and completed ones, each its own child.</summary>
         public static void ObjectivesWindow(ObjectivesWindow window)
         {
-            foreach (string list in new[] { "Active Objectives", "Completed Objectives" })
-            {
-                GameObject go = new GameObject(list);
-                go.transform.SetParent(window.transform, false);
-                go.AddComponent<RectTransform>();
-            }
-            window.activeObjectivesList = window.transform.GetChild(0);
-            window.completedObjectivesList = window.transform.GetChild(1);
+            window.activeObjectivesList = UiObject("Active Objectives", window.transform).transform;
+            window.completedObjectivesList = UiObject("Completed Objectives", window.transform).transform;
             window.shortcut = "ObjectivesWindow";
         }
     }

@@ -40,10 +40,10 @@ namespace Jalmeria.Example
             {
                 i.gameObject.AddComponent<RectTransform>();
                 i.gameObject.AddComponent<Image>();
-                i.portrait = UiPart("Portrait", i.transform).AddComponent<Image>();
-                i.toolItemFrame = UiPart("Tool", i.transform).AddComponent<BasicItemFrame>();
-                i.toolItemFrame.itemIcon = UiPart("Icon", i.toolItemFrame.transform).AddComponent<Image>();
-                i.toolItemFrame.backgroundImage = UiPart("Background", i.toolItemFrame.transform).AddComponent<Image>();
+                i.portrait = UiObject("Portrait", i.transform).AddComponent<Image>();
+                i.toolItemFrame = UiObject("Tool", i.transform).AddComponent<BasicItemFrame>();
+                i.toolItemFrame.itemIcon = UiObject("Icon", i.toolItemFrame.transform).AddComponent<Image>();
+                i.toolItemFrame.backgroundImage = UiObject("Background", i.toolItemFrame.transform).AddComponent<Image>();
             });
             Unset(ref tab.homelessVillagerListItemPrefab.hoveredSlot, tab.homelessVillagerListItemPrefab);
 
@@ -61,7 +61,7 @@ namespace Jalmeria.Example
 
             // The slot and the villager bar's button are themselves what is dragged; nothing is
             // dropped on them yet.
-            DwellingDetails details = UiPart("Dwelling Details", Scenes.Find<BuildingDetails>().transform).AddComponent<DwellingDetails>();
+            DwellingDetails details = UiObject("Dwelling Details", Scenes.Find<BuildingDetails>().transform).AddComponent<DwellingDetails>();
             details.gameObject.SetActive(false);
             details.dwellingSlotPrefab = Scenes.Prefab<DwellingSlot>("Dwelling Slot", s =>
             {
@@ -83,7 +83,7 @@ namespace Jalmeria.Example
             VillagerSelector selector = Scenes.Find<VillagerSelector>();
             selector.villagerButtonPrefab = villagerButton;
             // The bar's buttons are laid out in a UI rectangle, where a drop reorders them.
-            selector.villagerButtonList = UiPart("Villager Buttons", selector.transform).transform;
+            selector.villagerButtonList = UiObject("Villager Buttons", selector.transform).transform;
             ((RectTransform)selector.villagerButtonList).sizeDelta = new Vector2(640, 64);
 
             GameObject item = new GameObject("House Tab");
@@ -131,7 +131,7 @@ namespace Jalmeria.Example
             ItemGroup[] groups = { null, Items["Oak Log"].group, Items["Berries"].group, Items["Wheat Seeds"].group, Items["Stone Axe"].group };
             window.storeGroupButtons = groups.Select(g =>
             {
-                GameObject go = UiPart(g == null ? "All" : g.name, window.transform);
+                GameObject go = UiObject(g == null ? "All" : g.name, window.transform);
                 go.AddComponent<Button>();
                 go.AddComponent<FMODUnity.StudioEventEmitter>();
                 StoreGroupButton button = go.AddComponent<StoreGroupButton>();
@@ -146,7 +146,7 @@ namespace Jalmeria.Example
             {
                 f.gameObject.AddComponent<RectTransform>();
                 f.gameObject.AddComponent<ToolTipDisplayer>();
-                f.quantityText = UiPart("Quantity", UiPart("Quantity Box", f.transform).transform).AddComponent<Text>();
+                f.quantityText = UiObject("Quantity", UiObject("Quantity Box", f.transform).transform).AddComponent<Text>();
             });
             window.unequippedToolFramePrefab = Scenes.Prefab<UnequippedToolItemFrame>("Unequipped Tool Frame", f => f.gameObject.AddComponent<ToolTipDisplayer>());
             window.buildTabItem = BuildTabItem;
@@ -155,7 +155,7 @@ namespace Jalmeria.Example
 
             // A warehouse's details list a frame for each of its slots.
             BuildingDetails details = Scenes.Find<BuildingDetails>();
-            details.warehouseDetails = UiPart("Warehouse Details", details.transform).AddComponent<WarehouseDetails>();
+            details.warehouseDetails = UiObject("Warehouse Details", details.transform).AddComponent<WarehouseDetails>();
             details.warehouseDetails.gameObject.SetActive(false);
             details.warehouseDetails.storedItemFramePrefab = window.storedItemFramePrefab;
         }

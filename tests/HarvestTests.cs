@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Jalmeria.Example;
 using Jalmeria.Item.Tool;
@@ -26,7 +25,7 @@ namespace Jalmeria.Tests
             MapEntity bush = Play.FindOnMap("Berry Bush");
             Vector2I position = bush.positionOnMap;
 
-            string errors = Errors(() => Play.HarvestFromPanel(position));
+            string errors = Setup.Log(() => Play.HarvestFromPanel(position));
 
             Assert.Equal("", errors);
             Assert.Equal(3, Play.Stock("Berries"));
@@ -245,23 +244,6 @@ namespace Jalmeria.Tests
         private static Villager Rested()
         {
             return Play.SelectVillager(Village.Village.Instance.Villagers.OrderByDescending(v => v.actionTime).First().name.Replace("(Clone)", ""));
-        }
-
-        /// <summary>What the game logged to the error stream while the action ran.</summary>
-        private static string Errors(Action action)
-        {
-            TextWriter old = Console.Error;
-            StringWriter errors = new StringWriter();
-            Console.SetError(errors);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetError(old);
-            }
-            return errors.ToString();
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Jalmeria.Example;
 using Jalmeria.Map;
@@ -22,7 +21,7 @@ namespace Jalmeria.Tests
             Setup.Survival("1234");
             Building.Building dwelling = Play.FinishedBuilding("Dwelling");
 
-            string errors = Errors(() => Assert.IsType<BuildingDetails>(Play.Inspect(MapUtility.GetCenterPosition(dwelling))));
+            string errors = Setup.Log(() => Assert.IsType<BuildingDetails>(Play.Inspect(MapUtility.GetCenterPosition(dwelling))));
 
             Assert.Equal("", errors);
             BuildingDetails details = Scenes.Find<BuildingDetails>();
@@ -175,23 +174,6 @@ namespace Jalmeria.Tests
                 return details.farmingBuildingDetails.okButtonKey.Key;
             }
             return details.buildingSiteDetails.timesText.text;
-        }
-
-        /// <summary>What the game logs to the error stream while the action runs.</summary>
-        private static string Errors(Action action)
-        {
-            TextWriter previous = Console.Error;
-            StringWriter errors = new StringWriter();
-            Console.SetError(errors);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetError(previous);
-            }
-            return errors.ToString();
         }
     }
 }

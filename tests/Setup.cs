@@ -36,8 +36,8 @@ namespace Jalmeria.Tests
             Example.Scenes.Start();
         }
 
-        /// <summary>The exceptions that the engine logged while the action ran.</summary>
-        public static string[] Errors(Action action)
+        /// <summary>What the game logged to the error stream while the action ran.</summary>
+        public static string Log(Action action)
         {
             TextWriter old = Console.Error;
             StringWriter err = new StringWriter();
@@ -50,7 +50,13 @@ namespace Jalmeria.Tests
             {
                 Console.SetError(old);
             }
-            return err.ToString().Split('\n').Where(l => l.StartsWith("Exception")).ToArray();
+            return err.ToString();
+        }
+
+        /// <summary>The exceptions that the engine logged while the action ran.</summary>
+        public static string[] Errors(Action action)
+        {
+            return Log(action).Split('\n').Where(l => l.StartsWith("Exception")).ToArray();
         }
 
         /// <summary>A new survival game started from the title menu, running its first turn.</summary>
