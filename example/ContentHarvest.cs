@@ -55,12 +55,26 @@ namespace Jalmeria.Example
             panel.recycleButtonKey = "RecycleButton";
             panel.harvestActionSprite = panel.recycleActionSprite = Blank;
             // A plant's next stages, each line's image with the tooltip that names the stage.
-            panel.plantDetails = Scenes.Parts<PlantDetails>(panel, 1)[0];
-            panel.plantDetails.plantDetailsLinePrefab = Scenes.Prefab<PlantDetailsLine>("Plant Details Line", l =>
+            panel.plantDetails = PlantDetails(panel, "Plant Details Line");
+        }
+
+        /// <summary>
+        /// A plant's details: each column's title is its first child, which the details keep when
+        /// they empty the column for another plant.
+        /// </summary>
+        public static PlantDetails PlantDetails(Component owner, string lineName)
+        {
+            PlantDetails details = Scenes.Parts<PlantDetails>(owner, 1)[0];
+            details.evolutionColumn = UiObject("Evolution Column", details.transform).transform;
+            details.evolutionTitle = UiObject("Evolution Title", details.evolutionColumn);
+            details.spawnColumn = UiObject("Spawn Column", details.transform).transform;
+            details.spawnTitle = UiObject("Spawn Title", details.spawnColumn);
+            details.plantDetailsLinePrefab = Scenes.Prefab<PlantDetailsLine>(lineName, l =>
             {
                 l.nextStageImage = Scenes.Parts<Image>(l, 1)[0];
                 l.nextStageImage.gameObject.AddComponent<ToolTipDisplayer>();
             });
+            return details;
         }
 
         /// <summary>

@@ -63,12 +63,7 @@ namespace Jalmeria.Example
             preview.AddComponent<RectTransform>();
             preview.AddComponent<LayoutElement>();
             details.image = Scenes.Parts<Image>(preview.transform, 1)[0];
-            details.plantDetails = Scenes.Parts<PlantDetails>(details, 1)[0];
-            details.plantDetails.plantDetailsLinePrefab = Scenes.Prefab<PlantDetailsLine>("Seed Details Line", l =>
-            {
-                l.nextStageImage = Scenes.Parts<Image>(l, 1)[0];
-                l.nextStageImage.gameObject.AddComponent<ToolTipDisplayer>();
-            });
+            details.plantDetails = PlantDetails(details, "Seed Details Line");
         }
     }
 }

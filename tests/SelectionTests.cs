@@ -95,6 +95,39 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
+        public void APlantsDetailsShowOnlyItsOwnStagesAfterAnotherPlants()
+        {
+            Setup.Survival("1234");
+            Play.OpenHarvestDetails(Play.FindOnMap("Berry Bush").positionOnMap);
+            PlantDetails harvest = Play.OpenHarvestDetails(Play.FindOnMap("Oak Tree").positionOnMap).plantDetails;
+            Assert.Equal(new[] { "MapEntity_Oak Sapling" }, Stages(harvest));
+
+            Play.Bring("Wheat Seeds", 1);
+            Play.Bring("Berry Bush Seeds", 1);
+            Play.OpenPlantTab();
+            Vector2I[] cells = new Vector2I[2];
+            foreach (int i in new[] { 0, 1 })
+            {
+                Play.SelectPlantRecipe(i == 0 ? "Wheat Seeds" : "Berry Bush Seeds");
+                cells[i] = Play.FreeCell(p => PlantUtil.IsFertilizable(p, Village.Village.Instance.levelMap));
+                Play.PlantAt(cells[i]);
+            }
+            Play.EndTurn();
+            Play.Inspect(cells[0]);
+            Play.Inspect(cells[1]);
+            PlantDetails seed = Scenes.Find<HandSownSeedDetails>().plantDetails;
+            Assert.Equal(new[] { "MapEntity_Berry Bush Sprout" }, Stages(seed));
+            Assert.Equal(seed.evolutionTitle.transform, seed.evolutionColumn.GetChild(0));
+            Assert.True(seed.evolutionTitle.activeSelf);
+        }
+
+        /// <summary>The next stages that a plant's details list.</summary>
+        private static string[] Stages(PlantDetails details)
+        {
+            return details.GetComponentsInChildren<PlantDetailsLine>(true).Select(l => l.replacementEntityNameText.Key).ToArray();
+        }
+
+        [Fact]
         public void ASpecialActionEntityOffersItsActionOnceItsObjectivesAreCompleted()
         {
             Setup.Survival("1234");
