@@ -102,13 +102,16 @@ namespace Jalmeria.Tests
             PlantDetails harvest = Play.OpenHarvestDetails(Play.FindOnMap("Oak Tree").positionOnMap).plantDetails;
             Assert.Equal(new[] { "MapEntity_Oak Sapling" }, Stages(harvest));
 
-            Play.Bring("Wheat Seeds", 1);
-            Play.Bring("Berry Bush Seeds", 1);
-            Play.OpenPlantTab();
-            Vector2I[] cells = new Vector2I[2];
-            foreach (int i in new[] { 0, 1 })
+            string[] seeds = { "Wheat Seeds", "Berry Bush Seeds" };
+            foreach (string item in seeds)
             {
-                Play.SelectPlantRecipe(i == 0 ? "Wheat Seeds" : "Berry Bush Seeds");
+                Play.Bring(item, 1);
+            }
+            Play.OpenPlantTab();
+            Vector2I[] cells = new Vector2I[seeds.Length];
+            for (int i = 0; i < seeds.Length; i++)
+            {
+                Play.SelectPlantRecipe(seeds[i]);
                 cells[i] = Play.FreeCell(p => PlantUtil.IsFertilizable(p, Village.Village.Instance.levelMap));
                 Play.PlantAt(cells[i]);
             }
