@@ -144,6 +144,21 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
+        public void TheFirstQuickSaveOnAFreshInstallIsMadeAndTheNextTakesItsPlace()
+        {
+            Setup.Survival();
+            SaveController.CreateNewSave(SaveController.SaveType.QuickSave, "Quick");
+            Engine.PlayFrame();
+            Play.EndTurn();
+            SaveController.CreateNewSave(SaveController.SaveType.QuickSave, "Quick");
+            Engine.PlayFrame();
+
+            SavedGamePreview[] previews = Play.OpenSaveList();
+            Assert.Equal(new[] { "Quick" }, Names(previews));
+            Assert.Equal("Day 2", previews[0].dayNumberText.text);
+        }
+
+        [Fact]
         public void DeleteRemovesTheSaveFilesAndItsEntryOnceConfirmed()
         {
             Setup.Survival();

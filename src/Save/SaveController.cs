@@ -66,6 +66,7 @@ namespace Jalmeria.Save
             surrogateSelector.AddSurrogate(typeof(System.Type).GetType(), streamingContext, new TypeSurrogate());
 
             binaryFormatter.SurrogateSelector = surrogateSelector;
+            binaryFormatter.Binder = new SaveBinder();
             return binaryFormatter;
         }
 
@@ -134,9 +135,15 @@ namespace Jalmeria.Save
             if (File.Exists(savePath))
             {
                 FileStream fileStream = File.Open(savePath, FileMode.Open);
-                T objectLoaded = (T)binaryFormatter.Deserialize(fileStream);
-                fileStream.Close();
-                return objectLoaded;
+                try
+                {
+                    T objectLoaded = (T)binaryFormatter.Deserialize(fileStream);
+                    return objectLoaded;
+                }
+                finally
+                {
+                    fileStream.Close();
+                }
             }
             else
             {
@@ -529,6 +536,10 @@ namespace Jalmeria.Save
         }
         private static void RemoveAllSaves(SaveType type)
         {
+            if (!Directory.Exists(SaveDirPath))
+            {
+                Directory.CreateDirectory(SaveDirPath);
+            }
             string[] files = Directory.GetFiles(SaveDirPath);
             foreach (string file in files)
             {
@@ -551,6 +562,44 @@ namespace Jalmeria.Save
                 Directory.CreateDirectory(SaveDirPath);
             }
             CreateSaveFile(data, CAMPAIGN_SAVE_FILE_NAME, GetBinaryFormatter());
+        }
+
+        /// <summary>
+        /// Admits only the types that a save holds: the game's own, and the lists, arrays and
+        /// system values they are made of. Any other type in a file stops its load.
+        /// </summary>
+        private class SaveBinder : SerializationBinder
+        {
+            public override System.Type BindToType(string assemblyName, string typeName)
+            {
+                System.Type type = System.Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !IsSaveType(type))
+                {
+                    throw new SerializationException("A save cannot hold the type " + typeName + ", " + assemblyName);
+                }
+                return type;
+            }
+
+            private static bool IsSaveType(System.Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsSaveType(type.GetElementType());
+                }
+                if (type.IsGenericType)
+                {
+                    foreach (System.Type argument in type.GetGenericArguments())
+                    {
+                        if (!IsSaveType(argument))
+                        {
+                            return false;
+                        }
+                    }
+                    type = type.GetGenericTypeDefinition();
+                    return type == typeof(List<>) || type.Assembly == typeof(SaveController).Assembly;
+                }
+                return type.Assembly == typeof(SaveController).Assembly || type.IsPrimitive || type == typeof(string) || type == typeof(System.DateTime);
+            }
         }
     }
 
