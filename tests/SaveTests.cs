@@ -159,6 +159,37 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
+        public void ASaveWhoseStockAlreadyHoldsTheWinningOreIsWonOnceLoaded()
+        {
+            Setup.Survival();
+            Play.Bring("Malachite Ore", 10);
+            Play.SaveNewGame("Ore");
+
+            Scenes.Start();
+            Play.LoadSave(Play.OpenSaveList()[0]);
+
+            Assert.True(Scenes.Find<SurvivalVictoryPanel>().gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ALoadedScenarioKeepsTheObjectivesCompletedBeforeItsSave()
+        {
+            Setup.Title();
+            Assert.True(Play.NewScenario(4));
+            Play.Bring("Oak Log", 20);
+            Play.Bring("Reed Fiber", 20);
+            Play.PlaceSite("Dwelling", Play.FindSite("Dwelling").Value);
+            Play.SaveNewGame("Builders");
+
+            Scenes.Start();
+            Play.LoadSave(Play.OpenSaveList()[0]);
+
+            Objectives.ObjectiveManager objectives = Village.Village.Instance.objectiveManager;
+            Assert.True(objectives.IsCompleted(Content.PlaceDwelling));
+            Assert.Equal(Content.Builders.levelData.objectiveList.objectives.Length, objectives.transform.childCount);
+        }
+
+        [Fact]
         public void DeleteRemovesTheSaveFilesAndItsEntryOnceConfirmed()
         {
             Setup.Survival();

@@ -23,6 +23,7 @@ namespace Jalmeria.Objectives {
                 if (Village.Village.Instance.GetDwelling(villager) == null)
                 {
                     Completed = true;
+                    return;
                 }
             }
         }

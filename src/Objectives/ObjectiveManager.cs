@@ -99,10 +99,18 @@ namespace Jalmeria.Objectives {
                     }
                     
                     // Completed here raises no listener call yet, because listeners are attached
-                    // only in the else branch.
+                    // only in the else branch, so the defeat and victory checks are made here.
                     if (objective.Completed)
                     {
                         completedObjectives.Add(objective);
+                        if (objective.gameLostIfCompleted)
+                        {
+                            Village.Village.Instance.GameLost(GameOver.GameOverCause.DefeatObjectiveCompleted, objective);
+                        }
+                        else if (objective.requiredToWin && !RequiredToWinObjectivesRemain())
+                        {
+                            Village.Village.Instance.GameWon();
+                        }
 
                         //need to search for new objective if completed at the moment it is revealed
                         newObjectiveFound = true;

@@ -229,7 +229,11 @@ namespace Jalmeria.Village
 				}
 			}
 			MainCamera.Instance.Center((levelMap.GetCell(0, 0).transform.position + levelMap.GetCell(levelMap.size - 1, levelMap.size - 1).transform.position) / 2f, 0);
-			objectiveManager.Init(LevelController.Instance.currentLevelData.objectiveList);
+			// A loaded game's objectives were set up, with their completion, by LoadSaveData.
+			if (!loadGame)
+			{
+				objectiveManager.Init(LevelController.Instance.currentLevelData.objectiveList);
+			}
 			UIManager.Instance.foodStockPreview.UpdateContent();
 	
 			if (onNewTurn != null)
@@ -1199,9 +1203,10 @@ namespace Jalmeria.Village
 	
 		public float GetDayTimeProgress()
 		{
-			// The fraction of the day's produced hours already used. It divides by zero when no
-			// villager produced time this turn.
-			return 1f - (float)GetTotalRemainingActionTime() / GetTotalTurnProducedTime();
+			// The fraction of the day's produced hours already used; 0 when no villager produced
+			// time this turn.
+			int totalTurnProducedTime = GetTotalTurnProducedTime();
+			return totalTurnProducedTime == 0 ? 0f : 1f - (float)GetTotalRemainingActionTime() / totalTurnProducedTime;
 		}
 	
 		public float GetMaxSkillLevel(Skill skill)
