@@ -160,14 +160,18 @@ namespace Jalmeria.Tests
             int trees = Trees();
             // Wind 2, then 5, against 3 for timber and thatch and 5 for timber and stone.
             GlobalControl.Instance.forceStorm = Content.Storm;
-            Play.EndTurn();
+            // The shelter behind each wind blocker is worked out without a fault.
+            Assert.DoesNotContain("WindManager", Setup.Log(Play.EndTurn));
             Assert.True(Trees() < trees);
             Assert.Contains("Strength: 2", Texts());
             Assert.Contains("Destroyed buildings: 0", Texts());
             Assert.Equal(new[] { 4, 5 }, new[] { dwelling.CurrentStructure, warehouse.CurrentStructure });
 
+            // A stronger wind than 4 fells every plant it strikes, as 4 does.
+            trees = Trees();
             GlobalControl.Instance.forceStorm = Content.Tornado;
             Play.EndTurn();
+            Assert.True(Trees() < trees);
             Assert.Equal(new[] { 2, 5 }, new[] { dwelling.CurrentStructure, warehouse.CurrentStructure });
             Play.EndTurn();
             GlobalControl.Instance.forceStorm = null;

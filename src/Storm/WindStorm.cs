@@ -126,8 +126,7 @@ namespace Jalmeria.Storm
                         {
                             bool destroyPlant;
                             // Strength is windDamage: 2 fells a plant one time in four, 3 one time
-                            // in two, 4 and above only when exactly 4 always, any other value
-                            // never.
+                            // in two, 4 and above always, any lower value never.
                             switch (GetStrength())
                             {
                                 case 2:
@@ -140,7 +139,7 @@ namespace Jalmeria.Storm
                                     destroyPlant = true;
                                     break;
                                 default:
-                                    destroyPlant = false;
+                                    destroyPlant = GetStrength() > 4;
                                     break;
                             }
                             if (destroyPlant)

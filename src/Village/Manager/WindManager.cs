@@ -211,8 +211,8 @@ namespace Jalmeria.Village.Manager
                         try
                         {
                             // Adds the shadow profile onto the existing value, capped at this
-                            // blocker's own height.
-                            blockedWindHeightMap[position.x][position.y] = Mathf.Min(blockedWindHeight, blockedWindHeightMap[position.x][position.y] + windBlock[n]);
+                            // blocker's own height; distances past the profile reuse its last value.
+                            blockedWindHeightMap[position.x][position.y] = Mathf.Min(blockedWindHeight, blockedWindHeightMap[position.x][position.y] + windBlock[Mathf.Min(n, windBlock.Length - 1)]);
                         }
                         catch (System.IndexOutOfRangeException e)
                         {
