@@ -99,6 +99,28 @@ namespace Jalmeria.Tests
         }
 
         [Fact]
+        public void AStorageCellGivenAheadKeepsTheArrivingItemAsItIsAndAFullStockGivesNone()
+        {
+            Setup.Survival();
+            Village.Manager.StockManager stock = Scenes.Find<Village.Manager.StockManager>();
+            Warehouse warehouse = Play.FinishedBuilding("Warehouse").GetComponent<Warehouse>();
+            Map.LevelMap map = Village.Village.Instance.levelMap;
+            Map.ItemOnMap logs = map.GetEntityComponentAtPos<Map.ItemOnMap>(Play.PlaceOnMap(Content.Items["Oak Log"].mapEntity));
+            int quantity = logs.quantity;
+            Assert.NotNull(stock.GetStorageCell(logs, true));
+            stock.FlyingItemMoveFinished(logs, stock.GetStorageSlotWithExactItemOnMap(logs));
+            Engine.PlayFrames(200);
+            Assert.Equal(("Oak Log", quantity), Play.Slots(warehouse)[0]);
+
+            foreach (string kind in new[] { "Pine Log", "Granite Stone", "Shale Stone", "Malachite Ore", "Cassiterite Ore", "Magnetite Ore", "Clay" })
+            {
+                Play.Bring(kind, 1);
+            }
+            Assert.True(stock.IsStorageFull());
+            Assert.Null(stock.GetStorageCell(map.GetEntityComponentAtPos<Map.ItemOnMap>(Play.PlaceOnMap(Content.Items["Wheat"].mapEntity)), false));
+        }
+
+        [Fact]
         public void ToolsNeverShareASlot()
         {
             Setup.Survival();

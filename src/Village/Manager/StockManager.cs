@@ -41,7 +41,7 @@ namespace Jalmeria.Village.Manager
 
         public MapCell GetStorageCell(ItemOnMap itemOnMap, bool affectItem)
         {
-            // With affectItem false a null slot reaches GetDestCell unchecked.
+            // No slot for the item gives no cell.
             SlotInfo slot = GetSlotInfo(itemOnMap.item, null);
             if (affectItem)
             {
@@ -57,7 +57,7 @@ namespace Jalmeria.Village.Manager
                     slot.slot.itemOnMap = itemOnMap;
                 }
             }
-            return GetDestCell(slot.warehouse);
+            return slot == null ? null : GetDestCell(slot.warehouse);
         }
 
         public SlotInfo GetStorageSlotWithExactItemOnMap(ItemOnMap itemOnMap)
@@ -130,9 +130,10 @@ namespace Jalmeria.Village.Manager
         public void FlyingItemMoveFinished(ItemOnMap itemOnMap, SlotInfo slotInfo)
         {
             itemOnMap.inWarehouse = true;
-            // An empty slot takes the arriving entity; otherwise its quantity is added to the held
-            // one and the arriving entity is removed with a 1.5 second fade.
-            if (slotInfo.slot.itemOnMap == null)
+            // An empty slot, or one already given this entity, takes the arriving entity; otherwise
+            // its quantity is added to the held one and the arriving entity is removed with a 1.5
+            // second fade.
+            if (slotInfo.slot.itemOnMap == null || slotInfo.slot.itemOnMap == itemOnMap)
             {
                 slotInfo.slot.itemOnMap = itemOnMap;
                 MapUtility.RemoveMapEntityWithFadeOut(itemOnMap.GetComponent<MapEntity>(), Village.Instance.levelMap, false, 1.5f);
