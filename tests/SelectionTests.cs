@@ -179,6 +179,21 @@ namespace Jalmeria.Tests
             Assert.IsType<Village.Manager.DefaultTool>(Village.Village.Instance.mapInteractionManager.CurrentTool);
         }
 
+        [Fact]
+        public void TheVisionKeyHeldWhileTheLevelLoadsTurnsTheElementCollidersOffOnceTheMapHasItsTool()
+        {
+            Setup.Title();
+            Input.SetKey(KeyCode.Tab, true);
+            string[] errors = Setup.Errors(() => Play.NewSurvivalGame("1234"));
+            bool held = Village.Village.Instance.levelMap.DisableElementColliders;
+            Input.SetKey(KeyCode.Tab, false);
+            Engine.PlayFrame();
+
+            Assert.Empty(errors);
+            Assert.True(held);
+            Assert.False(Village.Village.Instance.levelMap.DisableElementColliders);
+        }
+
         /// <summary>The building details' second panels that show.</summary>
         private static GameObject[] SecondPanels(BuildingDetails details)
         {

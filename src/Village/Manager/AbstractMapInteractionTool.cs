@@ -135,12 +135,15 @@ namespace Jalmeria.Village.Manager
 			var recyclable = HarvestUtil.FindRecyclableEntity(cell.Position);
 			if (recyclable != null)
 			{
-				// A recyclable with no selected villager leaves the previous selectedEntityType
-				// untouched.
+				// A recyclable with no selected villager counts as nothing found.
 				if (VillagerSelector.Instance.SelectedVillager != null)
 				{
 					harvestTooltip.SetData(recyclable);
 					selectedEntityType = SelectedEntityType.Recyclable;
+				}
+				else
+				{
+					selectedEntityType = SelectedEntityType.None;
 				}
 			}
 			else

@@ -203,8 +203,8 @@ namespace Jalmeria.Village.Manager
 
             bool ghostBuildingInstantiated = false;
             //calcul offset en fct rotation
-            int offsetWithRotationX = rotation == 1 ? 1 : 0;
-            int offsetWithRotationY = rotation == 2 ? 1 : 0;
+            int offsetWithRotationX = orientation == 1 ? 1 : 0;
+            int offsetWithRotationY = orientation == 2 ? 1 : 0;
 
             Vector2I posOnMap = new Vector2I(
                 cell.I - (ghostBuildingEntity.physicsModel.Width - offsetWithRotationX) / 2,

@@ -111,8 +111,11 @@ namespace Jalmeria.Village.Manager
         public void UpdateDisableElementColliders()
         {
             // Element colliders are off when the tool interacts with cell surfaces only, or while
-            // vision mode is held.
-            Village.Instance.levelMap.DisableElementColliders = currentTool.GetInteractWithCellSurfaceOnly() || VisionMode;
+            // vision mode is held. With no tool they wait for the next one to be selected.
+            if (currentTool != null)
+            {
+                Village.Instance.levelMap.DisableElementColliders = currentTool.GetInteractWithCellSurfaceOnly() || VisionMode;
+            }
         }
 
     }
