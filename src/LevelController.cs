@@ -257,7 +257,7 @@ namespace Jalmeria {
 
         public AbstractStorm GetNextStormPrefab() 
         {
-            if (currentLevelData.useGeneratedStorms) 
+            if (currentLevelData.useGeneratedStorms && currentLevelData.generatedStormsData.minStormDelay != -1) 
             {
                 // Takes the first planned turn, which can already be in the past because past
                 // entries are never removed. The storm is drawn at random, so it may differ from

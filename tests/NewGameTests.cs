@@ -113,6 +113,7 @@ namespace Jalmeria.Tests
                 Assert.Null(storms);
                 Assert.Empty(LevelController.Instance.PlannedStormsDistance);
                 Assert.Null(LevelController.Instance.GetStorm());
+                Assert.Null(LevelController.Instance.GetNextStormPrefab());
                 return;
             }
             // Storms are planned gap after gap until the last is at least eight turns ahead.
