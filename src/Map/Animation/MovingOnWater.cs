@@ -147,7 +147,7 @@ public class MovingOnWater : MonoBehaviour
 				if (RebindableInput.GetKeyDown("Cancel"))
 				{
 					UIManager.Instance.cancelPressedThisFrame = true;
-					UpdatePosition(path[path.Length - 1]);
+					UpdatePosition(useRelativePath ? path[path.Length - 1] + basePosition : path[path.Length - 1]);
 					if (MainCamera.Instance.FollowedMapEntity == this.mapEntity)
 					{
 						MainCamera.Instance.Center(MainCamera.GetEntityTransform(GetComponent<MapEntity>()));
@@ -197,6 +197,7 @@ public class MovingOnWater : MonoBehaviour
 				{
 					travelledDistance = 0;
 					CurrentSectionFinished();
+					break;
 				}
 				else
 				{
@@ -317,7 +318,7 @@ public class MovingOnWater : MonoBehaviour
 
 		if (currentPositionValid)
 		{
-			CellElement[][] elements = this.GetComponent<MapEntityRenderer>().GetCellElements(levelMap);
+			CellElement[][] elements = this.GetComponent<MapEntityRenderer>().GetCellElements(LevelMap);
 
 			for (int i = 0; i < elements.Length; i++)
 			{
@@ -349,6 +350,10 @@ public class MovingOnWater : MonoBehaviour
 	public void Stop()
 	{
 		going = false;
+		if (movingSound != string.Empty)
+		{
+			movingSoundInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+		}
 	}
 
 }
