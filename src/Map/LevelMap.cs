@@ -160,13 +160,14 @@ namespace Jalmeria.Map
         }
 
         /// <summary>
-        /// Pass updateEntitiesByPos false when the entity is already in the index.
+        /// Pass updateEntitiesByPos false when the entity is already in the index. While the index
+        /// is not built yet, the entity is left to its lazy build from the entities under Entities.
         /// </summary>
         public void AddEntity(MapEntity entity, bool addEntityToParent = true, bool updateEntitiesByPos = true) {
             if (addEntityToParent) {
                 entity.transform.SetParent(GetEntitiesParent(), false);
             }
-            if (updateEntitiesByPos) {
+            if (updateEntitiesByPos && entitiesByPos != null) {
                 UpdateEntitiesByPos(entity, true);
             }
             AddEntityToMap(entity);
