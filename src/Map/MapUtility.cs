@@ -618,7 +618,7 @@ namespace Jalmeria.Map
         #endregion
         public static void RemoveEntitiesAtPosWithFadeOut(LevelMap levelMap, Vector2I position, MapEntity[] entitiesToKeep)
         {
-            var entities = levelMap.EntitiesByPos[position.x][position.y];
+            var entities = new List<MapEntity>(levelMap.EntitiesByPos[position.x][position.y]);
             for (int i = 0; i < entities.Count; ++i)
             {
                 if (!Utility.Contains<MapEntity>(entitiesToKeep, entities[i]))
@@ -631,7 +631,7 @@ namespace Jalmeria.Map
         public static void RemoveEntitiesExceptTerrainAndSoilLayerAtPos(LevelMap levelMap, Vector2I position, MapEntity[] additionalEntitiesToKeep,
             bool exceptWaterToo = false, bool fadeOut = true)
         {
-            var entities = levelMap.EntitiesByPos[position.x][position.y];
+            var entities = new List<MapEntity>(levelMap.EntitiesByPos[position.x][position.y]);
             for (int i = 0; i < entities.Count; ++i)
             {
                 if (entities[i].GetComponent<Terrain>() == null && entities[i].GetComponent<SoilLayer>() == null)
