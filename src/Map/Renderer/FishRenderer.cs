@@ -93,10 +93,14 @@ namespace Jalmeria.Map.Renderer
             base.UpdateRenderer(levelMap);
             SimpleRendererGraphics srg = GetGraphics(movingOnWater.CurrentDirection);
             int i = 0;
-            // Relies on the keys staying in the same order as the skins added. This holds only
-            // while every sprite is displayed, because hidden ones are skipped when adding.
+            // Relies on the keys staying in the same order as the skins added. Hidden skins were
+            // skipped when adding, so they are skipped here too.
             foreach (GameObject go in spriteObjectDatas.Keys)
             {
+                while (!spriteDisplayed[i])
+                {
+                    i++;
+                }
                 go.transform.localRotation = srg.GetSkin(i).transform.localRotation;
                 go.GetComponent<SpriteRenderer>().flipX = srg.GetSkin(i).GetComponent<SpriteRenderer>().flipX;
                 i++;
