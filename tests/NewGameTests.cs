@@ -61,6 +61,24 @@ namespace Jalmeria.Tests
             Assert.Equal("Seed: " + GlobalControl.Instance.seed, Village.Village.Instance.seedInfoText.text);
         }
 
+        /// <summary>
+        /// Land rises from the sea: no dry cell stands at the sea's altitude 0, nor more than the
+        /// generator's step below a dry neighbour on its south side (the next row or column).
+        /// </summary>
+        [Fact]
+        public void NoDryCellLiesAtSeaLevelOrFurtherBelowItsSouthernNeighbourThanTheGeneratorsStep()
+        {
+            Setup.Survival("1");
+            Map.LevelMap map = Village.Village.Instance.levelMap;
+            int step = Content.MapGenerator.southToNorthMaxNegativeAltDiff;
+            Func<Vector2I, bool> dry = c => map.IsValidPosition(c) && Map.MapUtility.GetWaterHeight(c, map) == 0;
+            Vector2I[] land = Enumerable.Range(0, map.size * map.size).Select(i => new Vector2I(i / map.size, i % map.size)).Where(dry).ToArray();
+
+            Assert.All(land, c => Assert.True(map.GetCell(c).Altitude > 0));
+            Assert.Empty(land.Where(c => new[] { new Vector2I(c.x + 1, c.y), new Vector2I(c.x, c.y + 1) }
+                .Any(n => dry(n) && map.GetCell(n).Altitude - map.GetCell(c).Altitude > step)));
+        }
+
         [Theory]
         [InlineData(Size.Small, Distribution.Optimal, 0f)]
         [InlineData(Size.Medium, Distribution.Fair, 0.5f)]

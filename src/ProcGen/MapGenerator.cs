@@ -326,21 +326,21 @@ namespace Jalmeria.ProcGen
                         if(maxNeightboorHeight.HasValue)
                         {
                             // A land cell may sit at most southToNorthMaxNegativeAltDiff below its
-                            // higher south-side neighbour. Example: with a neighbour at 50 and a
-                            // limit of 5, a cell at 40 is raised to 45.
-                            int minAltitude = maxNeightboorHeight.Value - southToNorthMaxNegativeAltDiff;
+                            // higher south-side neighbour. The neighbours are already shifted by
+                            // the sea level, so it is added back. Example: with a neighbour at
+                            // altitude 50 and a limit of 5, a cell at altitude 40 is raised to 45.
+                            int minAltitude = maxNeightboorHeight.Value + seaLevel - southToNorthMaxNegativeAltDiff;
                             if (heightMap[i][j] < minAltitude)
                             {
                                 heightMap[i][j] = minAltitude;
                             }
                         }
 
-                        // After subtracting the sea level this is still only correct when the sea
-                        // level is 0. It keeps a land cell from being flattened to the raw value
-                        // 0.
-                        if (heightMap[i][j] == 0)
+                        // It keeps a land cell from being flattened to altitude 0 once the sea
+                        // level is subtracted.
+                        if (heightMap[i][j] == seaLevel)
                         {
-                            heightMap[i][j] = 1;
+                            heightMap[i][j] = seaLevel + 1;
                         }
                     }
                     else if (heightMap[i][j] > seaLevel - GameConstants.Instance.minWaterDepthUnderSand)
