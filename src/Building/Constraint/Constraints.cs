@@ -132,14 +132,14 @@ namespace Jalmeria.Building.Constraint
 
         public bool IsValid(int waterHeight, List<string> feedback)
         {
-            // -1 switches off a bound. Validation checks the minimum before adjustment against the
-            // maximum after adjustment.
+            // -1 switches off a bound. Validation checks the depth before adjustment; the depth
+            // after adjustment is clamped by AdjustWaterDepth.
             if (min_depth_before_adjusting != -1 && waterHeight < min_depth_before_adjusting)
             {
                 feedback.Add(waterHeight == 0 ? "WaterRequired" : "DeeperWaterRequired");
                 return false;
             }
-            if (max_depth_after_adjusting != -1 && waterHeight > max_depth_after_adjusting)
+            if (max_depth_before_adjusting != -1 && waterHeight > max_depth_before_adjusting)
             {
                 feedback.Add("ShallowerWaterRequired");
                 return false;
