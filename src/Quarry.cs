@@ -241,9 +241,10 @@ namespace Jalmeria
                                 prevCellCoords = digList[digList.Count - 2];
                             else
                                 prevCellCoords = new Vector2I(((Vector2I)currentCellCoords).x - lastOffset.x, ((Vector2I)currentCellCoords).y - lastOffset.y); // virtual offset
-                            // The opposite cell can fall outside the grid or be already processed;
-                            // the walk then continues there without any check.
-                            currentCellCoords = GetOppositeCellCoords((Vector2I)currentCellCoords, prevCellCoords);
+                            // The opposite cell is taken only if it is one of the empty neighbours;
+                            // else the first of them, in the order right, left, bottom, top.
+                            Vector2I oppositeCellCoords = GetOppositeCellCoords((Vector2I)currentCellCoords, prevCellCoords);
+                            currentCellCoords = nextCellCoords.Contains(oppositeCellCoords) ? oppositeCellCoords : nextCellCoords[0];
                         }
                     }
                 }
@@ -270,9 +271,7 @@ namespace Jalmeria
                 for (int i = 0; i < adjacentCellCoordsList.Count; i++)
                 {
                     Vector2I oppositeCellCoords = GetOppositeCellCoords(currentCellCoords, adjacentCellCoordsList[i]);
-                    // Bounds use > 0, so an opposite cell on row or column 0 is never treated as a
-                    // building zone.
-                    if (oppositeCellCoords.x > 0 && oppositeCellCoords.x < grid.Length && oppositeCellCoords.y > 0 && oppositeCellCoords.y < grid[0].Length)
+                    if (oppositeCellCoords.x >= 0 && oppositeCellCoords.x < grid.Length && oppositeCellCoords.y >= 0 && oppositeCellCoords.y < grid[0].Length)
                     {
                         if (grid[oppositeCellCoords.x][oppositeCellCoords.y] == ZoneType.Building)
                             return adjacentCellCoordsList[i];
