@@ -8,6 +8,7 @@ using Jalmeria.Map;
 using Jalmeria.Save;
 using Jalmeria.UI.Tab.Content;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Jalmeria.Tests
@@ -106,6 +107,58 @@ namespace Jalmeria.Tests
             Assert.Null(Play.PlaceSite(kind, position));
             Assert.Contains(feedback, Play.BuildFeedback());
             Assert.Equal(stock, Stock());
+        }
+
+        /// <summary>Sea deeper than the fishing building's thirty is taken, and made that deep under it.</summary>
+        [Fact]
+        public void AFishingBuildingIsPlacedOnDeepSeaWhichItMakesShallower()
+        {
+            // An island with a dry cell beside sea deeper than thirty.
+            Setup.Survival("1");
+            Play.Bring("Oak Log", 4);
+            Play.Bring("Reed Fiber", 4);
+            LevelMap map = Village.Village.Instance.levelMap;
+            Func<Vector2I, Vector2I> sea = p => new Vector2I(p.x + 1, p.y);
+            Vector2I position = Positions("Fishing Building").First(p => MapUtility.GetWaterHeight(p, map) == 0 && MapUtility.GetWaterHeight(sea(p), map) > 30);
+
+            Assert.NotNull(Play.PlaceSite("Fishing Building", position));
+            Assert.Equal((30, 0), (MapUtility.GetWaterHeight(sea(position), map), MapUtility.GetWaterAltitude(sea(position), map)));
+        }
+
+        /// <summary>However the rotate key turns the quarry, its dig path goes from its first cell round its centre.</summary>
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        [InlineData(2)]
+        [InlineData(3)]
+        public void AQuarryTurnedWithTheRotateKeyDigsRoundItsCentreFromItsFirstCell(int turns)
+        {
+            Setup.Survival("1234");
+            Play.Bring("Oak Log", 4);
+            Play.Bring("Granite Stone", 4);
+            MapCell cell = Village.Village.Instance.levelMap.GetCell(Play.HoverCellFor("Quarry", Play.FindSite("Quarry").Value));
+            Assert.True(Play.SelectBuilding("Quarry"));
+            Scenes.Find<BuildTabContent>().OnBuildButtonClicked();
+            Engine.PlayFrame();
+            cell.OnPointerEnter(new PointerEventData(null));
+            Engine.PlayFrame();
+            for (int i = 0; i < turns; i++)
+            {
+                Play.PressKey(KeyCode.R);
+            }
+
+            Assert.Empty(Setup.Errors(() =>
+            {
+                cell.OnPointerDown(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
+                cell.OnPointerUp(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
+                Engine.PlayFrames(60);
+            }));
+            Building.Building quarry = Assert.Single(Play.Buildings("Quarry"));
+            Vector2I[] path = quarry.GetComponent<Building.Quarry>().cellsToDigCoords;
+            Assert.Equal(turns, quarry.orientation);
+            Assert.True(quarry.constraints[path[0].x][path[0].y].GetComponent<Building.Constraint.DiggableConstraint>().firstCellToDig);
+            Assert.Equal((8, 8), (path.Length, path.Distinct().Count(c => Math.Max(Math.Abs(c.x - 2), Math.Abs(c.y - 2)) == 1)));
+            Assert.All(path.Skip(1).Zip(path), s => Assert.Equal(1, Math.Abs(s.First.x - s.Second.x) + Math.Abs(s.First.y - s.Second.y)));
         }
 
         [Fact]
