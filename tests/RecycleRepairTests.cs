@@ -73,14 +73,14 @@ namespace Jalmeria.Tests
         }
 
         /// <summary>
-        /// What is built gives back 50% and 30% more by its structure (none counts as whole); what
-        /// is not built yet gives back all: of four logs and four fibres, rounded.
+        /// What is built gives back 50% and 30% more by its structure; what is not built yet gives
+        /// back all: of four logs and four fibres, rounded.
         /// </summary>
         [Theory]
         [InlineData(false, 0, 4)]
         [InlineData(true, 4, 3)]
         [InlineData(true, 1, 2)]
-        [InlineData(true, 0, 3)]
+        [InlineData(true, 0, 2)]
         public void ARecycledBuildingGivesBackByItsProgressAndStructure(bool built, int structure, int back)
         {
             Setup.Survival("1234");

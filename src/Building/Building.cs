@@ -427,10 +427,11 @@ namespace Jalmeria.Building
             List<MaterialRequirement> materialRequirements = BuildingUtility.GetMaterialRequirements(this);
             // The built share returns a base percentage plus a percentage scaled by remaining
             // structure; the unbuilt share is fully returned. Example: half built, 50% plus 30%,
-            // structure 2/4 gives 0.5*(0.5+0.15)+0.5=0.825.
-            float factor = (float)spentBuildTime / requiredBuildTime *
-                           (GameConstants.Instance.buildingAlwaysRecycledPercentage + GameConstants.Instance.buildingRecycledAccordingToStructPercentage * (currentStructure == 0 ? 1 : (float)currentStructure / maxStructure)) + /* used portion */
-                           (1 - (float)spentBuildTime / requiredBuildTime); /* wasted portion */
+            // structure 2/4 gives 0.5*(0.5+0.15)+0.5=0.825. A zero build time counts as built.
+            float builtShare = requiredBuildTime == 0 ? 1f : (float)spentBuildTime / requiredBuildTime;
+            float factor = builtShare *
+                           (GameConstants.Instance.buildingAlwaysRecycledPercentage + GameConstants.Instance.buildingRecycledAccordingToStructPercentage * (maxStructure == 0 ? 1 : (float)currentStructure / maxStructure)) + /* used portion */
+                           (1 - builtShare); /* wasted portion */
 
             List<HarvestProduct> recycledItems = new List<HarvestProduct>();
             for (int i = 0; i < materialRequirements.Count; i++)
@@ -497,12 +498,12 @@ namespace Jalmeria.Building
                 {
                     for (int y = 0; y < instance.GetEntity(false).physicsModel.Height; y++)
                     {
-                        // The offset firstFloor - 1 is added on every write, including to values
-                        // that already include it.
+                        // The offset firstFloor - 1 is added to the instance's floor only, as the
+                        // values already written include it.
                         floorCount[instance.relativePosition.x + x][instance.relativePosition.y + y] = Mathf.Max(
-                            instance.floor,
+                            instance.floor + firstFloor - 1,
                             floorCount[instance.relativePosition.x + x][instance.relativePosition.y + y]
-                            ) + firstFloor - 1;
+                            );
                     }
                 }
             }
