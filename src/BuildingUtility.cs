@@ -210,9 +210,9 @@ namespace Jalmeria
 
                         else if (referenceAltitudeConstraint != null)
                         {
-                            // Running average in integer division, so each step truncates:
-                            // altitudes 3 then 4 give 3, not 3.5.
-                            avrgDryCellsAltitude = (avrgDryCellsAltitude * dryCellsWhereTerrainHeightIsAdjustable.Count + cell.Altitude) / (dryCellsWhereTerrainHeightIsAdjustable.Count + 1);
+                            // The sum is kept here and divided once all cells are in, so only
+                            // the final integer division truncates: altitudes 3 then 4 give 3.
+                            avrgDryCellsAltitude += cell.Altitude;
                             minDryCellsAltitude = minDryCellsAltitude == null ? cell.Altitude : Mathf.Min((int)minDryCellsAltitude, cell.Altitude);
                             maxDryCellsAltitude = maxDryCellsAltitude == null ? cell.Altitude : Mathf.Max((int)maxDryCellsAltitude, cell.Altitude);
                             dryCellsWhereTerrainHeightIsAdjustable.Add(cell);
@@ -232,6 +232,7 @@ namespace Jalmeria
             // Check if all dry cells with the reference altitude constraint are on the same altitude
             if (maxDryCellsAltitude != null)
             {
+                avrgDryCellsAltitude /= dryCellsWhereTerrainHeightIsAdjustable.Count;
                 // Flatness is checked on the spread between the highest and lowest adjustable dry
                 // cell, not against the average.
                 int? slopeAlt = ((int?)maxDryCellsAltitude - (int?)minDryCellsAltitude);

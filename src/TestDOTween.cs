@@ -16,8 +16,8 @@ public class TestDOTween : MonoBehaviour
 
     void Update()
     {
-        // GetKey fires each frame while held, so a new path and fade tween starts every frame.
-        if (Input.GetKey(KeyCode.A))
+        // Only the press starts the path and fade tweens, not each frame the key is held.
+        if (Input.GetKeyDown(KeyCode.A))
         {
             // Waypoints form an arc: start and end legs are one tenth of the horizontal distance,
             // and the midpoint rises 1.25 times dy.

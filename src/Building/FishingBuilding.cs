@@ -54,8 +54,9 @@ namespace Jalmeria.Building
                         availableFishZones.Add(fishZone);
                     }
                 }
-                // The catch stops early when zones run out, but the returned quantity is not
-                // reduced.
+                // The catch stops early when zones run out, so no more fish are returned than
+                // the zones hold.
+                quantities[i] = Mathf.Min(quantities[i], fishQuantitiesInArea[i]);
                 for (int j = 0; j < quantities[i] && availableFishZones.Count > 0; j++)
                 {
                     FishZone fishZone = availableFishZones[Random.Range(0, availableFishZones.Count)];

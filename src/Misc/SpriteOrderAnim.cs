@@ -30,6 +30,7 @@ namespace Jalmeria.Misc
 
         private void StartAnim()
         {
+            CancelInvoke("NextStep");
             cellI = cellJ = elementIndex = spriteIndex = 0;
             if (decomposeElements)
             {

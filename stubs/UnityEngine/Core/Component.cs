@@ -127,5 +127,11 @@ namespace UnityEngine
         {
             Engine.invokes.Add((this, methodName, Time.time + time));
         }
+
+        /// <summary>Drops this script's pending calls of the named method.</summary>
+        public void CancelInvoke(string methodName)
+        {
+            Engine.invokes.RemoveAll(invoke => invoke.owner == this && invoke.method == methodName);
+        }
     }
 }
