@@ -61,7 +61,12 @@ namespace Jalmeria.Tests
             BuildTabContent tab = Play.OpenBuildTab();
             int parts = tab.transform.childCount;
 
-            string[] errors = Setup.Errors(() => Play.SelectBuilding("Mine"));
+            // Nor does a change of language before any unlocked building has been chosen break it.
+            string[] errors = Setup.Errors(() =>
+            {
+                Play.SelectBuilding("Mine");
+                Play.PressKey(KeyCode.F10);
+            });
 
             Assert.Empty(errors);
             Assert.True(tab.unlockRequirementsSection.activeSelf);

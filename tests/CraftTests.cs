@@ -80,6 +80,9 @@ namespace Jalmeria.Tests
         public void ALockedRecipeShowsTheSkillOrWorkshopThatUnlocksIt()
         {
             Setup.Survival("1234");
+            // With no recipe chosen yet, a change of language leaves the tab as it is.
+            Play.OpenCraftTab();
+            Assert.Empty(Setup.Errors(() => Play.PressKey(UnityEngine.KeyCode.F10)));
             CraftTabContent tab = Play.SelectCraftRecipe("Stone Pickaxe");
             Assert.True(tab.unlockRequirementsSection.activeSelf);
             Assert.False(tab.selectedRecipePanel.activeSelf);

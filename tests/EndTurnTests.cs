@@ -39,6 +39,17 @@ namespace Jalmeria.Tests
             Assert.True(InteractionManager.Instance.UIInteractionPermitted);
         }
 
+        /// <summary>A journal given an empty report, open, takes a change of language.</summary>
+        [Fact]
+        public void AnEmptyJournalTakesAChangeOfLanguage()
+        {
+            Setup.Survival("1234");
+            UIManager.Instance.journalWindow.SetData(null);
+            Play.PressKey(KeyCode.J);
+            Assert.True(UIManager.Instance.journalWindow.gameObject.activeSelf);
+            Assert.Empty(Setup.Errors(() => Play.PressKey(KeyCode.F10)));
+        }
+
         [Theory]
         [InlineData(2, 0, new[] { true, true, false })]
         [InlineData(5, 2, new[] { true, true, true })]

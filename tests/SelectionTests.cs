@@ -173,9 +173,14 @@ namespace Jalmeria.Tests
             Assert.Null(selector.AlternativeContent);
             Assert.False(UIManager.Instance.harvestTooltip.harvestDetailsPanel.gameObject.activeSelf);
             Assert.Equal(Content.BuildTabItem, selector.SelectedTabItem);
-            // The tab's item chosen again closes it, and the map's own tool is back.
+            // The tab's item chosen again closes it, with its title, and the map's own tool is back.
             selector.SelectedTabItem = Content.BuildTabItem;
             Assert.Null(selector.SelectedTabItem);
+            Assert.NotEqual("Build", selector.tabTitleText.GetComponent<UnityEngine.UI.Text>().text);
+            Assert.IsType<Village.Manager.DefaultTool>(Village.Village.Instance.mapInteractionManager.CurrentTool);
+            Play.OpenCraftTab();
+            Assert.IsType<Village.Manager.CraftTool>(Village.Village.Instance.mapInteractionManager.CurrentTool);
+            selector.SelectedTabItem = Content.CraftTabItem;
             Assert.IsType<Village.Manager.DefaultTool>(Village.Village.Instance.mapInteractionManager.CurrentTool);
         }
 

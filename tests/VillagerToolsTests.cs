@@ -56,6 +56,7 @@ namespace Jalmeria.Tests
             Assert.Equal(1.01f, ada.GetProgress(Content.Skills["Crafting"]), 4);
             SkillUpAlert alert = Scenes.Find<EventReportManager>().alertContainer.GetComponentsInChildren<SkillUpAlert>(true).Single();
             Assert.Same(ada, alert.report.villager);
+            Assert.Equal("Ada", alert.villagerNameText.GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal(LocalizationManager.Instance.GetTranslation("ReachedLevel").Replace("%level%", LocalizationManager.Instance.GetTranslation("SkillLevel1")), alert.reachedLevelText.text);
             // A beginner crafter unlocks the pickaxe, and an alert says so.
             Assert.True(Village.Village.Instance.unlocksManager.IsUnlocked(Content.CraftRecipes["Stone Pickaxe"]));

@@ -34,6 +34,7 @@ namespace Jalmeria.UI.Alert
         public override void InitContent()
         {
             villagerPortrait.sprite = report.villager.portraitCircle;
+            villagerNameText.Key = Utility.GetVillagerDisplayName(report.villager);
             skillIcon.SetData(report.skill, report.reachedLevel);
             skillNameText.Key = LocalizationManager.Instance.GetKey(report.skill.name, LocalizationManager.TranslationCateg.Skill);
             reachedLevelText.text = LocalizationManager.Instance.GetTranslation("ReachedLevel").Replace("%level%", LocalizationManager.Instance.GetTranslation(Utility.GetSkillLevelKey(report.reachedLevel)));

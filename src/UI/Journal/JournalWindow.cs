@@ -100,6 +100,12 @@ namespace Jalmeria.UI.Journal
 
         private void UpdateVariableTexts()
         {
+            // An empty report has no variable texts.
+            if (data == null)
+            {
+                return;
+            }
+
             // A year has 16 turns and both values count from 1; for example, turn 20 is year 2,
             // day 5, and is shown as turn 21.
             int year = data.turn / 16 + 1;

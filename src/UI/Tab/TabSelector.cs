@@ -84,7 +84,10 @@ namespace Jalmeria.UI.Tab
           selectedTabItem = null;
           contentClosed = true;
           UpdateTabItemsAreaBackground();
-          selectedTabTitleKey = noTabTitleKey;
+          tabTitleText.Key = selectedTabTitleKey = noTabTitleKey;
+
+          if (Application.isPlaying)
+            Village.Village.Instance.mapInteractionManager.SelectDefaultTool();
         }
       }
     }

@@ -514,7 +514,11 @@ namespace Jalmeria.UI.Tab.Content
 
         public void UpdateStartSiteMessage()
         {
-            CanStartSite();
+            // There are no selectors until an unlocked building has been selected.
+            if (this.materialSelectors != null)
+            {
+                CanStartSite();
+            }
         }
 
         public void TryStartSite()

@@ -361,8 +361,10 @@ public class CraftTabContent : TabContent
 	}
 
 	void UpdateCraftMessage () {
-		// The return value is ignored; the call is only made to refresh messageText.
-		CanCraft (false);
+		// The return value is ignored; the call is only made to refresh messageText, which has
+		// nothing to say while no recipe is selected.
+		if (selectedRecipe != null)
+			CanCraft (false);
 	}
 
 	bool CanCraft (bool flicker = false) {
