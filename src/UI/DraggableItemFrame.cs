@@ -75,8 +75,8 @@ namespace Jalmeria.UI
         }
 
         /// <summary>
-        /// Static so a drop target can remove the source's copy. The dragged object is cleared only
-        /// when a copy existed.
+        /// Static so a drop target can remove the source's copy. Only when a copy existed are the
+        /// dragged object cleared and the source's background, left hovered during the drag, reset.
         /// </summary>
         public static void DestroyDraggedCopy(DraggableItemFrame d)
         {
@@ -84,6 +84,7 @@ namespace Jalmeria.UI
             {
                 Destroy(d.DraggedCopy.gameObject);
                 DragAndDropManager.Instance.currentlyDraggedObject = null;
+                d.backgroundImage.sprite = d.defaultBackground;
             }
         }
 

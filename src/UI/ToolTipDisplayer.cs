@@ -80,6 +80,12 @@ namespace Jalmeria.UI
             }
         }
 
+        void OnDestroy()
+        {
+            // A pending Show must not run on a destroyed displayer.
+            StopCurrentSequence();
+        }
+
         public void OnPointerExit(PointerEventData eventData)
         {
             HideToolTip();

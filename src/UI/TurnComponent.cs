@@ -116,7 +116,7 @@ namespace Jalmeria.UI
             float remainingTime = nightDuration - sunButtonFirstMoveDuration - sunButtonPauseDuration;
 
             var sequence = DOTween.Sequence();
-            sequence.Append(button.transform.DOLocalRotate(new Vector3(0, 0, sunButtonRotationT1), sunButtonFirstMoveDurationBis, RotateMode.FastBeyond360).ChangeStartValue(new Vector3(0, 0, sunButtonRotationT0)).SetEase(Ease.Linear));
+            sequence.Append(button.transform.DOLocalRotate(new Vector3(0, 0, sunButtonRotationT1), missedDeadline ? sunButtonFirstMoveDurationBis : sunButtonFirstMoveDuration, RotateMode.FastBeyond360).ChangeStartValue(new Vector3(0, 0, sunButtonRotationT0)).SetEase(Ease.Linear));
             // When the deadline is missed, the sun stops after its first quarter-turn and the turn
             // count does not advance.
             if(!missedDeadline)

@@ -94,12 +94,12 @@ namespace Jalmeria.UI
 		}
 
 		/// <summary>
-		/// Only the name is refreshed here. The dialog text stays in the language it had when it
-		/// was set.
+		/// The name and the dialog text, from its stored key, are translated again.
 		/// </summary>
 		private void OnLanguageChanged()
 		{
 			UpdateVillagerNameText();
+			UpdateDialogText();
 		}
 
 		private void UpdateVillagerNameText()

@@ -42,7 +42,7 @@ namespace Jalmeria.UI.Build
 
                 if (max == i * 2 + 1)
                 {
-                    if (amount == max)
+                    if (this.amount == max)
                     {
                         StarImages[i].sprite = halfStarFullSprite;
                     }
@@ -52,11 +52,11 @@ namespace Jalmeria.UI.Build
                     }
                         
                 }
-                else if (amount < i * 2 + 1)
+                else if (this.amount < i * 2 + 1)
                 {
                     StarImages[i].sprite = fullStarEmptySprite;
                 }
-                else if (amount == i * 2 + 1)
+                else if (this.amount == i * 2 + 1)
                 {
                     StarImages[i].sprite = fullStarHalfSprite;
                 }

@@ -41,6 +41,16 @@ namespace Jalmeria.UI.SaveLoad
             previewImage.sprite = Utility.LoadNewSprite(SaveController.GetScreenshotPath(fileName));
         }
 
+        private void OnDestroy()
+        {
+            // The screenshot's sprite and texture were made for this preview by SetInfo.
+            if (fileName != null && previewImage.sprite != null)
+            {
+                Destroy(previewImage.sprite.texture);
+                Destroy(previewImage.sprite);
+            }
+        }
+
         private void UpdateTexts()
         {
             // Language events can arrive before SetInfo, so nothing is written until saveInfo is

@@ -68,9 +68,9 @@ namespace Jalmeria.UI.Tooltip
         {
             if(toolHealthText != null)
             {
-                toolHealthText.gameObject.SetActive(toolInstance != null);
-                // Wear text is filled only for a stack of one; for larger stacks the field is
-                // shown but keeps its old text.
+                // Wear text is shown only for a stack of one; for larger stacks the field is
+                // hidden.
+                toolHealthText.gameObject.SetActive(toolInstance != null && itemInstance.quantity == 1);
                 if(toolInstance != null && itemInstance.quantity == 1)
                 {
                     Utility.UpdateToolHealthText(toolInstance.GetComponent<ItemInstance>(), toolHealthText, "ToolHealthTextLong");

@@ -34,10 +34,19 @@ namespace Jalmeria.UI.Tab.Content
 
         private void Start()
         {
-            // Assignment events update the title even while the panel is disabled, and are never
-            // unsubscribed here.
+            // Assignment events update the title even while the panel is disabled, until the
+            // panel is destroyed.
             Village.Village.Instance.onVillagerAssigned += UpdateTitle;
             Village.Village.Instance.onVillagerUnassigned += UpdateTitle;
+        }
+
+        private void OnDestroy()
+        {
+            if (Village.Village.Instance != null)
+            {
+                Village.Village.Instance.onVillagerAssigned -= UpdateTitle;
+                Village.Village.Instance.onVillagerUnassigned -= UpdateTitle;
+            }
         }
 
         public void SetData(Dwelling dwelling)

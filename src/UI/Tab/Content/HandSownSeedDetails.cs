@@ -66,10 +66,14 @@ namespace Jalmeria.UI.Tab.Content
         }
 
         /// <summary>
-        /// This is also called on language change, so it relies on entity having been set.
+        /// This is also called on language change, when no seed may be set or the seed may be gone.
         /// </summary>
         private void UpdateVariableTexts()
         {
+            if (entity == null)
+            {
+                return;
+            }
             plantedOnText.text = LocalizationManager.Instance.GetTranslation("PlantedOn").Replace("%turn%", Utility.GetFullTurnInfoText(entity.GetComponent<ChangingWithTime>().appearanceTurn));
         }
     }

@@ -208,7 +208,7 @@ namespace Jalmeria.UI.Tab.Content
             this.panelSeparator.gameObject.SetActive(this.selectedRecipe != null);
             // Restrict the plant tool to cell surfaces while a recipe is chosen, then let the
             // interaction manager refresh which colliders are disabled.
-            plantTool.interactWithCellSurfaceOnly = recipeButton != null;
+            plantTool.interactWithCellSurfaceOnly = this.selectedRecipeButton != null;
 			Village.Village.Instance.mapInteractionManager.UpdateDisableElementColliders();
         }
 
