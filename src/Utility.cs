@@ -163,13 +163,15 @@ namespace Jalmeria
 
         /// <summary>
         /// Removes the children from index firstIndex on. They leave the parent at once, so the
-        /// child count and indices are right for the content added in the same frame.
+        /// child count and indices are right for the content added in the same frame, and are
+        /// switched off first, so none of them runs again at the scene's root.
         /// </summary>
         public static void RemoveChildren(Transform parent, int firstIndex)
         {
             for (int i = parent.childCount - 1; i >= firstIndex; i--)
             {
                 Transform child = parent.GetChild(i);
+                child.gameObject.SetActive(false);
                 child.SetParent(null, false);
                 Destroy(child.gameObject);
             }

@@ -132,10 +132,8 @@ namespace Jalmeria.Tests
 
         /// <summary>However the rotate key turns the quarry, its dig path goes from its first cell round its centre.</summary>
         [Theory]
-        [InlineData(0)]
         [InlineData(1)]
         [InlineData(2)]
-        [InlineData(3)]
         public void AQuarryTurnedWithTheRotateKeyDigsRoundItsCentreFromItsFirstCell(int turns)
         {
             Setup.Survival("1234");

@@ -45,6 +45,13 @@ namespace Jalmeria.Tests
             Play.PressKey(KeyCode.UpArrow);
             Play.PressKey(KeyCode.Z);
             Assert.Equal((0f, 0.5f, 2.5f), (camera.transform.position.x, camera.transform.position.y, camera.orthographicSize));
+
+            // The same map again: what the old one held stops with it.
+            Assert.Empty(Setup.Errors(() =>
+            {
+                Play.PressKey(KeyCode.Space);
+                Engine.PlayFrames(40);
+            }));
         }
 
         [Fact]
