@@ -75,8 +75,8 @@ namespace Jalmeria.Tests
             Vector2I[] land = Enumerable.Range(0, map.size * map.size).Select(i => new Vector2I(i / map.size, i % map.size)).Where(dry).ToArray();
 
             Assert.All(land, c => Assert.True(map.GetCell(c).Altitude > 0));
-            Assert.Empty(land.Where(c => new[] { new Vector2I(c.x + 1, c.y), new Vector2I(c.x, c.y + 1) }
-                .Any(n => dry(n) && map.GetCell(n).Altitude - map.GetCell(c).Altitude > step)));
+            Assert.DoesNotContain(land, c => new[] { new Vector2I(c.x + 1, c.y), new Vector2I(c.x, c.y + 1) }
+                .Any(n => dry(n) && map.GetCell(n).Altitude - map.GetCell(c).Altitude > step));
         }
 
         [Theory]
