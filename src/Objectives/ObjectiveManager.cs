@@ -103,14 +103,7 @@ namespace Jalmeria.Objectives {
                     if (objective.Completed)
                     {
                         completedObjectives.Add(objective);
-                        if (objective.gameLostIfCompleted)
-                        {
-                            Village.Village.Instance.GameLost(GameOver.GameOverCause.DefeatObjectiveCompleted, objective);
-                        }
-                        else if (objective.requiredToWin && !RequiredToWinObjectivesRemain())
-                        {
-                            Village.Village.Instance.GameWon();
-                        }
+                        CheckGameOver(objective);
 
                         //need to search for new objective if completed at the moment it is revealed
                         newObjectiveFound = true;
@@ -172,8 +165,18 @@ namespace Jalmeria.Objectives {
             objective.Disable();
             activeObjectives.Remove(objective);
             completedObjectives.Add(objective);
-            // Defeat is checked before victory; a single objective flagged both ways counts only
-            // as a loss.
+            CheckGameOver(objective);
+            // Runs even after a win or loss, so dependent objectives can still reveal.
+            SearchForNewObjectives();
+            UpdateUI();
+        }
+
+        /// <summary>
+        /// Defeat is checked before victory; a single objective flagged both ways counts only as a
+        /// loss.
+        /// </summary>
+        private void CheckGameOver(Objective objective)
+        {
             if (objective.gameLostIfCompleted)
             {
                 Village.Village.Instance.GameLost(GameOver.GameOverCause.DefeatObjectiveCompleted, objective);
@@ -182,9 +185,6 @@ namespace Jalmeria.Objectives {
             {
                 Village.Village.Instance.GameWon();
             }
-            // Runs even after a win or loss, so dependent objectives can still reveal.
-            SearchForNewObjectives();
-            UpdateUI();
         }
 
         /// <summary>
