@@ -18,21 +18,21 @@ namespace Jalmeria.Tips
         public AbstractTip SelectTip()
         {
             List<AbstractTip> tipsToConsider = ListValidTopPriorityTips();
-            AbstractTip siplayedTip;
+            AbstractTip displayedTip;
             if (tipsToConsider.Count == 0)
             {
-                siplayedTip = defaultTip;
+                displayedTip = defaultTip;
                 // Index -1 means the default tip was last shown; it does not count against any
                 // limit.
                 lastShownTipIndex = -1;
             }
             else
             {
-                siplayedTip = tipsToConsider[Random.Range(0, tipsToConsider.Count)];
-                lastShownTipIndex = Utility.IndexOf(conditionalTips, siplayedTip);
+                displayedTip = tipsToConsider[Random.Range(0, tipsToConsider.Count)];
+                lastShownTipIndex = Utility.IndexOf(conditionalTips, displayedTip);
                 currentDisplayTimes[lastShownTipIndex]++;
             }
-            return siplayedTip;
+            return displayedTip;
         }
 
         private List<AbstractTip> ListValidTopPriorityTips()
