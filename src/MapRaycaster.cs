@@ -25,11 +25,11 @@ namespace Jalmeria
                 var cell = result.gameObject.GetComponent<MapCell>();
                 if (cell != null)
                 {
-                    int lineIndex, j;
-                    ExtractResultOrderingInfo(result, out lineIndex, out j);
+                    int lineIndex, cellI;
+                    ExtractResultOrderingInfo(result, out lineIndex, out cellI);
                     // The cell kept is the one with the highest line index, with ties broken by
                     // the highest I.
-                    if (!previousResult.HasValue || lineIndex > mostOfLineIndex || (lineIndex == mostOfLineIndex && j > mostOfI))
+                    if (!previousResult.HasValue || lineIndex > mostOfLineIndex || (lineIndex == mostOfLineIndex && cellI > mostOfI))
                     {
                         if (previousResult.HasValue)
                         {
@@ -40,7 +40,7 @@ namespace Jalmeria
                         }
                         previousResult = result;
                         mostOfLineIndex = lineIndex;
-                        mostOfI = j;
+                        mostOfI = cellI;
                     }
                     else
                     {
