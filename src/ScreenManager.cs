@@ -121,9 +121,9 @@ public class ScreenManager : MonoBehaviour
     }
     private bool ContainsResolution(List<Resolution> list, Resolution res)
     {
-        foreach (Resolution res2 in list)
+        foreach (Resolution listedResolution in list)
         {
-            if (res2.width == res.width && res2.height == res.height)
+            if (listedResolution.width == res.width && listedResolution.height == res.height)
             {
                 return true;
             }
