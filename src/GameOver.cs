@@ -33,9 +33,9 @@ namespace Jalmeria
             LocalizationManager.Instance.onLanguageChanged += UpdateVariableTexts;
             // Hides the listed objects each time the screen is shown; they are not restored on
             // disable.
-            foreach(GameObject gameObject in toHideOnGameOver)
+            foreach(GameObject objectToHide in toHideOnGameOver)
             {
-                gameObject.SetActive(false);
+                objectToHide.SetActive(false);
             }
         }
 
