@@ -40,7 +40,7 @@ namespace Jalmeria {
         /// Predefined storms up to four turns in the past still appear in PlannedStormsDistance, as
         /// negative distances down to -4.
         /// </summary>
-        public const int MAX_PASSED_STORM_MEMORISATION_DISTANCE = 0 - 4;
+        public const int MAX_PASSED_STORM_MEMORISATION_DISTANCE = -4;
 
         public LevelData survivalLevelData;
         public LevelData[] testLevelDatas;
