@@ -332,10 +332,10 @@ namespace Jalmeria
                 if (building.positionOnMap.y > 0)
                 {
                     // if it has neighbors on its left
-                    for (int iNight = 0; iNight < building.physicsModel.Width; iNight++)
+                    for (int iNeighbour = 0; iNeighbour < building.physicsModel.Width; iNeighbour++)
                     {
                         MapUtility.UpdateRenderers(
-                                new Vector2I(building.positionOnMap.x + iNight, building.positionOnMap.y - 1), // x : same as the width of the building ; y : on the left
+                                new Vector2I(building.positionOnMap.x + iNeighbour, building.positionOnMap.y - 1), // x : same as the width of the building ; y : on the left
                                 levelMap
                             );
                     }
@@ -344,10 +344,10 @@ namespace Jalmeria
                 if (building.positionOnMap.x > 0)
                 {
                     // if it has neighbors on top
-                    for (int jNight = 0; jNight < building.physicsModel.Height; jNight++)
+                    for (int jNeighbour = 0; jNeighbour < building.physicsModel.Height; jNeighbour++)
                     {
                         MapUtility.UpdateRenderers(
-                                new Vector2I(building.positionOnMap.x - 1, building.positionOnMap.y + jNight), // x : on top ; y : same as the height of the building
+                                new Vector2I(building.positionOnMap.x - 1, building.positionOnMap.y + jNeighbour), // x : on top ; y : same as the height of the building
                                 levelMap
                             );
                     }
@@ -506,8 +506,8 @@ namespace Jalmeria
             {
                 // IndexOf finds the first occurrence, so any later duplicate is removed and the
                 // index steps back to recheck the shifted entry.
-                int f = feedback.IndexOf(feedback[i]);
-                if (f < i)
+                int firstIndex = feedback.IndexOf(feedback[i]);
+                if (firstIndex < i)
                 {
                     feedback.RemoveAt(i);
                     i--;
