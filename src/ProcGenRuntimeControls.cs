@@ -36,7 +36,7 @@ public class ProcGenRuntimeControls : MonoBehaviour
             if (Input.GetKeyDown(newMapKeyCodes[i]))
             {
                 int size = (int)Mathf.Pow(2f, (float)i);
-                StartCoroutine(Froutch(size, true));
+                StartCoroutine(RegenerateMap(size, true));
             }
         }
         // moveKeyCodes and moveDirections are matched by index and must be the same length or
@@ -59,7 +59,7 @@ public class ProcGenRuntimeControls : MonoBehaviour
         // Space regenerates at the current size and keeps the current seed.
         if (Input.GetKeyDown(KeyCode.Space))
         {
-            StartCoroutine(Froutch(mapGenerator.levelMap.size, false));
+            StartCoroutine(RegenerateMap(mapGenerator.levelMap.size, false));
         }
     }
 
@@ -68,7 +68,7 @@ public class ProcGenRuntimeControls : MonoBehaviour
     /// which finds the cells' elements only on active cells. The yields let destroyed children go
     /// away before Init and Generate run.
     /// </summary>
-    private IEnumerator Froutch(int size, bool newSeed = true)
+    private IEnumerator RegenerateMap(int size, bool newSeed = true)
     {
         mapGenerator.levelMap.gameObject.SetActive(false);
         Jalmeria.Utility.RemoveAllChildren(mapGenerator.levelMap.Cells);
