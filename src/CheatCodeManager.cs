@@ -1,4 +1,5 @@
 using Jalmeria.Map;
+using Jalmeria.Map.Renderer;
 using Jalmeria.Save;
 using Jalmeria.Storm;
 using Jalmeria.Village;
@@ -102,7 +103,7 @@ namespace Jalmeria
             ItemOnMap item = Instantiate(foodItem);
             item.quantity = 100;
             // Drops 100 food at cell (0, 0) with a 1.5 second fade-in.
-            MapUtility.AddMapEntityWithFadeIn(item.GetComponent<MapEntity>(), Village.Village.Instance.levelMap, new Vector2I(0, 0), true, 1.5f);
+            MapUtility.AddMapEntityWithFadeIn(item.GetComponent<MapEntity>(), Village.Village.Instance.levelMap, new Vector2I(0, 0), true, MapEntityRenderer.DEFAULT_FADE_DURATION);
             if (Village.Village.Instance.onVillageItemsChanged != null)
             {
                 Village.Village.Instance.onVillageItemsChanged.Invoke();

@@ -172,7 +172,7 @@ namespace Jalmeria
 			}
 			else
 			{
-				MapUtility.RemoveMapEntityWithFadeOut(mapEntity, map, true, 1.5f);
+				MapUtility.RemoveMapEntityWithFadeOut(mapEntity, map, true, MapEntityRenderer.DEFAULT_FADE_DURATION);
 				if (mapEntity.GetComponent<SoilLayer>() != null)
 				{
 					// Removing a soil layer also clears every other entity on that cell except
@@ -182,7 +182,7 @@ namespace Jalmeria
 					foreach (MapEntity entity in map.EntitiesByPos[mapEntity.positionOnMap.x][mapEntity.positionOnMap.y].ToArray()) // !!! ToArray because MapEntity could be removed within the loop
 					{
 						if (entity.GetComponent<Terrain>() == null && entity.GetComponent<SoilLayer>() == null && entity.GetComponent<ItemOnMap>() == null)
-							MapUtility.RemoveMapEntityWithFadeOut(entity, map, true, 1.5f);
+							MapUtility.RemoveMapEntityWithFadeOut(entity, map, true, MapEntityRenderer.DEFAULT_FADE_DURATION);
 					}
 
 					MapCell cell = map.GetCell(mapEntity.positionOnMap);
@@ -194,7 +194,7 @@ namespace Jalmeria
 							cell.Altitude = -GameConstants.Instance.minWaterDepthUnderSand;
 						WaterRenderer water = MapUtility.InstantiateMapEntity<WaterRenderer>(GameConstants.Instance.waterEntity, map);
 						water.height = -cell.Altitude;
-						MapUtility.AddMapEntityWithFadeIn(water.GetComponent<MapEntity>(), map, mapEntity.positionOnMap, true, 1.5f);
+						MapUtility.AddMapEntityWithFadeIn(water.GetComponent<MapEntity>(), map, mapEntity.positionOnMap, true, MapEntityRenderer.DEFAULT_FADE_DURATION);
 
 						// Neighbouring water redraws so its edges match the new water cell.
 						List<Vector2I> neighbours = MapUtility.GetNeighbourPositions(map, mapEntity.positionOnMap, true);

@@ -429,14 +429,14 @@ namespace Jalmeria {
                 {
                     if (storageSlot.itemOnMap != null)
                     {                        
-                        MapUtility.RemoveMapEntityWithFadeOut(storageSlot.itemOnMap.GetComponent<MapEntity>(), Village.Village.Instance.levelMap, true, 1.5f);
+                        MapUtility.RemoveMapEntityWithFadeOut(storageSlot.itemOnMap.GetComponent<MapEntity>(), Village.Village.Instance.levelMap, true, MapEntityRenderer.DEFAULT_FADE_DURATION);
                     }
                 }
             }
 
             // The leaving raft waits for this same duration, so it starts moving only after the
             // empty raft has faded out.
-            float fadeDuration = 1.5f;
+            float fadeDuration = MapEntityRenderer.DEFAULT_FADE_DURATION;
             MapUtility.RemoveMapEntityWithFadeOut(emptyRaft, Village.Village.Instance.levelMap, true, fadeDuration);
             
             RaftRenderer raftRenderer = Instantiate(currentLevelData.campaignLevelEndData.leavingRaftPrefab);
@@ -552,7 +552,7 @@ namespace Jalmeria {
 
             // Fades in over a fixed 1.5 seconds, while the coroutine waits delayTime before the
             // raft moves.
-            MapUtility.AddMapEntityWithFadeIn(mapEntity, Village.Village.Instance.levelMap, raftStartPos, true, 1.5f);
+            MapUtility.AddMapEntityWithFadeIn(mapEntity, Village.Village.Instance.levelMap, raftStartPos, true, MapEntityRenderer.DEFAULT_FADE_DURATION);
 
             MainCamera.Instance.FollowedMapEntity = mapEntity;
             
@@ -745,8 +745,8 @@ namespace Jalmeria {
 
             LevelMap levelMap = Village.Village.Instance.levelMap;
 
-            MapUtility.AddMapEntityWithFadeIn(emptyRaft, Village.Village.Instance.levelMap, raftInstance.GetComponent<MapEntity>().positionOnMap, true, 1.5f);
-            MapUtility.RemoveMapEntityWithFadeOut(raftInstance.GetComponent<MapEntity>(), levelMap, true, 1.5f);
+            MapUtility.AddMapEntityWithFadeIn(emptyRaft, Village.Village.Instance.levelMap, raftInstance.GetComponent<MapEntity>().positionOnMap, true, MapEntityRenderer.DEFAULT_FADE_DURATION);
+            MapUtility.RemoveMapEntityWithFadeOut(raftInstance.GetComponent<MapEntity>(), levelMap, true, MapEntityRenderer.DEFAULT_FADE_DURATION);
 
 
 
@@ -759,7 +759,7 @@ namespace Jalmeria {
                 foreach (MapEntity mapEntityToEnableOnStart in levelMap.enableOnLevelStart) 
                 {
                     mapEntityToEnableOnStart.gameObject.SetActive(true);
-                    MapUtility.AddMapEntityWithFadeIn(mapEntityToEnableOnStart, levelMap, mapEntityToEnableOnStart.positionOnMap, false, 1.5f);
+                    MapUtility.AddMapEntityWithFadeIn(mapEntityToEnableOnStart, levelMap, mapEntityToEnableOnStart.positionOnMap, false, MapEntityRenderer.DEFAULT_FADE_DURATION);
                     if (mapEntityToEnableOnStart is Building.Building) 
                     {
                         Village.Village.Instance.BuildingConstructionFinished(mapEntityToEnableOnStart as Building.Building);

@@ -1,6 +1,7 @@
 using Jalmeria.Attribute;
 using Jalmeria.Item;
 using Jalmeria.Map;
+using Jalmeria.Map.Renderer;
 using Jalmeria.Recipe;
 using System.Collections.Generic;
 using UnityEngine;
@@ -79,7 +80,7 @@ namespace Jalmeria
                 {
                     // The soil entity is faded out before the layer change is propagated to the
                     // position.
-                    MapUtility.RemoveMapEntityWithFadeOut(hardSurfaceEntity, levelMap, true, 1.5f);
+                    MapUtility.RemoveMapEntityWithFadeOut(hardSurfaceEntity, levelMap, true, MapEntityRenderer.DEFAULT_FADE_DURATION);
                     SoilLayer.OnLayerRemoved(sourcePosition, levelMap, true);
                 }
                 else // terrain
