@@ -235,7 +235,7 @@ namespace Jalmeria
                 avrgDryCellsAltitude /= dryCellsWhereTerrainHeightIsAdjustable.Count;
                 // Flatness is checked on the spread between the highest and lowest adjustable dry
                 // cell, not against the average.
-                int? slopeAlt = ((int?)maxDryCellsAltitude - (int?)minDryCellsAltitude);
+                int? slopeAlt = maxDryCellsAltitude - minDryCellsAltitude;
                 if (slopeAlt != null && (int)slopeAlt > GameConstants.Instance.maxAltitudeDiffToBuild)
                 {
                     buildingConstraintsSatisfied = false;

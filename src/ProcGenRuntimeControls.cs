@@ -35,7 +35,7 @@ public class ProcGenRuntimeControls : MonoBehaviour
         {
             if (Input.GetKeyDown(newMapKeyCodes[i]))
             {
-                int size = (int)Mathf.Pow(2f, (float)i);
+                int size = (int)Mathf.Pow(2f, i);
                 StartCoroutine(RegenerateMap(size, true));
             }
         }

@@ -232,7 +232,7 @@ namespace Jalmeria
                         Vector2I? cellInFrontofBuilding = GetAdjacentCellCoordsInFrontOfBuilding(nextCellCoords, (Vector2I)currentCellCoords, grid);
                         if (cellInFrontofBuilding != null)
                         {
-                            currentCellCoords = (Vector2I)cellInFrontofBuilding;
+                            currentCellCoords = cellInFrontofBuilding;
                         }
                         else
                         {
