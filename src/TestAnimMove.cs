@@ -20,7 +20,7 @@ public class TestAnimMove : MonoBehaviour
     {
         // Converts the cell step into an isometric screen vector with 88 by 44 diamond tiles: step
         // (1,0) gives (44, -22).
-        direction = new Vector2((directionInCell.x - directionInCell.y) * 88f/2f, -(directionInCell.x + directionInCell.y) * 44f/2f);
+        direction = new Vector2((directionInCell.x - directionInCell.y) * MapCell.CELL_WIDTH/2f, -(directionInCell.x + directionInCell.y) * MapCell.CELL_HEIGHT/2f);
         spriteRenderer = GetComponent<SpriteRenderer>();
         currentCell = levelMap.GetCell(startCellCoords);
         UpdateSpriteOrder();
