@@ -17,9 +17,9 @@ public class SpecialActionEntity : MonoBehaviour
     public bool AreObjectivesCompleted()
     {
         // An empty objective list counts as completed.
-        foreach (var obj in objectivesToBeCompleted)
+        foreach (var objective in objectivesToBeCompleted)
         {
-            if (!Jalmeria.Village.Village.Instance.objectiveManager.IsCompleted(obj))
+            if (!Jalmeria.Village.Village.Instance.objectiveManager.IsCompleted(objective))
             {
                 return false;
             }
