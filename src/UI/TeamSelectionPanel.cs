@@ -36,17 +36,17 @@ namespace Jalmeria.UI
             selectedCharacterItem = null;
             recruitedCharacterListItems = new System.Collections.Generic.List<CharacterListItem>();
 
-            System.Collections.Generic.List<bool> bedroomAssigned;
-            // bedroomAssigned is read by the same index as villagers, so both lists must be the
+            System.Collections.Generic.List<bool> unlocked;
+            // unlocked is read by the same index as villagers, so both lists must be the
             // same length.
-            var villagers = CampaignManager.Instance.GetVillagers(out bedroomAssigned);
+            var villagers = CampaignManager.Instance.GetVillagers(out unlocked);
 
             Utility.RemoveAllChildren(characterList);
             CharacterListItem firstCharacterItem = null;
             for (int i = 0; i < villagers.Count; i++) {
                 var item = Instantiate(characterListItemPrefab, characterList.transform, false);
                 item.teamSelectionPanel = this;
-                item.SetData(villagers[i], bedroomAssigned[i]);
+                item.SetData(villagers[i], unlocked[i]);
 
                 if (i == 0) firstCharacterItem = item;
             }
