@@ -105,17 +105,17 @@ namespace Jalmeria.UI
         /// </summary>
         public void ToggleCharacterRecruited(CharacterListItem characterListItem)
         {
-            bool on = !recruitedCharacterListItems.Contains(characterListItem);
-            if ((!on) || (recruitedCharacterListItems.Count < teamSlots.Length)) {
-                if (on) {
+            bool recruit = !recruitedCharacterListItems.Contains(characterListItem);
+            if ((!recruit) || (recruitedCharacterListItems.Count < teamSlots.Length)) {
+                if (recruit) {
                     recruitedCharacterListItems.Add(characterListItem);
-                    on = true;
+                    recruit = true;
                 } else {
                     recruitedCharacterListItems.Remove(characterListItem);
-                    on = false;
+                    recruit = false;
                 }
 
-                characterListItem.SetRecruited(on);
+                characterListItem.SetRecruited(recruit);
 
                 if (characterListItem == selectedCharacterItem)
                     UpdateRecruitButton();
