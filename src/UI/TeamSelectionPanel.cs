@@ -109,10 +109,8 @@ namespace Jalmeria.UI
             if ((!recruit) || (recruitedCharacterListItems.Count < teamSlots.Length)) {
                 if (recruit) {
                     recruitedCharacterListItems.Add(characterListItem);
-                    recruit = true;
                 } else {
                     recruitedCharacterListItems.Remove(characterListItem);
-                    recruit = false;
                 }
 
                 characterListItem.SetRecruited(recruit);
