@@ -65,14 +65,14 @@ namespace Jalmeria.UI
             GameObject draggedObject = Instantiate(gameObject, MapUI.UIOnMapManager.Instance.transform, true);
             // Colliders are removed so the copy cannot catch pointer events meant for what lies
             // beneath it.
-            Collider2D[] draggedObjectTooltips = draggedObject.GetComponentsInChildren<Collider2D>();
-            foreach (Collider2D draggedObjectTooltip in draggedObjectTooltips) {
-                Destroy(draggedObjectTooltip);
+            Collider2D[] draggedObjectColliders = draggedObject.GetComponentsInChildren<Collider2D>();
+            foreach (Collider2D draggedObjectCollider in draggedObjectColliders) {
+                Destroy(draggedObjectCollider);
             }
-            SpriteRenderer[] draggedObjectGraphics = draggedObject.GetComponentsInChildren<SpriteRenderer>();
-            foreach (SpriteRenderer draggedObjectGraphic in draggedObjectGraphics) {
+            SpriteRenderer[] draggedObjectSpriteRenderers = draggedObject.GetComponentsInChildren<SpriteRenderer>();
+            foreach (SpriteRenderer draggedObjectSpriteRenderer in draggedObjectSpriteRenderers) {
                 // Raised by 10 sorting steps so the copy draws above the original sprites.
-                draggedObjectGraphic.sortingOrder += 10;
+                draggedObjectSpriteRenderer.sortingOrder += 10;
             }
 
             currentlyDraggedObject = draggedObject;
