@@ -78,13 +78,13 @@ namespace Jalmeria.UI
         /// Static so a drop target can remove the source's copy. Only when a copy existed are the
         /// dragged object cleared and the source's background, left hovered during the drag, reset.
         /// </summary>
-        public static void DestroyDraggedCopy(DraggableItemFrame d)
+        public static void DestroyDraggedCopy(DraggableItemFrame source)
         {
-            if (d.DraggedCopy != null)
+            if (source.DraggedCopy != null)
             {
-                Destroy(d.DraggedCopy.gameObject);
+                Destroy(source.DraggedCopy.gameObject);
                 DragAndDropManager.Instance.currentlyDraggedObject = null;
-                d.backgroundImage.sprite = d.defaultBackground;
+                source.backgroundImage.sprite = source.defaultBackground;
             }
         }
 
