@@ -91,14 +91,14 @@ namespace Jalmeria.UI
                 this.itemIcon.gameObject.SetActive(true);
             }
 
-            foreach(var obj in this.toolEquippedTooltipTexts)
+            foreach(var tooltipText in this.toolEquippedTooltipTexts)
             {
-                obj.SetActive(itemInstance != null);
+                tooltipText.SetActive(itemInstance != null);
             }
 
-            foreach (var obj in this.noToolEquippedTooltipTexts)
+            foreach (var tooltipText in this.noToolEquippedTooltipTexts)
             {
-                obj.SetActive(itemInstance == null);
+                tooltipText.SetActive(itemInstance == null);
             }
 
             // A ToolTipDisplayer must be on this object. It stays enabled even when empty,
