@@ -96,14 +96,14 @@ namespace Jalmeria.UI
 		private void SetSkill(Skill skill)
 		{
 			// Both object sets are toggled so that exactly one tooltip variant is visible.
-			foreach (var obj in skillNullTooltipObjects)
+			foreach (var tooltipObject in skillNullTooltipObjects)
 			{
-				obj.SetActive(skill == null);
+				tooltipObject.SetActive(skill == null);
 			}
 
-			foreach (var obj in skillNotNullTooltipObjects)
+			foreach (var tooltipObject in skillNotNullTooltipObjects)
 			{
-				obj.SetActive(skill != null);
+				tooltipObject.SetActive(skill != null);
 			}
 
 			icon.sprite = skill == null ? noSkillIcon : skill.icon;
