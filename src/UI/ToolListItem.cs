@@ -77,18 +77,18 @@ namespace Jalmeria.UI
                 Village.Village.Instance.levelMap.RemoveEntity(mapEntity, false);
 
                 Map.ItemOnMap itemOnMap = itemInstance as Map.ItemOnMap;
-                Village.Manager.StockManager.SlotInfo sri = Village.Village.Instance.stockManager.GetStorageSlotWithExactItemOnMap(itemOnMap);
-                if (sri != null)
+                Village.Manager.StockManager.SlotInfo slotInfo = Village.Village.Instance.stockManager.GetStorageSlotWithExactItemOnMap(itemOnMap);
+                if (slotInfo != null)
                 {
                     // With no tool to hand back, the storage slot is left empty.
                     if (selectedVillager.EquippedTool == null)
                     {
-                        sri.slot.itemOnMap = null;
+                        slotInfo.slot.itemOnMap = null;
                     }
                     else
                     {
-                        sri.slot.itemOnMap = selectedVillager.EquippedTool as Map.ItemOnMap;
-                        (selectedVillager.EquippedTool as Map.ItemOnMap).transform.SetParent(sri.warehouse.transform, false);
+                        slotInfo.slot.itemOnMap = selectedVillager.EquippedTool as Map.ItemOnMap;
+                        (selectedVillager.EquippedTool as Map.ItemOnMap).transform.SetParent(slotInfo.warehouse.transform, false);
                     }
                 }
                 else if (selectedVillager.EquippedTool != null)
