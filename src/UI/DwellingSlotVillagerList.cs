@@ -20,19 +20,19 @@ namespace Jalmeria.UI
 
             Utility.RemoveAllChildren(list.gameObject);
 
-            int nb = 0;
+            int otherVillagerCount = 0;
             foreach (var villager in Village.Village.Instance.Villagers) {
                 // The slot's current villager is left out; when no one else exists only the "no
                 // other villager" text is shown.
                 if (villager != dwellingSlot.Villager) {
                     var villagerListItem = Instantiate(villagerListItemPrefab, list, false);
                     villagerListItem.SetData(villager, gameObject, dwellingSlot);
-                    ++nb;
+                    ++otherVillagerCount;
                 }
             }
 
-            list.gameObject.SetActive(nb > 0);
-            noOtherVillagerText.gameObject.SetActive(nb == 0);
+            list.gameObject.SetActive(otherVillagerCount > 0);
+            noOtherVillagerText.gameObject.SetActive(otherVillagerCount == 0);
         }
     }
 }
