@@ -199,12 +199,12 @@ namespace Jalmeria.UI
                 return false;
             }
 
-            bool res = true;
+            bool canHarvest = true;
             // A true result from either check means the requirement is unmet. Both checks always
             // run, so every unmet requirement shakes.
             if (HarvestUtil.CheckTimeReq(selectedSkillReq, selectedTimeReq, selectedIsRecycling))
             {
-                res = false;
+                canHarvest = false;
                 if (giveGraphicFeedback)
                 {
                     UIManager.Shake(requiredTimeBar.gameObject);
@@ -212,7 +212,7 @@ namespace Jalmeria.UI
             }
             if (HarvestUtil.CheckToolReq(selectedSkillReq))
             {
-                res = false;
+                canHarvest = false;
                 if (giveGraphicFeedback)
                 {
                     UIManager.Shake(toolRequirementIcon.gameObject);
@@ -220,11 +220,11 @@ namespace Jalmeria.UI
             }
 
             // One denied sound per attempt, however many requirements failed.
-            if (!res && giveGraphicFeedback)
+            if (!canHarvest && giveGraphicFeedback)
             {
                 RuntimeManager.PlayOneShot(AudioManager.Instance.actionDeniedSound);
             }
-            return res;
+            return canHarvest;
         }
 
         public bool HarvestIfPossible()
