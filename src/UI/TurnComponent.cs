@@ -142,30 +142,30 @@ namespace Jalmeria.UI
             // A missed deadline turns only 0.6 of a day, 13.5 degrees, as the game ends.
             tweenList.Add((Jalmeria.Village.Village.Instance.levelMap.calendar.stuckOnSameDay ? stormWarningsParent : seasonWheelRotationTransform).DOLocalRotate(new Vector3(0, 0, -OneDaySeasonRotation * (missedDeadline ? missedDeadlineWheelRotationFactor : 1f)), missedDeadline ? missedDeadlineWheelRotationDuration : nightDuration, RotateMode.LocalAxisAdd).SetEase(Ease.InOutSine));
 
-            var sequence2 = DOTween.Sequence();
+            var nextTurnSequence = DOTween.Sequence();
             if (missedDeadline)
             {
-                sequence2.AppendInterval(timeBeforeGameOverMissedDeadline);
-                sequence2.AppendCallback(ShowGameOverMissedDeadline);
+                nextTurnSequence.AppendInterval(timeBeforeGameOverMissedDeadline);
+                nextTurnSequence.AppendCallback(ShowGameOverMissedDeadline);
             }
             else
             {
-                sequence2.AppendInterval(timeBeforeNextTurn);
-                sequence2.AppendCallback(PerformNextTurn);
+                nextTurnSequence.AppendInterval(timeBeforeNextTurn);
+                nextTurnSequence.AppendCallback(PerformNextTurn);
                 // AnimationEnded fires at the end of nightDuration, so this needs
                 // timeBeforeNextTurn ≤ nightDuration.
-                sequence2.AppendInterval(nightDuration - timeBeforeNextTurn);
-                sequence2.AppendCallback(AnimationEnded);
+                nextTurnSequence.AppendInterval(nightDuration - timeBeforeNextTurn);
+                nextTurnSequence.AppendCallback(AnimationEnded);
             }
-            tweenList.Add(sequence2);
+            tweenList.Add(nextTurnSequence);
 
             if (storm != null)
             {
                 // The storm sequence is kept out of tweenList, so it is not slowed by the storm's
                 // own slowdown.
-                var sequence3 = DOTween.Sequence();
-                sequence3.AppendInterval(stormStartTime);
-                sequence3.AppendCallback(StartStorm);
+                var stormSequence = DOTween.Sequence();
+                stormSequence.AppendInterval(stormStartTime);
+                stormSequence.AppendCallback(StartStorm);
             }
         }
 
@@ -235,11 +235,11 @@ namespace Jalmeria.UI
             button.enabled = true;
         }
 
-        public void UpdateTurnCountText(int d = 0)
+        public void UpdateTurnCountText(int turnOffset = 0)
         {
-            // DisplayTurn is shown one-based; d = 1 shows the next turn ahead of time, during the
-            // night.
-            turnCountText.text = (Jalmeria.Village.Village.Instance.levelMap.calendar.DisplayTurn + 1 + d).ToString();
+            // DisplayTurn is shown one-based; turnOffset = 1 shows the next turn ahead of time,
+            // during the night.
+            turnCountText.text = (Jalmeria.Village.Village.Instance.levelMap.calendar.DisplayTurn + 1 + turnOffset).ToString();
         }
 
         private void UpdateTurnCountTextInAdvance()
