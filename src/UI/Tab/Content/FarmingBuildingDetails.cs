@@ -121,24 +121,23 @@ namespace Jalmeria.UI.Tab.Content
         /// </summary>
         private bool CanFarm(bool giveGraphicFeedback = false)
         {
-            string warningMessageKey = null;
+            string warningMessage = null;
             if (VillagerSelector.Instance.SelectedVillager.actionTime < GetRequiredTime())
             {
-                // Despite its name, this holds the translated text, not a key. The null check
-                // keeps the first warning found.
-                if (warningMessageKey == null) warningMessageKey = LocalizationManager.Instance.GetTranslation("NotEnoughTimeMessage");
+                // The null check keeps the first warning found.
+                if (warningMessage == null) warningMessage = LocalizationManager.Instance.GetTranslation("NotEnoughTimeMessage");
                 if (giveGraphicFeedback)
                 {
                     UIManager.Shake(requiredTimeBar.gameObject);
                 }
             }
-            if (warningMessageKey == null)
+            if (warningMessage == null)
             {
                 messageText.text = LocalizationManager.Instance.GetTranslation("CanFarmMessage");
                 return true;
             }
             {
-                messageText.text = warningMessageKey;
+                messageText.text = warningMessage;
                 return false;
             }
         }
@@ -160,26 +159,26 @@ namespace Jalmeria.UI.Tab.Content
         }
 
         /// <summary>
-        /// Each product index i is paired with qties[i], so GetIterationQuantities must return at
-        /// least as many entries as GetProducts.
+        /// Each product index i is paired with quantities[i], so GetIterationQuantities must return
+        /// at least as many entries as GetProducts.
         /// </summary>
         private void DoIteration()
         {
             if (farmingBuilding.IsActive())
             {
                 Vector2I pos;
-                int[] qties = farmingBuilding.GetIterationQuantities(out pos);
+                int[] quantities = farmingBuilding.GetIterationQuantities(out pos);
                 int count = 0;
                 for (int i = 0; i < farmingProducts.Length; i++)
                 {
-                    if (qties[i] > 0)
+                    if (quantities[i] > 0)
                     {
-                        ItemOnMap iom = Instantiate(farmingProducts[i]);
-                        iom.Quantity = qties[i];
-                        iom.name += " x" + iom.quantity;
+                        ItemOnMap product = Instantiate(farmingProducts[i]);
+                        product.Quantity = quantities[i];
+                        product.name += " x" + product.quantity;
                         // Each later product is offset by 0.3 more, so drops from the same
                         // iteration spread out instead of stacking.
-                        Village.Village.Instance.AddItemNearPosition(iom, pos, count * 0.3f);
+                        Village.Village.Instance.AddItemNearPosition(product, pos, count * 0.3f);
                         count++;
                     }
                 }
