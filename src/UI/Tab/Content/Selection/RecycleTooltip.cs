@@ -38,10 +38,10 @@ namespace Jalmeria.UI.Tab.Content.Selection
             Utility.RemoveAllChildren(materialList);
 
             Recipe.HarvestProduct[] products = building.GetRecycleProducts();
-            foreach (Recipe.HarvestProduct hp in products)
+            foreach (Recipe.HarvestProduct product in products)
             {
-                ProductItemFrame ppi = Instantiate(productItemFramePrefab, materialList.transform, false);
-                ppi.SetData(hp.itemEntity.item, hp.quantity);
+                ProductItemFrame productItemFrame = Instantiate(productItemFramePrefab, materialList.transform, false);
+                productItemFrame.SetData(product.itemEntity.item, product.quantity);
             }
         }
 
@@ -55,22 +55,22 @@ namespace Jalmeria.UI.Tab.Content.Selection
                 Village.Village.Instance.Warehouses.Remove(building.GetComponent<Warehouse>());
             }
 
-            LevelMap lm = Village.Village.Instance.levelMap;
+            LevelMap levelMap = Village.Village.Instance.levelMap;
             Vector2I pos = MapUtility.GetCenterPosition(building);
 
-            Recipe.HarvestProduct[] hps = building.GetRecycleProducts();
-            ItemOnMap[] items = new ItemOnMap[hps.Length];
-            for (int i = 0; i < hps.Length; i++)
+            Recipe.HarvestProduct[] products = building.GetRecycleProducts();
+            ItemOnMap[] items = new ItemOnMap[products.Length];
+            for (int i = 0; i < products.Length; i++)
             {
-                Recipe.HarvestProduct hp = hps[i];
-                items[i] = Instantiate(hp.itemEntity);
-                items[i].Quantity = hp.quantity;
-                MapEntityRenderer der = items[i].GetComponent<MapEntityRenderer>();
-                der.FadeIn(0.2f);
+                Recipe.HarvestProduct product = products[i];
+                items[i] = Instantiate(product.itemEntity);
+                items[i].Quantity = product.quantity;
+                MapEntityRenderer itemRenderer = items[i].GetComponent<MapEntityRenderer>();
+                itemRenderer.FadeIn(0.2f);
             }
             // Products are dropped before the building is removed from the map.
             Village.Village.Instance.AddItemsNearPosition(items, pos, 0.3f, true);
-            BuildingUtility.RemoveBuildingFromMap(building, lm);
+            BuildingUtility.RemoveBuildingFromMap(building, levelMap);
             if (Village.Village.Instance.onVillageItemsChanged != null) Village.Village.Instance.onVillageItemsChanged();
             RuntimeManager.PlayOneShot(building.GetRecycledSound(), Vector3.zero);
             UIManager.Instance.tabSelector.HideAlternativeContent();
@@ -81,17 +81,17 @@ namespace Jalmeria.UI.Tab.Content.Selection
         /// </summary>
         protected override string CanDoActionSpecific(bool flicker)
         {
-            string notEnoughMaterialKey = null;
+            string notEnoughMaterialMessage = null;
 
-            Recipe.HarvestProduct[] hps = building.GetRecycleProducts();
-            Item.Item[] items = new Item.Item[hps.Length];
-            int[] qties = new int[items.Length];
+            Recipe.HarvestProduct[] products = building.GetRecycleProducts();
+            Item.Item[] items = new Item.Item[products.Length];
+            int[] quantities = new int[items.Length];
             for (int i = 0; i < items.Length; i++)
             {
-                items[i] = hps[i].itemEntity.item;
-                qties[i] = hps[i].quantity;
+                items[i] = products[i].itemEntity.item;
+                quantities[i] = products[i].quantity;
             }
-            return notEnoughMaterialKey;
+            return notEnoughMaterialMessage;
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Jalmeria.UI.Tab.Content.Selection
             requiredTime = Mathf.CeilToInt(duration);
             requiredTimeBar.SetTime(requiredTime, requiredTime, null);
             // Subclasses may rely on state filled by GetRequiredTime, so the order matters.
-            // RepairTooltip's totalMatQties is an example.
+            // RepairTooltip's totalMaterialQuantities is an example.
             SetBuildingSpecific();
             UpdateMessage();
         }
@@ -71,25 +71,25 @@ namespace Jalmeria.UI.Tab.Content.Selection
                 return true;
 
             // A subclass warning takes precedence over the time warning.
-            string warningMessageKey = CanDoActionSpecific(flicker);
+            string warningMessage = CanDoActionSpecific(flicker);
 
             if (VillagerSelector.Instance.SelectedVillager.actionTime < requiredTime)
             {
-                if (warningMessageKey == null) warningMessageKey = LocalizationManager.Instance.GetTranslation("NotEnoughTimeMessage");
+                if (warningMessage == null) warningMessage = LocalizationManager.Instance.GetTranslation("NotEnoughTimeMessage");
                 if (flicker)
                 {
                     UIManager.Shake(requiredTimeBar.gameObject);
                 }
             }
 
-            messageText.gameObject.SetActive(warningMessageKey != null);
-            if (warningMessageKey == null)
+            messageText.gameObject.SetActive(warningMessage != null);
+            if (warningMessage == null)
             {
                 return true;
             }
             else
             {
-                messageText.text = warningMessageKey;
+                messageText.text = warningMessage;
                 if (flicker)
                 {
                     // Four yoyo loops of 0.25 seconds flash the text red and back, twice.

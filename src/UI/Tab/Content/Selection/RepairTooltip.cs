@@ -24,7 +24,7 @@ namespace Jalmeria.UI.Tab.Content.Selection
     {
         public RequiredMaterialFrame requiredMaterialPrefab;
 
-        float[] totalMatQties;
+        float[] totalMaterialQuantities;
 
         protected override float GetRequiredTime()
         {
@@ -32,16 +32,16 @@ namespace Jalmeria.UI.Tab.Content.Selection
 
             // This array is also read by SetBuildingSpecific, which relies on it being filled here
             // first.
-            totalMatQties = new float[building.buildingProcess.materialRequirements.Length];
-            List<BuildingElementInstance> bes = building.GetElementInstances(false);
-            foreach (BuildingElementInstance be in bes)
+            totalMaterialQuantities = new float[building.buildingProcess.materialRequirements.Length];
+            List<BuildingElementInstance> elementInstances = building.GetElementInstances(false);
+            foreach (BuildingElementInstance elementInstance in elementInstances)
             {
-                if (be.damaged)
+                if (elementInstance.damaged)
                 {
-                    droppedStruct += be.buildingElement.requiredTime;
-                    for (int i = 0; i < totalMatQties.Length; i++)
+                    droppedStruct += elementInstance.buildingElement.requiredTime;
+                    for (int i = 0; i < totalMaterialQuantities.Length; i++)
                     {
-                        totalMatQties[i] += be.buildingElement.materialQuantities[i];
+                        totalMaterialQuantities[i] += elementInstance.buildingElement.materialQuantities[i];
                     }
                 }
             }
@@ -61,17 +61,17 @@ namespace Jalmeria.UI.Tab.Content.Selection
             Utility.RemoveAllChildren(materialList);
 
             requiredMaterialQuantities = new List<int>();
-            for (int i = 0; i < totalMatQties.Length; i++)
+            for (int i = 0; i < totalMaterialQuantities.Length; i++)
             {
                 // Fractional totals are rounded up. Materials with a total of zero get no frame,
                 // so the frames and requiredMaterialQuantities stay aligned.
-                int requiredQty = Mathf.CeilToInt(totalMatQties[i]);
+                int requiredQty = Mathf.CeilToInt(totalMaterialQuantities[i]);
                 if (requiredQty > 0)
                 {
                     requiredMaterialQuantities.Add(requiredQty);
-                    AvailableItemInfo aii = RecipeUtility.FindAvailableItems(Village.Village.Instance.GetItemInstances(true), building.GetChosenMaterialItem(i));
-                    RequiredMaterialFrame mpi = Instantiate(requiredMaterialPrefab, materialList.transform, false);
-                    mpi.SetData(aii, requiredQty, true);
+                    AvailableItemInfo availableItemInfo = RecipeUtility.FindAvailableItems(Village.Village.Instance.GetItemInstances(true), building.GetChosenMaterialItem(i));
+                    RequiredMaterialFrame requiredMaterialFrame = Instantiate(requiredMaterialPrefab, materialList.transform, false);
+                    requiredMaterialFrame.SetData(availableItemInfo, requiredQty, true);
                 }
             }
         }
@@ -90,7 +90,7 @@ namespace Jalmeria.UI.Tab.Content.Selection
 
         protected override string CanDoActionSpecific(bool flicker)
         {
-            string notEnoughMaterialKey = null;
+            string notEnoughMaterialMessage = null;
 
             RequiredMaterialFrame[] reqMatFrames = materialList.GetComponentsInChildren<RequiredMaterialFrame>();
             for (int i = 0; i < reqMatFrames.Length; i++)
@@ -99,14 +99,14 @@ namespace Jalmeria.UI.Tab.Content.Selection
                 {
                     string name = LocalizationManager.Instance.GetTranslation(reqMatFrames[i].GetItemInfo().item.name, LocalizationManager.TranslationCateg.Item);
                     // Only the first missing material is named, but every missing frame flickers.
-                    if (notEnoughMaterialKey == null) notEnoughMaterialKey = LocalizationManager.Instance.GetTranslation("NotEnoughMaterialMessage").Replace("%itemName%", name);
+                    if (notEnoughMaterialMessage == null) notEnoughMaterialMessage = LocalizationManager.Instance.GetTranslation("NotEnoughMaterialMessage").Replace("%itemName%", name);
                     if (flicker)
                     {
                         reqMatFrames[i].GetComponent<Image>().DOColor(notEnoughMaterialBackgroundColor, 0.25f).SetLoops(4, LoopType.Yoyo);
                     }
                 }
             }
-            return notEnoughMaterialKey;
+            return notEnoughMaterialMessage;
         }
     }
 }
