@@ -82,15 +82,15 @@ namespace Jalmeria.UI.Tab.Content
             this.buildingNameText.Key = LocalizationManager.Instance.GetKey(building.name, LocalizationManager.TranslationCateg.MapEntity);
             this.buildingDescriptionText.Key = LocalizationManager.Instance.GetKey(building.name, LocalizationManager.TranslationCateg.MapEntityDesc);
             Utility.RemoveAllChildren(usedMaterialsContainer);
-            var mats = BuildingUtility.GetMaterialRequirements(building);
-            // Indexes mats in step with the chosen essences, so both must have the same length.
-            // Slots with zero quantity are skipped.
+            var materialRequirements = BuildingUtility.GetMaterialRequirements(building);
+            // Indexes materialRequirements in step with the chosen essences, so both must have the
+            // same length. Slots with zero quantity are skipped.
             for (int i = 0; i < building.buildingChosenEssences.Length; i++)
             {
-                if (mats[i].quantity > 0)
+                if (materialRequirements[i].quantity > 0)
                 {
-                    var itf = Instantiate(itemTypeFrameSmallPrefab, usedMaterialsContainer.transform, false);
-                    itf.SetItem(building.GetChosenMaterialItem(i));
+                    var itemTypeFrame = Instantiate(itemTypeFrameSmallPrefab, usedMaterialsContainer.transform, false);
+                    itemTypeFrame.SetItem(building.GetChosenMaterialItem(i));
                 }
             }
             // Buildings with zero max structure hide the structure, thermic and material widgets.
