@@ -67,9 +67,9 @@ namespace Jalmeria.UI.Tab.Content
             int totalCount = 0;
             int occupiedCount = 0;
             totalCount = dwelling.villagers.Length;
-            foreach (Villager v in dwelling.villagers)
+            foreach (Villager villager in dwelling.villagers)
             {
-                if (v != null)
+                if (villager != null)
                 {
                     occupiedCount++;
                 }

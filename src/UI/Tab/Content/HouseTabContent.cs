@@ -60,10 +60,10 @@ public class HouseTabContent : TabContent
 		// The homeless list and the empty-state panel are exclusive; with no homeless villagers
 		// only the empty panel shows.
 		bool noHomeless = true;
-		foreach (Villager v in Village.Instance.HomelessVillagers) {
+		foreach (Villager villager in Village.Instance.HomelessVillagers) {
 			HomelessVillagerListItem item = Instantiate(homelessVillagerListItemPrefab, homelessVillagersList.transform, false);
 			item.houseTool = houseTool;
-			item.SetVillager (v);
+			item.SetVillager (villager);
 			noHomeless = false;
 		}
 		homelessVillagersPanel.SetActive(!noHomeless);

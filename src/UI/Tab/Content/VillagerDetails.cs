@@ -47,10 +47,10 @@ namespace Jalmeria.UI.Tab.Content
             villagerStates.Init(villager);
             // Skill rows are rebuilt from scratch on every refresh.
             Utility.RemoveAllChildren(skillListContainer);
-            foreach (KnownSkill ks in villager.knownSkills)
+            foreach (KnownSkill knownSkill in villager.knownSkills)
             {
                 SkillDescription skillDescription = Instantiate(skillDescriptionPrefab, skillListContainer.transform, false);
-                skillDescription.SetData(ks.skill, ks.progress);
+                skillDescription.SetData(knownSkill.skill, knownSkill.progress);
             }
             villagerTimeBar.SetVillager(villager);
             toolItemFrame.ItemInstance = villager.EquippedTool;
