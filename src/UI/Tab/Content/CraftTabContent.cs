@@ -150,7 +150,7 @@ public class CraftTabContent : TabContent
 		itemGroupTitleText.Key = LocalizationManager.Instance.GetKey (itemGroup.name, LocalizationManager.TranslationCateg.ItemGroup);
 		selectedRecipeList = recipeList;
 		CraftRecipeButton nextButton = null; // Find next recipe to display
-		CraftRecipeButton lastButton = null;
+		CraftRecipeButton firstButton = null;
 		// Buttons are recreated on every group change, so any reference to an old
 		// CraftRecipeButton is stale after this point.
 		Utility.RemoveAllChildren (recipeListContainer);
@@ -161,8 +161,8 @@ public class CraftTabContent : TabContent
 				if (UnlocksManager.IsUnlockableInScenario (recipe)) {
 					CraftRecipeButton button = Instantiate (craftRecipeButtonPrefab, recipeListContainer.transform, false);
 					button.SetData (recipe, RequirementsMet (recipe), Village.Instance.unlocksManager.IsUnlocked (recipe));
-					if (lastButton == null)
-						lastButton = button;
+					if (firstButton == null)
+						firstButton = button;
 					if (selectedRecipe == recipe)
 						nextButton = button;
 				}
@@ -170,7 +170,7 @@ public class CraftTabContent : TabContent
 		}
 		// If the previous recipe is not in this group, nothing is selected and the detail panel is
 		// hidden.
-		SetSelectedRecipeButton (nextButton != null ? nextButton : null);
+		SetSelectedRecipeButton (nextButton);
 	}
 
 	public void SetSelectedRecipeButton (CraftRecipeButton recipeButton) {
@@ -213,7 +213,7 @@ public class CraftTabContent : TabContent
 
 			// Only tool recipes get strength bars; for other recipes this stays null and plain
 			// name rows are used.
-			ToolCraftRecipe toolCraftRecipe = recipe is ToolCraftRecipe ? recipe as ToolCraftRecipe : null;//Can be null
+			ToolCraftRecipe toolCraftRecipe = recipe as ToolCraftRecipe;//Can be null
 			UpdateRecipeName ();
 			recipeDescText.Key = LocalizationManager.Instance.GetKey (recipe.product.item.name, LocalizationManager.TranslationCateg.ItemDesc);
 			requiredTimeBar.SetTime (GetRequiredTime (), selectedRecipe.requiredTime, selectedRecipe.skillRequirement.skill);
@@ -395,15 +395,15 @@ public class CraftTabContent : TabContent
 					message = LocalizationManager.Instance.GetTranslation ("NotEnoughMaterialMessage").Replace ("%itemName%", itemName);
 				if (flicker) {
 					selectors [i].GetComponent<Image> ().DOColor (notEnoughMaterialBackgroundColor, 0.25f).SetLoops (4, LoopType.Yoyo);
-					Transform RequiredElementNameTransform = requiredElementNameList.transform.GetChild(i);
-					RequiredElementName nameElement = RequiredElementNameTransform.GetComponent<RequiredElementName>();
+					Transform requiredElementNameTransform = requiredElementNameList.transform.GetChild(i);
+					RequiredElementName nameElement = requiredElementNameTransform.GetComponent<RequiredElementName>();
 					Image imageToFlicker;
 					if (nameElement != null) {
 						imageToFlicker = nameElement.backgroundImage;
 					} else {
 						// Tool recipes use ToolRequiredElementBar rows, which have no
 						// RequiredElementName, so the row's own Image is tinted.
-						imageToFlicker = RequiredElementNameTransform.GetComponent<Image>();
+						imageToFlicker = requiredElementNameTransform.GetComponent<Image>();
 					}
 					imageToFlicker.DOColor (notEnoughMaterialBackgroundColor, 0.25f).SetLoops (4, LoopType.Yoyo);
 				}
