@@ -167,7 +167,7 @@ namespace Jalmeria.UI.Tab.Content
                 }
                 // If the previously selected recipe is not in this group, this passes null, so
                 // nothing is selected and the details panel closes.
-                SetSelectedRecipeButton((selectedRecipeButton != null) ? selectedRecipeButton : null);
+                SetSelectedRecipeButton(selectedRecipeButton);
             }
             else
             {
@@ -223,12 +223,12 @@ namespace Jalmeria.UI.Tab.Content
             requiredTimeBar.SetTime(GetRequiredTime(), GetRequiredTime());
             requiredSkillIcon.SetData(defaultSkillRequirement.skill, defaultSkillRequirement.minLevel);
             Utility.RemoveAllChildren(requiredElementMaterialList);
-            MaterialRequirement matReq = selectedRecipe.GetMaterialRequirement();
-            List<AvailableItemInfo> items = RecipeUtility.FindAvailableItems(Village.Village.Instance.GetItemInstances(true), matReq);
+            MaterialRequirement materialRequirement = selectedRecipe.GetMaterialRequirement();
+            List<AvailableItemInfo> items = RecipeUtility.FindAvailableItems(Village.Village.Instance.GetItemInstances(true), materialRequirement);
             // One selector per recipe, since a plant recipe has a single material requirement; it
             // starts on the first available item.
             materialSelector = UnityEngine.Object.Instantiate(this.requiredElementMaterialPrefab, this.requiredElementMaterialList.transform, false);
-            materialSelector.SetData(items, (int)matReq.quantity, true);
+            materialSelector.SetData(items, (int)materialRequirement.quantity, true);
             materialSelector.index = 0;
             materialSelector.SelectionChangeListeners += OnMaterialSelected;
             // Called once directly so the message text is right before the player changes the
@@ -302,10 +302,10 @@ namespace Jalmeria.UI.Tab.Content
             }
             if (!materialSelector.GetSelectedFrame().IsQuantitySufficient())
             {
-                MaterialRequirement mr = selectedRecipe.GetMaterialRequirement();
+                MaterialRequirement materialRequirement = selectedRecipe.GetMaterialRequirement();
                 // A requirement for a specific item names the selected item; a requirement for a
                 // category names the category.
-                string itemName = mr.referenceItem ? Localization.LocalizationManager.Instance.GetTranslation(materialSelector.GetSelectedFrame().GetItemInfo().item.name, LocalizationManager.TranslationCateg.Item) : Localization.LocalizationManager.Instance.GetTranslation(mr.category.name, LocalizationManager.TranslationCateg.MatCateg);
+                string itemName = materialRequirement.referenceItem ? Localization.LocalizationManager.Instance.GetTranslation(materialSelector.GetSelectedFrame().GetItemInfo().item.name, LocalizationManager.TranslationCateg.Item) : Localization.LocalizationManager.Instance.GetTranslation(materialRequirement.category.name, LocalizationManager.TranslationCateg.MatCateg);
                 if (message == null)
                 {
                     message = LocalizationManager.Instance.GetTranslation("NotEnoughMaterialMessage").Replace("%itemName%", itemName);
