@@ -232,8 +232,8 @@ namespace Jalmeria.UI.Tab.Content
             if (Village.Village.Instance.unlocksManager.IsUnlocked(building))
             {
                 requiredSkillIcon.SetData(null, 0);
-                List<MaterialRequirement> requirements = BuildingUtility.GetMaterialRequirements(building);
-                bool noSiteRequiredItems = requirements.Count == 0;
+                List<MaterialRequirement> materialRequirements = BuildingUtility.GetMaterialRequirements(building);
+                bool noSiteRequiredItems = materialRequirements.Count == 0;
                 // The previously placed ghost is removed before new data is shown so it cannot
                 // keep an old building.
                 this.buildTool.Unplace();
@@ -246,7 +246,6 @@ namespace Jalmeria.UI.Tab.Content
                 // The process image is hidden when the process has no part images, even though
                 // globalImage is assigned.
                 constructiveProcessImage.gameObject.SetActive(building.buildingProcess.images.Length > 0);
-                List<MaterialRequirement> materialRequirements = requirements;
                 // Holds the required quantity per requirement index; StartSite passes it alongside
                 // the selector list, so its order must match the children of
                 // requiredElementMaterialList.
