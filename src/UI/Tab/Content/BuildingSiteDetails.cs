@@ -142,9 +142,6 @@ namespace Jalmeria.UI.Tab.Content
             {
                 AddBuildingElementWithFadeIn();
             }
-            else
-            {
-            }
             RuntimeManager.PlayOneShot(building.buildingProcess.workOnBuildingSound);
         }
 
@@ -186,9 +183,6 @@ namespace Jalmeria.UI.Tab.Content
             if (this.elementToAddCount > 0)
             {
                 Invoke("AddBuildingElementWithFadeIn", this.elementAppearanceDuration);
-            }
-            else
-            {
             }
         }
     }
