@@ -43,7 +43,7 @@ namespace Jalmeria.UI.Build
         {
             this.building = building;
 
-            bool ret = true;
+            bool shown = true;
 
             // Warehouse is checked before Dwelling, so a building with both shows only its storage
             // count.
@@ -65,11 +65,11 @@ namespace Jalmeria.UI.Build
                 }
                 else
                 {
-                    ret = false;
+                    shown = false;
                 }
             }
 
-            this.gameObject.SetActive(ret);
+            this.gameObject.SetActive(shown);
 
             UpdateTooltipInfo();
         }
