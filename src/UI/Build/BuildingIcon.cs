@@ -27,8 +27,8 @@ namespace Jalmeria.UI.Build
             this.indicator.SetBuilding(building);
             // Both keys come from the building's object name, under the MapEntity and
             // MapEntityDesc categories.
-            this.buildingNameText.Key = LocalizationManager.Instance.GetKey(building.name, LocalizationManager.TranslationCateg.MapEntity); ;
-            this.buildingDescriptionText.Key = LocalizationManager.Instance.GetKey(building.name, LocalizationManager.TranslationCateg.MapEntityDesc); ;
+            this.buildingNameText.Key = LocalizationManager.Instance.GetKey(building.name, LocalizationManager.TranslationCateg.MapEntity);
+            this.buildingDescriptionText.Key = LocalizationManager.Instance.GetKey(building.name, LocalizationManager.TranslationCateg.MapEntityDesc);
         }
     }
 }
