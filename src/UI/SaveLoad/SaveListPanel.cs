@@ -21,11 +21,11 @@ namespace Jalmeria.UI.SaveLoad
         {
             // Old previews are cleared first so reopening the panel does not duplicate entries.
             Utility.RemoveAllChildren(previewList);
-            var sortedDict = new KeyValuePair<string, SaveInfo>[saveInfos.Count];
+            var sortedSaveInfos = new KeyValuePair<string, SaveInfo>[saveInfos.Count];
             var index = 0;
             foreach (var item in saveInfos)
             {
-                sortedDict[index] = item;
+                sortedSaveInfos[index] = item;
                 index++;
             }
             // Bubble sort, newest first; it stops on the first pass with no swaps. Equal
@@ -34,19 +34,19 @@ namespace Jalmeria.UI.SaveLoad
             while (!finished)
             {
                 finished = true;
-                for (var i = 0; i < sortedDict.Length - 1; i++)
+                for (var i = 0; i < sortedSaveInfos.Length - 1; i++)
                 {
-                    if (sortedDict[i].Value.dateTime < sortedDict[i + 1].Value.dateTime)
+                    if (sortedSaveInfos[i].Value.dateTime < sortedSaveInfos[i + 1].Value.dateTime)
                     {
-                        var temp = sortedDict[i];
-                        sortedDict[i] = sortedDict[i + 1];
-                        sortedDict[i + 1] = temp;
+                        var temp = sortedSaveInfos[i];
+                        sortedSaveInfos[i] = sortedSaveInfos[i + 1];
+                        sortedSaveInfos[i + 1] = temp;
                         finished = false;
                     }
                 }
             }
 
-            foreach (var item in sortedDict)
+            foreach (var item in sortedSaveInfos)
             {
                 // Previews are created in sorted order, so the child order matches newest first.
                 var preview = Instantiate(saveGamePreviewPrefab, previewList.transform, false);
