@@ -152,8 +152,8 @@ namespace Jalmeria.UI.VillagerUI
 				int newIndex = Mathf.Max(0, Mathf.Min(panelRectTransform.childCount, Mathf.FloorToInt((dragPosition.x - panelPosition.x) / 64 + 0.5f)));
 
 				List<Villager> villagers = Village.Village.Instance.Villagers;
-				VillagerButton vb = GetComponent<VillagerButton>();
-				Villager draggedVillager = vb.GetVillager();
+				VillagerButton villagerButton = GetComponent<VillagerButton>();
+				Villager draggedVillager = villagerButton.GetVillager();
 				int oldIndex = villagers.IndexOf(draggedVillager);
 
 				villagers.RemoveAt(oldIndex);
