@@ -34,7 +34,7 @@ namespace Jalmeria.UI.TitleScreen
             inputName, LocalizationManager.TranslationCateg.Key));
 
       // Throws if no current binding matches the input name, since the lookup then returns null.
-      keyText.text = GetRebindableKeyByInputCode(inputName).input.ToString();
+      keyText.text = GetRebindableKeyByInputName(inputName).input.ToString();
     }
 
     public void SetData(string inputName)
@@ -45,7 +45,7 @@ namespace Jalmeria.UI.TitleScreen
       UpdateTexts();
     }
 
-    private RebindableKey GetRebindableKeyByInputCode(string inputName)
+    private RebindableKey GetRebindableKeyByInputName(string inputName)
     {
       List<RebindableKey> keys = RebindableData.Instance.GetCurrentKeys();
 

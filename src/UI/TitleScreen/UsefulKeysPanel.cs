@@ -41,8 +41,8 @@ namespace Jalmeria.UI.TitleScreen
 
                 foreach (string usefulKeyName in usefulKeyNames)
                 {
-                    var upgradeButton = Instantiate(usefulKeyPanelPrefab, usefulKeyTextsContainer.transform, false);
-                    upgradeButton.SetData(usefulKeyName);
+                    var usefulKeyPanel = Instantiate(usefulKeyPanelPrefab, usefulKeyTextsContainer.transform, false);
+                    usefulKeyPanel.SetData(usefulKeyName);
                 }
             }
 		}
