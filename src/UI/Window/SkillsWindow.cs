@@ -48,11 +48,11 @@ namespace Jalmeria.UI.Window
                 tabItem.transform.SetSiblingIndex(i);
                 tabItem.icon.sprite = skill.tabIcon;
                 tabItem.toolTipText.Key = LocalizationManager.Instance.GetKey(skill.name, LocalizationManager.TranslationCateg.Skill);
-                var temp = tabItem.button.spriteState;
+                var spriteState = tabItem.button.spriteState;
                 // The selected icon covers disabled, pressed and highlighted states, so the tab
                 // the selector disables looks chosen.
-                temp.disabledSprite = temp.pressedSprite = temp.highlightedSprite = skill.tabIconSelected;
-                tabItem.button.spriteState = temp;
+                spriteState.disabledSprite = spriteState.pressedSprite = spriteState.highlightedSprite = skill.tabIconSelected;
+                tabItem.button.spriteState = spriteState;
 
                 tabItem.button.onClick.AddListener(() =>
                 {
