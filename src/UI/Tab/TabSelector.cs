@@ -119,10 +119,10 @@ namespace Jalmeria.UI.Tab
 
     public void ShowAlternativeContent(Content.TabContent alternativeContent)
     {
-      StartCoroutine(AsycnShowAlternativeContent(alternativeContent));
+      StartCoroutine(AsyncShowAlternativeContent(alternativeContent));
     }
 
-    public IEnumerator AsycnShowAlternativeContent(Content.TabContent alternativeContent)
+    public IEnumerator AsyncShowAlternativeContent(Content.TabContent alternativeContent)
     {
       // Waits one frame before the swap so a click in this frame that changes tabs settles first.
       yield return null;
