@@ -419,16 +419,16 @@ namespace Jalmeria.UI.Tab.Content
                 startSiteMessage.text = string.Empty;
                 return true;
             }
-            string notEnoughParts = null;
+            string notEnoughMaterialMessage = null;
             for (int i = 0; i < materialSelectors.Length; i++)
             {
                 if (!this.materialSelectors[i].GetSelectedFrame().IsQuantitySufficient())
                 {
-                    if (notEnoughParts == null)
+                    if (notEnoughMaterialMessage == null)
                     {
                         // Only the first short material names the message; later short parts still
                         // flicker but do not change the text.
-                        notEnoughParts = LocalizationManager.Instance.GetTranslation("NotEnoughMaterialMessage").Replace(
+                        notEnoughMaterialMessage = LocalizationManager.Instance.GetTranslation("NotEnoughMaterialMessage").Replace(
                         "%itemName%", LocalizationManager.Instance.GetTranslation(this.materialSelectors[i].GetSelectedFrame().GetItemInfo().item.name, LocalizationManager.TranslationCateg.Item));
                     }
                     if (flicker)
@@ -440,14 +440,14 @@ namespace Jalmeria.UI.Tab.Content
                     }
                 }
             }
-            if (notEnoughParts == null)
+            if (notEnoughMaterialMessage == null)
             {
                 startSiteMessage.text = string.Empty;
                 return true;
             }
             else
             {
-                startSiteMessage.text = notEnoughParts;
+                startSiteMessage.text = notEnoughMaterialMessage;
                 if (flicker)
                 {
                     startSiteMessage.DOColor(Color.red, 0.25f).SetLoops(4, DG.Tweening.LoopType.Yoyo);
