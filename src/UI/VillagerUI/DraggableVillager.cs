@@ -44,7 +44,7 @@ namespace Jalmeria.UI.VillagerUI
 		{
 			// Reordering within the list runs before the copy is destroyed, because it reads the
 			// copy's position.
-			DraggedCopyPosition();
+			MoveVillagerToDraggedCopyPosition();
 
 			// The drop target is recorded on the copy while hovering, so it is read back from
 			// there before destruction.
@@ -128,7 +128,7 @@ namespace Jalmeria.UI.VillagerUI
 			dragPosDelta = eventData.position - (Vector2)transform.position;
 		}
 
-		private void DraggedCopyPosition()
+		private void MoveVillagerToDraggedCopyPosition()
 		{
 			RectTransform panelRectTransform = transform.parent as RectTransform;
 			Vector2 panelPosition = panelRectTransform.position;
