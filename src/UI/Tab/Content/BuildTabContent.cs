@@ -232,8 +232,8 @@ namespace Jalmeria.UI.Tab.Content
             if (Village.Village.Instance.unlocksManager.IsUnlocked(building))
             {
                 requiredSkillIcon.SetData(null, 0);
-                List<MaterialRequirement> requirements = BuildingUtility.GetMaterialRequirements(building);
-                bool noSiteRequiredItems = requirements.Count == 0;
+                List<MaterialRequirement> materialRequirements = BuildingUtility.GetMaterialRequirements(building);
+                bool noSiteRequiredItems = materialRequirements.Count == 0;
                 // The previously placed ghost is removed before new data is shown so it cannot
                 // keep an old building.
                 this.buildTool.Unplace();
@@ -246,7 +246,6 @@ namespace Jalmeria.UI.Tab.Content
                 // The process image is hidden when the process has no part images, even though
                 // globalImage is assigned.
                 constructiveProcessImage.gameObject.SetActive(building.buildingProcess.images.Length > 0);
-                List<MaterialRequirement> materialRequirements = requirements;
                 // Holds the required quantity per requirement index; StartSite passes it alongside
                 // the selector list, so its order must match the children of
                 // requiredElementMaterialList.
@@ -420,16 +419,16 @@ namespace Jalmeria.UI.Tab.Content
                 startSiteMessage.text = string.Empty;
                 return true;
             }
-            string notEnoughParts = null;
+            string notEnoughMaterialMessage = null;
             for (int i = 0; i < materialSelectors.Length; i++)
             {
                 if (!this.materialSelectors[i].GetSelectedFrame().IsQuantitySufficient())
                 {
-                    if (notEnoughParts == null)
+                    if (notEnoughMaterialMessage == null)
                     {
                         // Only the first short material names the message; later short parts still
                         // flicker but do not change the text.
-                        notEnoughParts = LocalizationManager.Instance.GetTranslation("NotEnoughMaterialMessage").Replace(
+                        notEnoughMaterialMessage = LocalizationManager.Instance.GetTranslation("NotEnoughMaterialMessage").Replace(
                         "%itemName%", LocalizationManager.Instance.GetTranslation(this.materialSelectors[i].GetSelectedFrame().GetItemInfo().item.name, LocalizationManager.TranslationCateg.Item));
                     }
                     if (flicker)
@@ -441,14 +440,14 @@ namespace Jalmeria.UI.Tab.Content
                     }
                 }
             }
-            if (notEnoughParts == null)
+            if (notEnoughMaterialMessage == null)
             {
                 startSiteMessage.text = string.Empty;
                 return true;
             }
             else
             {
-                startSiteMessage.text = notEnoughParts;
+                startSiteMessage.text = notEnoughMaterialMessage;
                 if (flicker)
                 {
                     startSiteMessage.DOColor(Color.red, 0.25f).SetLoops(4, DG.Tweening.LoopType.Yoyo);
