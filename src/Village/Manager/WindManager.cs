@@ -17,7 +17,7 @@ namespace Jalmeria.Village.Manager
         const float period = 25f;
         const float waveCorrection = 0.25f;
         //minAngle is the initial bending of trees caused by wind, should be positive
-        const float minAngle = (3.1415927f / 500f); //k
+        const float minAngle = (Mathf.PI / 500f); //k
         /// <summary>
         /// Radians of extra lean per unit of strength, scaled by the wave term W.
         /// </summary>
@@ -117,35 +117,35 @@ namespace Jalmeria.Village.Manager
 
             for (int i = 0; i < levelMap.size; i++)
             {
-                int j = 0;
-                for (int k = i; k >= 0; k--)
+                int y = 0;
+                for (int x = i; x >= 0; x--)
                 {
-                    Bleigh(k, j, levelMap, blockedWindHeightMap);
-                    j++;
+                    ApplyWindBlockersAt(x, y, levelMap, blockedWindHeightMap);
+                    y++;
                 }
             }
-            for (int l = 1; l < levelMap.size; l++)
+            for (int i = 1; i < levelMap.size; i++)
             {
-                int m = levelMap.size - 1;
-                for (int n = l; n < levelMap.size; n++)
+                int x = levelMap.size - 1;
+                for (int y = i; y < levelMap.size; y++)
                 {
-                    Bleigh(m, n, levelMap, blockedWindHeightMap);
-                    m--;
+                    ApplyWindBlockersAt(x, y, levelMap, blockedWindHeightMap);
+                    x--;
                 }
             }
             return blockedWindHeightMap;
         }
 
-        private static void Bleigh(int i, int j, LevelMap levelMap, int[][] blockedWindHeightMap)
+        private static void ApplyWindBlockersAt(int x, int y, LevelMap levelMap, int[][] blockedWindHeightMap)
         {
-            List<IWindBlocker> blockerList = levelMap.GetEntityComponentsAtPos<IWindBlocker>(i, j);
+            List<IWindBlocker> blockerList = levelMap.GetEntityComponentsAtPos<IWindBlocker>(x, y);
             // Combines floors from all blockers on the cell; a floor counts as blocked if any
             // blocker blocks it.
             bool[] combinedBlockedFloors = new bool[0];
-            foreach (IWindBlocker hWindBlocker in blockerList)
+            foreach (IWindBlocker windBlocker in blockerList)
             {
-                MapEntity component = ((MonoBehaviour)((object)hWindBlocker)).GetComponent<MapEntity>();
-                bool[] blockedFloors = hWindBlocker.GetBlockedFloors(i - component.positionOnMap.x, j - component.positionOnMap.y);
+                MapEntity mapEntity = ((MonoBehaviour)windBlocker).GetComponent<MapEntity>();
+                bool[] blockedFloors = windBlocker.GetBlockedFloors(x - mapEntity.positionOnMap.x, y - mapEntity.positionOnMap.y);
                 if (blockedFloors.Length > combinedBlockedFloors.Length)
                 {
                     combinedBlockedFloors = Utility.ChangeArraySize(combinedBlockedFloors, blockedFloors.Length, false);
@@ -160,7 +160,7 @@ namespace Jalmeria.Village.Manager
             {
                 // Heights above the table length reuse its last row.
                 int[] windBlock = MapUtility.WIND_BLOCK[Mathf.Min(MapUtility.WIND_BLOCK.Length - 1, blockedWindHeight - 1)];
-                Vector2I position = new Vector2I(i, j);
+                Vector2I position = new Vector2I(x, y);
                 bool stop = false;
                 // Shelter to the west only ever raises the stored height, and stops at the map
                 // edge.
@@ -180,7 +180,7 @@ namespace Jalmeria.Village.Manager
                 // the gap before it is filled in.
                 int eastRange = windBlock.Length * 2;
                 stop = false;
-                position = new Vector2I(i, j);
+                position = new Vector2I(x, y);
                 int blockedDistance = 0;
                 bool foundHigherBlock = false;
                 for (int m = 0; m < eastRange && !stop; m++)
@@ -204,7 +204,7 @@ namespace Jalmeria.Village.Manager
                 }
                 if (foundHigherBlock)
                 {
-                    position = new Vector2I(i, j);
+                    position = new Vector2I(x, y);
                     for (int n = 0; n < blockedDistance; n++)
                     {
                         position += MapUtility.EAST;
@@ -245,12 +245,12 @@ namespace Jalmeria.Village.Manager
         /// </summary>
         public static bool IsStruckByWind(IAffectedByWind affectedByWind, int[][] blockedWindHeight)
         {
-            MapEntity component =   ((MonoBehaviour)((object)affectedByWind)).GetComponent<MapEntity>();
-            for (int i = 0; i < component.physicsModel.Width; i++)
+            MapEntity mapEntity = ((MonoBehaviour)affectedByWind).GetComponent<MapEntity>();
+            for (int i = 0; i < mapEntity.physicsModel.Width; i++)
             {
-                for (int j = 0; j < component.physicsModel.Height; j++)
+                for (int j = 0; j < mapEntity.physicsModel.Height; j++)
                 {
-                    if (blockedWindHeight[component.positionOnMap.x + i][component.positionOnMap.y + j] < affectedByWind.GetFloorCount(i, j))
+                    if (blockedWindHeight[mapEntity.positionOnMap.x + i][mapEntity.positionOnMap.y + j] < affectedByWind.GetFloorCount(i, j))
                     {
                         return true;
                     }
