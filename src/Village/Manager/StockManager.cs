@@ -180,10 +180,10 @@ namespace Jalmeria.Village.Manager
         public void ToolEquipped(ItemOnMap itemOnMap)
         {
             SlotInfo slotInfo = GetStorageSlotWithExactItemOnMap(itemOnMap);
-            StorageSlot slotInfoObj = slotInfo != null ? slotInfo.slot : null;
-            if (slotInfoObj != null)
+            StorageSlot storageSlot = slotInfo != null ? slotInfo.slot : null;
+            if (storageSlot != null)
             {
-                slotInfoObj.itemOnMap = null;
+                storageSlot.itemOnMap = null;
             }
         }
 
