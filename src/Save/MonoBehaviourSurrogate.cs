@@ -21,28 +21,28 @@ namespace Jalmeria.Save
             {
                 info.AddValue("isNull", false);
                 GameObject gameObject = ((MonoBehaviour)obj).gameObject;
-                PrefabIdentifier component = gameObject.GetComponent<PrefabIdentifier>();
+                PrefabIdentifier prefabIdentifier = gameObject.GetComponent<PrefabIdentifier>();
                 // Every referenced object must carry a PrefabIdentifier.
-                if (component == null)
+                if (prefabIdentifier == null)
                 {
                     throw new System.Exception("Cannot serialize a reference to a prefab without a PrefabIdentifier component");
                 }
                 info.AddValue("componentType", obj.GetType().AssemblyQualifiedName);
-                info.AddValue("prefabId", component.id);
-                bool flag;
+                info.AddValue("prefabId", prefabIdentifier.id);
+                bool isPrefab;
                 // A root object is saved as the prefab itself, with no object id.
                 if (gameObject.transform.parent == null)
                 {
-                    flag = true;
+                    isPrefab = true;
                 }
                 else
                 {
                     // The id is written as a string but read back with GetInt32; the formatter's
                     // conversion decides whether that works.
                     info.AddValue("objectId", SaveController.GetGameObjectId(gameObject).ToString());
-                    flag = false;
+                    isPrefab = false;
                 }
-                info.AddValue("isPrefab", flag);
+                info.AddValue("isPrefab", isPrefab);
             }
         }
 
