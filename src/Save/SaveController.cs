@@ -282,17 +282,17 @@ namespace Jalmeria.Save
                 }
 
                 int minSnowAltitude = Map.Plant.PlantUtil.GetMinSnowAltitude(village.levelMap);
-                Map.Renderer.MapEntityRenderer[] rendererOnMap = village.levelMap.ListMapEntitiesWithComponent<Map.Renderer.MapEntityRenderer>(false);
-                foreach (Map.Renderer.MapEntityRenderer rendererYear0 in rendererOnMap)
+                Map.Renderer.MapEntityRenderer[] renderersOnMap = village.levelMap.ListMapEntitiesWithComponent<Map.Renderer.MapEntityRenderer>(false);
+                foreach (Map.Renderer.MapEntityRenderer renderer in renderersOnMap)
                 {
-                    if (rendererYear0.GetComponent<MapEntity>().AddedToMap)
+                    if (renderer.GetComponent<MapEntity>().AddedToMap)
                     {
-                        rendererYear0.snowy = village.levelMap.GetAltitude(MapUtility.GetCenterPosition(rendererYear0.GetComponent<MapEntity>())) >= minSnowAltitude;
-                        if (rendererYear0 is Map.Renderer.WaterRenderer)
+                        renderer.snowy = village.levelMap.GetAltitude(MapUtility.GetCenterPosition(renderer.GetComponent<MapEntity>())) >= minSnowAltitude;
+                        if (renderer is Map.Renderer.WaterRenderer)
                         {
-                            (rendererYear0 as Map.Renderer.WaterRenderer).enableCoastWaves = true;
+                            (renderer as Map.Renderer.WaterRenderer).enableCoastWaves = true;
                         }
-                        rendererYear0.UpdateRenderer(village.levelMap);
+                        renderer.UpdateRenderer(village.levelMap);
                     }
                 }
 
