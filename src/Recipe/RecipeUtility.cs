@@ -29,8 +29,8 @@ namespace Jalmeria.Recipe
             else
             {
                 // Throws KeyNotFoundException when the category has no entry in the dictionary.
-                List<Material> list2 = Database.Instance.MaterialsByCategory[matReq.category];
-                using (List<Material>.Enumerator enumerator = list2.GetEnumerator())
+                List<Material> materials = Database.Instance.MaterialsByCategory[matReq.category];
+                using (List<Material>.Enumerator enumerator = materials.GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {
@@ -193,28 +193,28 @@ namespace Jalmeria.Recipe
             {
                 return item.Equals(matReq.item);
             }
-            Material component = item.GetComponent<Material>();
-            return component != null && component.category.Equals(matReq.category);
+            Material material = item.GetComponent<Material>();
+            return material != null && material.category.Equals(matReq.category);
         }
 
         public static int SumUpQuantities(List<ItemInstance> itemInstances)
         {
-            int num = 0;
+            int total = 0;
             foreach (ItemInstance current in itemInstances)
             {
-                num += current.Quantity;
+                total += current.Quantity;
             }
-            return num;
+            return total;
         }
 
         public static int SumUpQuantities(List<AvailableItemInfo> itemInfos)
         {
-            int num = 0;
+            int total = 0;
             foreach (AvailableItemInfo current in itemInfos)
             {
-                num += current.quantity;
+                total += current.quantity;
             }
-            return num;
+            return total;
         }
 
         /// <summary>
@@ -228,10 +228,10 @@ namespace Jalmeria.Recipe
             while (quantity > 0 && itemInfo.quantity > 0)
             {
                 ItemInstance itemInstance = itemInfo.instances[0];
-                int num = Mathf.Min(quantity, itemInstance.Quantity);
-                itemInstance.ReduceQuantity(num);
-                quantity -= num;
-                itemInfo.quantity -= num;
+                int consumed = Mathf.Min(quantity, itemInstance.Quantity);
+                itemInstance.ReduceQuantity(consumed);
+                quantity -= consumed;
+                itemInfo.quantity -= consumed;
                 // Drops a stack once it is empty so the next pass reads the next one.
                 if (itemInstance.Quantity <= 0)
                 {
@@ -265,10 +265,10 @@ namespace Jalmeria.Recipe
         /// </summary>
         public static ItemOnMap InstantiateProduct(CraftProduct product)
         {
-            ItemOnMap component = Object.Instantiate<MapEntity>(product.item.mapEntity).GetComponent<ItemOnMap>();
-            component.Quantity = product.quantity;
-            component.name = product.item.name + " x"+product.quantity;
-            return component;
+            ItemOnMap itemOnMap = Object.Instantiate<MapEntity>(product.item.mapEntity).GetComponent<ItemOnMap>();
+            itemOnMap.Quantity = product.quantity;
+            itemOnMap.name = product.item.name + " x"+product.quantity;
+            return itemOnMap;
         }
 
         /// <summary>
@@ -325,15 +325,15 @@ namespace Jalmeria.Recipe
         /// Uses the calculation picked by selector.index; it may add the selected material's
         /// attribute, cast down to an int.
         /// </summary>
-        public static int GetBarAmount(string attributeName, RequiredMaterialSelector selector, AttributeCalculations[] attributeCalculactions)
+        public static int GetBarAmount(string attributeName, RequiredMaterialSelector selector, AttributeCalculations[] attributeCalculations)
         {
-            AttributeCalculation attributeCalculation = RecipeUtility.GetAttributeCalculation(attributeCalculactions, attributeName).calculations[selector.index];
-            int num = attributeCalculation.amount;
+            AttributeCalculation attributeCalculation = RecipeUtility.GetAttributeCalculation(attributeCalculations, attributeName).calculations[selector.index];
+            int amount = attributeCalculation.amount;
             if (attributeCalculation.addMaterialAttribute)
             {
-                num += (int)RecipeUtility.GetAttributeValue(selector.GetSelectedFrame().GetItemInfo().item.GetComponent<Material>(), attributeName);
+                amount += (int)RecipeUtility.GetAttributeValue(selector.GetSelectedFrame().GetItemInfo().item.GetComponent<Material>(), attributeName);
             }
-            return num;
+            return amount;
         }
 
         private static AttributeCalculations GetAttributeCalculation(AttributeCalculations[] attributeCalculations, string attributeName)
