@@ -446,8 +446,8 @@ namespace Jalmeria.Village.Manager
 
         /// <summary>
         /// Holds a building's cells with IsHoldForInteraction, which IsPositionValid treats as
-        /// blocked. Step1 takes the building off the map; Step2 puts it back as a non-ghost with
-        /// spentBuildTime 0.
+        /// blocked. TakeOffMap takes the building off the map; PutBackOnMap puts it back as a
+        /// non-ghost with spentBuildTime 0.
         /// </summary>
         class InteractionHandler
         {
@@ -476,12 +476,12 @@ namespace Jalmeria.Village.Manager
                 }
             }
 
-            public void Step1()
+            public void TakeOffMap()
             {
                 Village.Instance.levelMap.RemoveEntity(buildingEntity, false);
             }
 
-            public void Step2()
+            public void PutBackOnMap()
             {
                 LevelMap levelMap = Village.Instance.levelMap;
 

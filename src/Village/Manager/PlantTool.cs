@@ -265,10 +265,10 @@ namespace Jalmeria.Village.Manager
                 InteractionHandler interactionHandler = new InteractionHandler(new MapCell[] { lm.GetCell(plantBeingPlaced.positionOnMap) }, plantBeingPlaced, consumeItemInfos, plantTabContent);
 
                 interactionHandler.ConsumeItems();
-                // Step1 takes the entity off the map and Step2 adds it back as a real entity; the
-                // order must stay.
-                interactionHandler.Step1();
-                interactionHandler.Step2();
+                // TakeOffMap takes the entity off the map and PutBackOnMap adds it back as a real
+                // entity; the order must stay.
+                interactionHandler.TakeOffMap();
+                interactionHandler.PutBackOnMap();
                 if (this.onPlant != null)
                 {
                     this.onPlant.Invoke(plantBeingPlaced);
@@ -323,14 +323,14 @@ namespace Jalmeria.Village.Manager
                 plantTabContent.UpdateContent();
             }
 
-            public void Step1()
+            public void TakeOffMap()
             {
                 LevelMap lm = Village.Instance.levelMap;
-                // Removed with false so the entity object is kept for Step2 to add back.
+                // Removed with false so the entity object is kept for PutBackOnMap to add back.
                 lm.RemoveEntity(this.plantEntity, false);
             }
 
-            public void Step2()
+            public void PutBackOnMap()
             {
                 LevelMap lm = Village.Instance.levelMap;
 
