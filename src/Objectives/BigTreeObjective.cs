@@ -25,11 +25,11 @@ namespace Jalmeria.Objectives
         {
             int count = 0;
             Plant[] plants = Village.Village.Instance.levelMap.ListMapEntitiesWithComponent<Plant>();
-            foreach (Plant p in plants)
+            foreach (Plant plant in plants)
             {
                 // Trees already marked for destroy are excluded so that trees being felled do not
                 // count.
-                if (p.bigTree && p.alive && !p.GetComponent<MapEntity>().MarkedForDestroy)
+                if (plant.bigTree && plant.alive && !plant.GetComponent<MapEntity>().MarkedForDestroy)
                 {
                     count++;
                 }

@@ -34,10 +34,10 @@ namespace Jalmeria.Objectives
                 Building.Building[] buildings = Village.Village.Instance.levelMap
                     .ListMapEntitiesWithComponent<Building.Building>();
 
-                foreach (Building.Building b in buildings)
+                foreach (Building.Building building in buildings)
                 {
                     // Buildings that are still under construction do not count.
-                    if (b.prefab == buildingPrefab && !b.IsBeingBuilt())
+                    if (building.prefab == buildingPrefab && !building.IsBeingBuilt())
                     {
                         count++;
                     }
