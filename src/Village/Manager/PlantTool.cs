@@ -260,9 +260,9 @@ namespace Jalmeria.Village.Manager
                 plantBeingPlaced = this.ghostPlantEntity;
                 this.ghostPlantEntity = null;
                 RemoveFeedbackEntity();
-                LevelMap lm = Village.Instance.levelMap;
+                LevelMap levelMap = Village.Instance.levelMap;
 
-                InteractionHandler interactionHandler = new InteractionHandler(new MapCell[] { lm.GetCell(plantBeingPlaced.positionOnMap) }, plantBeingPlaced, consumeItemInfos, plantTabContent);
+                InteractionHandler interactionHandler = new InteractionHandler(new MapCell[] { levelMap.GetCell(plantBeingPlaced.positionOnMap) }, plantBeingPlaced, consumeItemInfos, plantTabContent);
 
                 interactionHandler.ConsumeItems();
                 // TakeOffMap takes the entity off the map and PutBackOnMap adds it back as a real
@@ -325,19 +325,19 @@ namespace Jalmeria.Village.Manager
 
             public void TakeOffMap()
             {
-                LevelMap lm = Village.Instance.levelMap;
+                LevelMap levelMap = Village.Instance.levelMap;
                 // Removed with false so the entity object is kept for PutBackOnMap to add back.
-                lm.RemoveEntity(this.plantEntity, false);
+                levelMap.RemoveEntity(this.plantEntity, false);
             }
 
             public void PutBackOnMap()
             {
-                LevelMap lm = Village.Instance.levelMap;
+                LevelMap levelMap = Village.Instance.levelMap;
 
                 MapEntityRenderer plantRenderer = plantEntity.GetComponent<MapEntityRenderer>();
                 if (plantRenderer != null)
                 {
-                    plantRenderer.SetSpecialMaterial(GameConstants.Instance.defaultEntityMaterial, lm);
+                    plantRenderer.SetSpecialMaterial(GameConstants.Instance.defaultEntityMaterial, levelMap);
                 }
 
                 this.plantEntity.ghost = false;
@@ -347,7 +347,7 @@ namespace Jalmeria.Village.Manager
                 if (this.plantEntity.GetComponent<SoilLayer>() != null)
                 {
                     List<MapEntity> entitiesToRemove = new List<MapEntity>();
-                    foreach (MapEntity entity in lm.EntitiesByPos[this.plantEntity.positionOnMap.x][this.plantEntity.positionOnMap.y])
+                    foreach (MapEntity entity in levelMap.EntitiesByPos[this.plantEntity.positionOnMap.x][this.plantEntity.positionOnMap.y])
                     {
                         if (entity.GetComponent<Harvestable>() == null &&
                             entity.GetComponent<ItemOnMap>() == null &&
@@ -366,20 +366,20 @@ namespace Jalmeria.Village.Manager
                     }
                     // BeforeAddLayer is called before the soil entity goes back on the map.
                     SoilLayer.BeforeAddLayer(this.plantEntity.positionOnMap, Village.Instance.levelMap);
-                    lm.AddEntity(this.plantEntity, false, true);
-                    foreach (MapEntity entity in lm.EntitiesByPos[this.plantEntity.positionOnMap.x][this.plantEntity.positionOnMap.y])
+                    levelMap.AddEntity(this.plantEntity, false, true);
+                    foreach (MapEntity entity in levelMap.EntitiesByPos[this.plantEntity.positionOnMap.x][this.plantEntity.positionOnMap.y])
                     {
                         MapEntityRenderer renderer = entity.GetComponent<MapEntityRenderer>();
                         if (renderer != null)
                         {
-                            renderer.UpdateRenderer(lm);
+                            renderer.UpdateRenderer(levelMap);
                         }
                     }
                     Village.Instance.SoilAdded = true;
                 }
                 else
                 {
-                    lm.AddEntity(this.plantEntity, false, true);
+                    levelMap.AddEntity(this.plantEntity, false, true);
                     Village.Instance.SeedPlanted = true;
                 }
             }
