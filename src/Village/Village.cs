@@ -756,14 +756,14 @@ namespace Jalmeria.Village
 				AddItemNearPosition(villager.EquippedTool as ItemOnMap, new Vector2I(levelMap.size / 2, levelMap.size / 2));
 			}
 	
-			Dwelling d = GetDwelling(villager);
-			if (d != null)
+			Dwelling dwelling = GetDwelling(villager);
+			if (dwelling != null)
 			{
-				for (int i = 0; i < d.villagers.Length; i++)
+				for (int i = 0; i < dwelling.villagers.Length; i++)
 				{
-					if (d.villagers[i] == villager)
+					if (dwelling.villagers[i] == villager)
 					{
-						d.villagers[i] = null;
+						dwelling.villagers[i] = null;
 					}
 				}
 			}
@@ -1162,11 +1162,11 @@ namespace Jalmeria.Village
 			get
 			{
 				int freeSlotCount = 0;
-				foreach (Dwelling d in dwellings)
+				foreach (Dwelling dwelling in dwellings)
 				{
-					if (!d.GetComponent<Building>().IsBeingBuilt())
+					if (!dwelling.GetComponent<Building>().IsBeingBuilt())
 					{
-						foreach (Villager v in d.villagers)
+						foreach (Villager v in dwelling.villagers)
 						{
 							if (v == null)
 								freeSlotCount++;
