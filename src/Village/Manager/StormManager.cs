@@ -40,12 +40,12 @@ namespace Jalmeria.Village.Manager
             // The position is set before the entity is added, so it enters the map at the route
             // entry.
             mapEntity.positionOnMap = entryPos;
-            MovingOnWater mowComponent = mapEntity.GetComponent<MovingOnWater>();
-            mowComponent.SetSimplePath(entryPos, targetPos);
+            MovingOnWater movingOnWater = mapEntity.GetComponent<MovingOnWater>();
+            movingOnWater.SetSimplePath(entryPos, targetPos);
             // The listener is added before Go so arrival cannot be missed.
-            mowComponent.onDestinationReached.AddListener(() => OnCrateDestinationReached(mapEntity));
+            movingOnWater.onDestinationReached.AddListener(() => OnCrateDestinationReached(mapEntity));
             Village.Instance.levelMap.AddEntity(mapEntity, true, true);
-            mowComponent.Go();
+            movingOnWater.Go();
         }
 
         private void OnCrateDestinationReached(MapEntity mapEntity)
