@@ -137,8 +137,7 @@ namespace Jalmeria.Save
                 FileStream fileStream = File.Open(savePath, FileMode.Open);
                 try
                 {
-                    T objectLoaded = (T)binaryFormatter.Deserialize(fileStream);
-                    return objectLoaded;
+                    return (T)binaryFormatter.Deserialize(fileStream);
                 }
                 finally
                 {
