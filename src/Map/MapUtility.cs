@@ -80,8 +80,8 @@ namespace Jalmeria.Map
             // Inverts CellPositionToTransformPosition for a 88x44 tile: subtracting the two screen
             // formulas gives x - y = 2*sx/88, so y follows from x. Example: screen (44, -22) at
             // altitude 0 gives x = 0.5 + 0.5 = 1, y = 1 - 1 = 0.
-            float x = mousePosition.x / 88.0f + (-mousePosition.y + referenceAltitude) / 44.0f;
-            float y = x - 2.0f * mousePosition.x / 88.0f;
+            float x = mousePosition.x / MapCell.CELL_WIDTH + (-mousePosition.y + referenceAltitude) / MapCell.CELL_HEIGHT;
+            float y = x - 2.0f * mousePosition.x / MapCell.CELL_WIDTH;
 
             // The int cast truncates toward zero, so fractional coordinates between -1 and 0 also
             // map to cell 0 rather than -1.
@@ -264,13 +264,13 @@ namespace Jalmeria.Map
         public static Vector2 CellPositionToTransformPosition(int i, int j)
         {
             // Half a tile per step: moving one cell in i shifts the position 44 right and 22 down.
-            return (new Vector2((i - j) * 88.0f / 2.0f, -(i + j) * 44.0f / 2.0f));
+            return (new Vector2((i - j) * MapCell.CELL_WIDTH / 2.0f, -(i + j) * MapCell.CELL_HEIGHT / 2.0f));
         }
 
         public static Vector2 CellPositionToTransformPosition(int i, int j, int altitude)
         {
             // Altitude is added directly in screen units above the flat position.
-            return (new Vector2((i - j) * 88.0f / 2.0f, altitude - (i + j) * 44.0f / 2.0f));
+            return (new Vector2((i - j) * MapCell.CELL_WIDTH / 2.0f, altitude - (i + j) * MapCell.CELL_HEIGHT / 2.0f));
         }
 
         public static void AddMapEntitiesWithFadeIn(List<MapEntity> entities, LevelMap levelMap, bool addEntityToParent)

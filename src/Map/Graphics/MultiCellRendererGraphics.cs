@@ -91,7 +91,7 @@ public class MultiCellRendererGraphics : MonoBehaviour
 	{
 		// Isometric layout: each step in i moves (+44,-22) and each step in j moves (-44,-22).
 		// E.g. cell (1,0) sits at (44,-22) and cell (1,1) at (0,-44).
-		return new Vector2((i - j) * 88f / 2f, -(i + j) * 44f / 2f);
+		return new Vector2((i - j) * MapCell.CELL_WIDTH / 2f, -(i + j) * MapCell.CELL_HEIGHT / 2f);
 	}
 
 	public MultiCellRendererGraphicsSprite[] GetSprites(int i, int j)

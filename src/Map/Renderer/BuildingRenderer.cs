@@ -42,7 +42,7 @@ namespace Jalmeria.Map.Renderer
                     {
                         // Each floor above the first is drawn 10 depth units higher and 66 units
                         // higher up. Floor 1 gets no offset.
-                        GameObject go = AddSpriteFromGameObject(levelMap, i + elementInstance.relativePosition.x, j + elementInstance.relativePosition.y, sprite.gameObject, sprite.zIndex + (elementInstance.floor - 1) * 10, (elementInstance.floor - 1) * 66f);
+                        GameObject go = AddSpriteFromGameObject(levelMap, i + elementInstance.relativePosition.x, j + elementInstance.relativePosition.y, sprite.gameObject, sprite.zIndex + (elementInstance.floor - 1) * Z_INDICES_PER_FLOOR, (elementInstance.floor - 1) * MapCell.FLOOR_HEIGHT);
                         BuildingElementSprite bes = go.AddComponent<BuildingElementSprite>();
                         bes.buildingElementInstance = elementInstance;
                         buildingElementSprites.Add(bes);
