@@ -62,13 +62,13 @@ namespace Jalmeria.Map {
                     gameObject.SetActive(true);
                     levelMap.AddEntity(this, false, true);
                     if(fade && renderer != null) {
-                        renderer.FadeIn(1.5f);
+                        renderer.FadeIn(Renderer.MapEntityRenderer.DEFAULT_FADE_DURATION);
                     } else if (renderer != null) {
                         renderer.onFadeInCompleted.Invoke();
                     }
                 } else {
                     if (fade && renderer != null) {
-                        renderer.FadeOutThenDeactivate(1.5f);
+                        renderer.FadeOutThenDeactivate(Renderer.MapEntityRenderer.DEFAULT_FADE_DURATION);
                     } else {
                         levelMap.RemoveEntity(this, false);
                     }

@@ -277,7 +277,7 @@ namespace Jalmeria.Map
         {
             foreach (var entity in entities)
             {
-                AddMapEntityWithFadeIn(entity, levelMap, entity.positionOnMap, addEntityToParent, 1.5f);
+                AddMapEntityWithFadeIn(entity, levelMap, entity.positionOnMap, addEntityToParent, MapEntityRenderer.DEFAULT_FADE_DURATION);
             }
         }
 
@@ -285,11 +285,11 @@ namespace Jalmeria.Map
         {
             foreach (var entity in entities)
             {
-                RemoveMapEntityWithFadeOut(entity, levelMap, destroyEntity, 1.5f);
+                RemoveMapEntityWithFadeOut(entity, levelMap, destroyEntity, MapEntityRenderer.DEFAULT_FADE_DURATION);
             }
         }
 
-        public static void AddMapEntityWithFadeIn(MapEntity newEntity, LevelMap levelMap, Vector2I position, bool addEntityToParent = true, float duration = 1.5f)
+        public static void AddMapEntityWithFadeIn(MapEntity newEntity, LevelMap levelMap, Vector2I position, bool addEntityToParent = true, float duration = MapEntityRenderer.DEFAULT_FADE_DURATION)
         {
             var mapEntityRenderer = newEntity.GetComponent<MapEntityRenderer>();
 
@@ -300,7 +300,7 @@ namespace Jalmeria.Map
             }
         }
 
-        public static void RemoveMapEntityWithFadeOut(MapEntity entity, LevelMap levelMap, bool destroyEntity = true, float duration = 1.5f)
+        public static void RemoveMapEntityWithFadeOut(MapEntity entity, LevelMap levelMap, bool destroyEntity = true, float duration = MapEntityRenderer.DEFAULT_FADE_DURATION)
         {
             // Set before FadeOutThenDelete because the fade deactivates the GameObject before
             // destroying it.

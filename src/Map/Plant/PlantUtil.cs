@@ -264,7 +264,7 @@ namespace Jalmeria.Map.Plant
             {
                 if (replacementEntity == null || CanAddEntity(replacementEntity, GetNextEntityPosition(mapEntity, replacementEntity), levelMap, mapEntity))
                 {
-                    instantiatedEntity = AddNextEntity(replacementEntity, mapEntity, levelMap, turnNumber, snowy, fade ? 1.5f : 0);
+                    instantiatedEntity = AddNextEntity(replacementEntity, mapEntity, levelMap, turnNumber, snowy, fade ? MapEntityRenderer.DEFAULT_FADE_DURATION : 0);
                     if (fade)
                     {
                         MapUtility.RemoveMapEntityWithFadeOut(mapEntity, levelMap);
@@ -321,7 +321,7 @@ namespace Jalmeria.Map.Plant
             return MapUtility.GetCenterPosition(oldEntity) - new Vector2I(newEntity.physicsModel.Width / 2, newEntity.physicsModel.Height / 2);
         }
 
-        public static MapEntity AddNextEntity(MapEntity newEntityPrefab, MapEntity oldEntity, LevelMap levelMap, int turnNumber, bool snowy, float fadeInDuration = 1.5f)
+        public static MapEntity AddNextEntity(MapEntity newEntityPrefab, MapEntity oldEntity, LevelMap levelMap, int turnNumber, bool snowy, float fadeInDuration = MapEntityRenderer.DEFAULT_FADE_DURATION)
         {
             if (newEntityPrefab != null)
             {
