@@ -261,10 +261,10 @@ namespace Jalmeria.ProcGen
             // A value of -1 means the factor is drawn from the seeded generator, which consumes
             // one draw before the noise offsets.
             float archipelagoFactor = (this.archipelagoFactor == -1) ? Random.Range(0f, 1f) : this.archipelagoFactor;
-            int arhipelagoFactorInt = (int)(levelMap.size / 6.4f);
+            int baseMaskMinDist = (int)(levelMap.size / 6.4f);
             // Example: with size 64, the base is (int)(64/6.4) = 10. A factor of 0.5 gives
             // maskMinDist = 10 + 5 = 15, so a larger factor widens the unmasked centre.
-            maskMinDist = arhipelagoFactorInt + Mathf.RoundToInt(archipelagoFactor * arhipelagoFactorInt);
+            maskMinDist = baseMaskMinDist + Mathf.RoundToInt(archipelagoFactor * baseMaskMinDist);
             // A lower archipelago factor raises every height by up to 0.1 before masking, giving
             // more land.
             overallDelta = (1f - archipelagoFactor) * 0.1f;
@@ -313,23 +313,23 @@ namespace Jalmeria.ProcGen
                 {
                     if (heightMap[i][j] >= seaLevel)
                     {
-                        int? maxNeightboorHeight = null;
+                        int? maxNeighbourHeight = null;
                         if (i < levelMap.size - 1)
                         {
-                            maxNeightboorHeight = heightMap[i + 1][j];
+                            maxNeighbourHeight = heightMap[i + 1][j];
                         }
                         if (j < levelMap.size - 1)
                         {
-                            maxNeightboorHeight = Mathf.Max(maxNeightboorHeight ?? 0, heightMap[i][j + 1]);
+                            maxNeighbourHeight = Mathf.Max(maxNeighbourHeight ?? 0, heightMap[i][j + 1]);
                         }
 
-                        if(maxNeightboorHeight.HasValue)
+                        if(maxNeighbourHeight.HasValue)
                         {
                             // A land cell may sit at most southToNorthMaxNegativeAltDiff below its
                             // higher south-side neighbour. The neighbours are already shifted by
                             // the sea level, so it is added back. Example: with a neighbour at
                             // altitude 50 and a limit of 5, a cell at altitude 40 is raised to 45.
-                            int minAltitude = maxNeightboorHeight.Value + seaLevel - southToNorthMaxNegativeAltDiff;
+                            int minAltitude = maxNeighbourHeight.Value + seaLevel - southToNorthMaxNegativeAltDiff;
                             if (heightMap[i][j] < minAltitude)
                             {
                                 heightMap[i][j] = minAltitude;
@@ -460,11 +460,11 @@ namespace Jalmeria.ProcGen
             // swampPositions. Everything else falls into the second list.
             GetIdealNoiseThreshold(vegetalNoise, swampProportion, lowPositions, out List<Vector2I> swampPositions, out List<Vector2I> sandPositions);
             // Clay is carved out of the swamp cells, and the swamp biome goes to the remainder.
-            GetIdealNoiseThreshold(clayNoise, clayProportion, swampPositions, out List<Vector2I> clayPositions, out List<Vector2I> terrainPositions);
+            GetIdealNoiseThreshold(clayNoise, clayProportion, swampPositions, out List<Vector2I> clayPositions, out List<Vector2I> swampOnlyPositions);
 
             // Terrain > Ore > Mineral
             GetIdealNoiseThreshold(vegetalNoise, vegetalProportion, highPositions, out List<Vector2I> grasslandPositions, out List<Vector2I> barelandPositions);
-            GetIdealNoiseThreshold(grasslandNoise, grasslandProportion, grasslandPositions, out List<Vector2I> grasslandPositions2, out List<Vector2I> forestPositions);
+            GetIdealNoiseThreshold(grasslandNoise, grasslandProportion, grasslandPositions, out List<Vector2I> grasslandOnlyPositions, out List<Vector2I> forestPositions);
             GetIdealNoiseThreshold(grasslandNoise, forestBorderProportion, forestPositions, out List<Vector2I> extremeForestPositions, out List<Vector2I> middleForestPositions);
 
             // The thresholds are stored because GetRockLayer reuses them in GenerateTerrain. They
@@ -473,15 +473,15 @@ namespace Jalmeria.ProcGen
 
             oreThreshold = GetIdealNoiseThreshold(terrainNoise, oreProportion, deepOrePositions, out List<Vector2I> oreMineralPositions, out List<Vector2I> generalMineralPositions);
 
-            cassiteriteThreshold = GetIdealNoiseThreshold(oreNoise, cassiteriteProportion, oreMineralPositions, out List<Vector2I> cassiteritePositions, out List<Vector2I> tempPositions);
-            malachiteThreshold = GetIdealNoiseThreshold(oreNoise, malachiteProportion, tempPositions, out List<Vector2I> malachitePositions, out List<Vector2I> magnetitePositions);
+            cassiteriteThreshold = GetIdealNoiseThreshold(oreNoise, cassiteriteProportion, oreMineralPositions, out List<Vector2I> cassiteritePositions, out List<Vector2I> malachiteOrMagnetitePositions);
+            malachiteThreshold = GetIdealNoiseThreshold(oreNoise, malachiteProportion, malachiteOrMagnetitePositions, out List<Vector2I> malachitePositions, out List<Vector2I> magnetitePositions);
 
             // The application order matters: later biomes can overwrite terrain and add entities
             // on top, and each call advances the shared random generator.
             ApplyBiome(sandPositions, beachBiome);
-            ApplyBiome(terrainPositions, swampBiome);
+            ApplyBiome(swampOnlyPositions, swampBiome);
             ApplyBiome(clayPositions, clayBiome);
-            ApplyBiome(grasslandPositions2, grasslandBiome);
+            ApplyBiome(grasslandOnlyPositions, grasslandBiome);
             ApplyBiome(middleForestPositions, forestBiome);
             ApplyBiome(extremeForestPositions, forestBorderBiome);
             ApplyBiome(shalePositions, shaleRockBiome);
@@ -857,19 +857,19 @@ namespace Jalmeria.ProcGen
                 float innerConeWidth = 6f; // (Width of 1 "side")
                 float innerConeMaxSize = levelMap.size / 2;
                 float innerConeMinSize = innerConeMaxSize - innerConeWidth;
-                float actualStuff = Mathf.Max(Mathf.Abs(i - levelMap.size / 2), Mathf.Abs(j - levelMap.size / 2));
+                float squareDistToCenter = Mathf.Max(Mathf.Abs(i - levelMap.size / 2), Mathf.Abs(j - levelMap.size / 2));
 
                 // Within innerConeWidth cells of the edge, using the square distance, the mask
                 // ramps up to 1 at the border. Every map edge therefore ends at sea even when the
                 // Manhattan or linear mask is still low.
-                if (actualStuff >= innerConeMinSize && (innerConeMaxSize - innerConeMinSize) != 0)
+                if (squareDistToCenter >= innerConeMinSize && (innerConeMaxSize - innerConeMinSize) != 0)
                 {
-                    float lol = actualStuff - innerConeMinSize;
+                    float distIntoCone = squareDistToCenter - innerConeMinSize;
 
                     float innerConeStartValue = Mathf.Min(1f, (innerConeMinSize - maskMinDist) / (maxDistToCenter - maskMinDist));
                     // Example: with a start value of 0.7 and a width of 6, a cell 3 cells into the
                     // band gets 0.7 + 0.3/6*3 = 0.85.
-                    float innerConeCurrentMask = innerConeStartValue + (1f - innerConeStartValue) / innerConeWidth * lol;
+                    float innerConeCurrentMask = innerConeStartValue + (1f - innerConeStartValue) / innerConeWidth * distIntoCone;
 
                     return Mathf.Max(innerConeCurrentMask, linearMask);
                 }
@@ -910,8 +910,7 @@ namespace Jalmeria.ProcGen
 
             // Dividing by the summed amplitudes keeps the result in Perlin's range of roughly
             // 0..1, whatever the number of octaves.
-            float res = total / maxValue;
-            return res;
+            return total / maxValue;
         }
 
         private void UpdateColliderOffset(Vector2I pos, int waterHeight, int additionnalOffset = 0)
