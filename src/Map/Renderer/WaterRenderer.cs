@@ -62,15 +62,15 @@ namespace Jalmeria.Map.Renderer
 
 		protected override void AddSprites (LevelMap levelMap)
 		{
-            int h = GetH(height);
+            int heightStep = GetHeightStep(height);
             // Shallow water uses a single sprite. Deeper water stacks a top sprite over a bottom
             // sprite that is drawn 22 units lower.
-            if (h <= oneBlockSprites.Length) {
-                AddSpriteFromSpriteRef (levelMap, oneBlockSprites [h-1], height, WATER_Z_INDEX).material = waterMaterial;
+            if (heightStep <= oneBlockSprites.Length) {
+                AddSpriteFromSpriteRef (levelMap, oneBlockSprites [heightStep-1], height, WATER_Z_INDEX).material = waterMaterial;
             } else {
                 AddSpriteFromSpriteRef (levelMap, greatHeightTopSprite, height, WATER_Z_INDEX).material = waterMaterial;
                 // The index is clamped so that very deep water reuses the last bottom sprite.
-                AddSpriteFromSpriteRef (levelMap, twoBlocksBottomSprites [Mathf.Min(twoBlocksBottomSprites.Length, h - oneBlockSprites.Length) - 1], height - 22, WATER_Z_INDEX).material = waterMaterial;
+                AddSpriteFromSpriteRef (levelMap, twoBlocksBottomSprites [Mathf.Min(twoBlocksBottomSprites.Length, heightStep - oneBlockSprites.Length) - 1], height - 22, WATER_Z_INDEX).material = waterMaterial;
             }
 
 			if (enableCoastWaves && !snowy) {
@@ -82,7 +82,7 @@ namespace Jalmeria.Map.Renderer
 			}
 		}
 
-		private int GetH(int height){
+		private int GetHeightStep(int height){
             // Converts height into 10-unit steps, clamped between 1 and the total number of
             // sprites. For example, a height of 35 gives 4.
             return (int) Mathf.Max(1, Mathf.Min(oneBlockSprites.Length + twoBlocksBottomSprites.Length, Mathf.Ceil(height / 10.0f)));
@@ -102,8 +102,8 @@ namespace Jalmeria.Map.Renderer
 		private void AddCoastWaves (LevelMap levelMap)
 		{
 			// Coast waves are only added where the water altitude is 0.
-			var waterCaseX = MapUtility.GetWaterAltitude (GetComponent<MapEntity> ().positionOnMap, levelMap);
-			if (waterCaseX == 0) {
+			var waterAltitude = MapUtility.GetWaterAltitude (GetComponent<MapEntity> ().positionOnMap, levelMap);
+			if (waterAltitude == 0) {
 				List<GameObject> waves = new List<GameObject> ();
 				switch (GetWaterSituation (levelMap, LevelMap.Direction.N)) {
 				case 0:
@@ -216,17 +216,16 @@ namespace Jalmeria.Map.Renderer
 			// middle 2 and the last 1, and a bit is set only for neighbour cells without water.
 			// For example, when only the middle neighbour is dry, the value is 2, which selects
 			// the inverted wave.
-			var situation = HasNoWater (levelMap, dirs [0]) * 4 + HasNoWater (levelMap, dirs [1]) * 2 + HasNoWater (levelMap, dirs [2])*1;
-			return situation;
+			return HasNoWater (levelMap, dirs [0]) * 4 + HasNoWater (levelMap, dirs [1]) * 2 + HasNoWater (levelMap, dirs [2])*1;
 		}
 
 		private int HasNoWater (LevelMap levelMap, LevelMap.Direction dir)
 		{
 			var currPos = MapEntity.positionOnMap + LevelMap.DirectionToVector (dir);
-			bool caseExists = levelMap.CellExists (currPos);
+			bool cellExists = levelMap.CellExists (currPos);
 			// A neighbour off the map counts as water, so no coast wave is drawn toward the map
 			// edge.
-			if (!caseExists || (caseExists && MapUtility.GetWaterHeight (currPos, levelMap) > 0))
+			if (!cellExists || (cellExists && MapUtility.GetWaterHeight (currPos, levelMap) > 0))
 				return 0;
 			return 1;
 		}
