@@ -63,18 +63,17 @@ namespace Jalmeria.ProcGen
         /// </summary>
         private void InitLevelMap(LevelMap levelMap, int size)
         {
-            MapCell mapCell = emptyMapCellPrefab;
             levelMap.size = size;
             for (int i = 0; i < size; i++)
             {
-                GameObject child = new GameObject("Column " + i);
-                child.transform.SetParent(levelMap.Cells);
+                GameObject column = new GameObject("Column " + i);
+                column.transform.SetParent(levelMap.Cells);
                 for (int j = 0; j < size; j++)
                 {
-                    MapCell mapCell2 = Instantiate(mapCell);
-                    mapCell2.name = "Cell " + i + ", " + j;
-                    mapCell2.transform.SetParent(child.transform, false);
-                    mapCell2.Init(i, j, 0);
+                    MapCell mapCell = Instantiate(emptyMapCellPrefab);
+                    mapCell.name = "Cell " + i + ", " + j;
+                    mapCell.transform.SetParent(column.transform, false);
+                    mapCell.Init(i, j, 0);
                 }
             }
         }
