@@ -92,8 +92,8 @@ public class Fish : MovingOnWater
 
 		for (int i = 0; i < Mathf.Abs(delta); i++)
 		{
-			int r = fishRenderer.GetRandomSpriteIndex(!activeSprite);
-			fishRenderer.spriteDisplayed[r] = activeSprite;
+			int spriteIndex = fishRenderer.GetRandomSpriteIndex(!activeSprite);
+			fishRenderer.spriteDisplayed[spriteIndex] = activeSprite;
 		}
 
 		fishRenderer.UpdateRenderer(Village.Instance.levelMap);
