@@ -164,9 +164,9 @@ public class MovingOnWater : MonoBehaviour
 		// For directions with positive x or y, the logical cell changes only after the sprite has
 		// travelled a full cell. For the other directions the cell changes first and the sprite
 		// offset counts back down. overWater swaps which group gets which behaviour.
-		bool usedDirection = direction.x > 0 || direction.y > 0;
+		bool positiveDirection = direction.x > 0 || direction.y > 0;
 
-		if (!overWater && usedDirection || overWater && !usedDirection)
+		if (!overWater && positiveDirection || overWater && !positiveDirection)
 		{
 			travelledDistance += (Time.deltaTime * speed);
 
