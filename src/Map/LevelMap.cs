@@ -552,17 +552,17 @@ namespace Jalmeria.Map
         /// Collects matches from every entity on the cell, including components on child objects.
         /// </summary>
         public List<T> GetEntityComponentsAtPos<T>(int x, int y) {
-            List<T> l = new List<T>();
+            List<T> result = new List<T>();
             List<MapEntity> list = EntitiesByPos[x][y];
 
             foreach (MapEntity entity in list) {
                 T[] components = entity.GetComponentsInChildren<T>();
                 foreach (T component in components) {
-                    l.Add(component);
+                    result.Add(component);
                 }
             }
 
-            return l;
+            return result;
         }
 
         public void RandomizeAnimationFrames() {
