@@ -369,11 +369,11 @@ namespace Jalmeria.Map
 
         public static bool Collides(MapEntity mapEntity, Vector2I pos, Physics.Physics.FloorPartEnum floorPartEnum)
         {
-            PhysicalSpace waterCenter = new PhysicalSpace();
-            waterCenter.floor = 0;
-            waterCenter.part = floorPartEnum;
+            PhysicalSpace probe = new PhysicalSpace();
+            probe.floor = 0;
+            probe.part = floorPartEnum;
             // The probe is placed on Floor1.
-            return (Collides(mapEntity, pos, new PhysicalSpace[] { waterCenter }, (int)Physics.Physics.FloorEnum.Floor1));
+            return (Collides(mapEntity, pos, new PhysicalSpace[] { probe }, (int)Physics.Physics.FloorEnum.Floor1));
         }
 
         public static bool Collides(MapEntity mapEntity, Vector2I pos, PhysicalSpace[] physicalSpaces, int firstFloor)
