@@ -11,8 +11,7 @@ namespace Jalmeria.Map.Renderer
         protected override void AddSprites(LevelMap levelMap)
         {
             // The result is not used; only the sprite being added matters.
-            GameObject go = AddSpriteFromGameObject(levelMap, graphicsPrefab.gameObject, 0, 0);
-            Graphics.BuildingSiteUIOnMapGraphics bsuomg = go.GetComponent<Graphics.BuildingSiteUIOnMapGraphics>();
+            AddSpriteFromGameObject(levelMap, graphicsPrefab.gameObject, 0, 0);
         }
 
         public override Sprite GetPreviewSprite()
