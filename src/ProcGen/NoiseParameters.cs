@@ -16,10 +16,6 @@ namespace Jalmeria.ProcGen
         private float dx;
         private float dy;
 
-        public NoiseParameters()
-        {
-        }
-
         /// <summary>
         /// Stores the offset; the parameters share the field names, so "this." picks the fields.
         /// </summary>

@@ -12,10 +12,6 @@ namespace Jalmeria.ProcGen
 
         public int defaultSize = 64;
 
-        public ProcGenManager()
-        {
-        }
-
         /// <summary>
         /// Passing -1 uses defaultSize. Any other value, even zero or negative, goes straight to
         /// InitLevelMap, and zero gives a map with no cells.
