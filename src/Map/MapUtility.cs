@@ -80,8 +80,8 @@ namespace Jalmeria.Map
             // Inverts CellPositionToTransformPosition for a 88x44 tile: subtracting the two screen
             // formulas gives x - y = 2*sx/88, so y follows from x. Example: screen (44, -22) at
             // altitude 0 gives x = 0.5 + 0.5 = 1, y = 1 - 1 = 0.
-            float x = mousePosition.x / 88.0f + (-mousePosition.y + referenceAltitude) / 44.0f;
-            float y = x - 2.0f * mousePosition.x / 88.0f;
+            float x = mousePosition.x / MapCell.CELL_WIDTH + (-mousePosition.y + referenceAltitude) / MapCell.CELL_HEIGHT;
+            float y = x - 2.0f * mousePosition.x / MapCell.CELL_WIDTH;
 
             // The int cast truncates toward zero, so fractional coordinates between -1 and 0 also
             // map to cell 0 rather than -1.
@@ -264,20 +264,20 @@ namespace Jalmeria.Map
         public static Vector2 CellPositionToTransformPosition(int i, int j)
         {
             // Half a tile per step: moving one cell in i shifts the position 44 right and 22 down.
-            return (new Vector2((i - j) * 88.0f / 2.0f, -(i + j) * 44.0f / 2.0f));
+            return (new Vector2((i - j) * MapCell.CELL_WIDTH / 2.0f, -(i + j) * MapCell.CELL_HEIGHT / 2.0f));
         }
 
         public static Vector2 CellPositionToTransformPosition(int i, int j, int altitude)
         {
             // Altitude is added directly in screen units above the flat position.
-            return (new Vector2((i - j) * 88.0f / 2.0f, altitude - (i + j) * 44.0f / 2.0f));
+            return (new Vector2((i - j) * MapCell.CELL_WIDTH / 2.0f, altitude - (i + j) * MapCell.CELL_HEIGHT / 2.0f));
         }
 
         public static void AddMapEntitiesWithFadeIn(List<MapEntity> entities, LevelMap levelMap, bool addEntityToParent)
         {
             foreach (var entity in entities)
             {
-                AddMapEntityWithFadeIn(entity, levelMap, entity.positionOnMap, addEntityToParent, 1.5f);
+                AddMapEntityWithFadeIn(entity, levelMap, entity.positionOnMap, addEntityToParent, MapEntityRenderer.DEFAULT_FADE_DURATION);
             }
         }
 
@@ -285,11 +285,11 @@ namespace Jalmeria.Map
         {
             foreach (var entity in entities)
             {
-                RemoveMapEntityWithFadeOut(entity, levelMap, destroyEntity, 1.5f);
+                RemoveMapEntityWithFadeOut(entity, levelMap, destroyEntity, MapEntityRenderer.DEFAULT_FADE_DURATION);
             }
         }
 
-        public static void AddMapEntityWithFadeIn(MapEntity newEntity, LevelMap levelMap, Vector2I position, bool addEntityToParent = true, float duration = 1.5f)
+        public static void AddMapEntityWithFadeIn(MapEntity newEntity, LevelMap levelMap, Vector2I position, bool addEntityToParent = true, float duration = MapEntityRenderer.DEFAULT_FADE_DURATION)
         {
             var mapEntityRenderer = newEntity.GetComponent<MapEntityRenderer>();
 
@@ -300,7 +300,7 @@ namespace Jalmeria.Map
             }
         }
 
-        public static void RemoveMapEntityWithFadeOut(MapEntity entity, LevelMap levelMap, bool destroyEntity = true, float duration = 1.5f)
+        public static void RemoveMapEntityWithFadeOut(MapEntity entity, LevelMap levelMap, bool destroyEntity = true, float duration = MapEntityRenderer.DEFAULT_FADE_DURATION)
         {
             // Set before FadeOutThenDelete because the fade deactivates the GameObject before
             // destroying it.
@@ -369,11 +369,11 @@ namespace Jalmeria.Map
 
         public static bool Collides(MapEntity mapEntity, Vector2I pos, Physics.Physics.FloorPartEnum floorPartEnum)
         {
-            PhysicalSpace waterCenter = new PhysicalSpace();
-            waterCenter.floor = 0;
-            waterCenter.part = floorPartEnum;
+            PhysicalSpace probe = new PhysicalSpace();
+            probe.floor = 0;
+            probe.part = floorPartEnum;
             // The probe is placed on Floor1.
-            return (Collides(mapEntity, pos, new PhysicalSpace[] { waterCenter }, (int)Physics.Physics.FloorEnum.Floor1));
+            return (Collides(mapEntity, pos, new PhysicalSpace[] { probe }, (int)Physics.Physics.FloorEnum.Floor1));
         }
 
         public static bool Collides(MapEntity mapEntity, Vector2I pos, PhysicalSpace[] physicalSpaces, int firstFloor)
