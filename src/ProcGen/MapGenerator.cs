@@ -252,8 +252,8 @@ namespace Jalmeria.ProcGen
 
         private void Initialize()
         {
-            // A numeric seed is folded into 32 bits. Any other string uses its hash code, which in
-            // .NET is not guaranteed to be the same across runtimes.
+            // A numeric seed is folded into 32 bits. Any other string is hashed by GetIntSeed, the
+            // same way in every run.
             Random.InitState(GetIntSeed(seed));
 
             BuildQuantityLimitedEntitiesDataDictionary();
