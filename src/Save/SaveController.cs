@@ -594,8 +594,10 @@ namespace Jalmeria.Save
                             return false;
                         }
                     }
-                    type = type.GetGenericTypeDefinition();
-                    return type == typeof(List<>) || type.Assembly == typeof(SaveController).Assembly;
+                    if (type.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        return true;
+                    }
                 }
                 return type.Assembly == typeof(SaveController).Assembly || type.IsPrimitive || type == typeof(string) || type == typeof(System.DateTime);
             }
